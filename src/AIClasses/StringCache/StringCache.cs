@@ -1,0 +1,9 @@
+internal class ctgStringCache {
+
+	public string id;
+	public string currentValue;
+
+	public ctgStringCache ()
+	{
+	}
+}

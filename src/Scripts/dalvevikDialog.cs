@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class dalvevikDialog
+public class ctgDialog
 {
 	public string title = string.Empty;
 	public string text	= string.Empty;
@@ -9,7 +9,7 @@ public class dalvevikDialog
 	public string[] answerList;
 	public string[] actionList;
 	
-	public dalvevikDialog()
+	public ctgDialog()
 	{
 		title = string.Empty;
 		text = string.Empty;
@@ -28,7 +28,7 @@ public class dalvevikDialog
 	public void Parse(string s)
 	{
 		Dictionary<string, object> dict = 
-			dalvevikGlobalVariables.GetDictionaryFromJson(s);
+			ctgGlobalVariables.GetDictionaryFromJson(s);
 		
 		Parse(dict);
 	}
@@ -37,15 +37,15 @@ public class dalvevikDialog
 	public void Parse(Dictionary<string, object> currentCommand)
 	{
 		// Parse the message
-		title		= dalvevikGameType.GetString(currentCommand, "title").Trim();
-		text		= dalvevikGameType.GetString(currentCommand, "text").Trim();
+		title		= ctgGameType.GetString(currentCommand, "title").Trim();
+		text		= ctgGameType.GetString(currentCommand, "text").Trim();
 
 		for (int k = 0; k < 10; k++)
 		{
 			string sanswer = "answer" +k.ToString();
-			string ans = dalvevikGameType.GetString(currentCommand, sanswer).Trim();
+			string ans = ctgGameType.GetString(currentCommand, sanswer).Trim();
 			string saction = "action" +k.ToString();
-			string action = dalvevikGameType.GetString(currentCommand, saction).Trim();
+			string action = ctgGameType.GetString(currentCommand, saction).Trim();
 			
 			answerList[k] = ans;
 			actionList[k] = action;

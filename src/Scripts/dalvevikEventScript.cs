@@ -1,26 +1,26 @@
 using System.Collections.Generic;
 
-public class dalvevikEventScript
+public class ctgEventScript
 {
 	public string				name = string.Empty;
 	private string originalScript = string.Empty;
-	private dalvevikChat chat;
+	private ctgChat chat;
 	
-	public Dictionary<string,dalvevikEvent> eventList;
+	public Dictionary<string,ctgEvent> eventList;
 	
 	//#####################################################
-	public dalvevikEventScript(string name, string s)
+	public ctgEventScript(string name, string s)
 	{
 		this.name 		= name;
 		originalScript 	= s;
-		chat			= dalvevikChat.GetSceneChat();
+		chat			= ctgChat.GetSceneChat();
 		FindEvents(s);
 	}
 	
 	//####################################################
 	public void Reset()
 	{
-		foreach(dalvevikEvent e in eventList.Values)
+		foreach(ctgEvent e in eventList.Values)
 		{
 			e.Reset();
 		}
@@ -29,7 +29,7 @@ public class dalvevikEventScript
 	//#####################################################
 	private void FindEvents(string s)
 	{
-		eventList	= new Dictionary<string, dalvevikEvent>();
+		eventList	= new Dictionary<string, ctgEvent>();
 		
 		var array	= s.Split('\n');
 		
@@ -72,7 +72,7 @@ public class dalvevikEventScript
 			}
 
 			
-			dalvevikEvent e		= new dalvevikEvent(script);
+			ctgEvent e		= new ctgEvent(script);
 			
 			// hidden option
 			if (title.StartsWith("!"))
@@ -94,13 +94,13 @@ public class dalvevikEventScript
 	
 }
 
-public class dalvevikEvent
+public class ctgEvent
 {
 	public string script		= string.Empty;
 	public string status		= string.Empty;
 	public bool   display		= true;
 	
-	public dalvevikEvent(string script)
+	public ctgEvent(string script)
 	{
 		this.script = script.Trim();
 		status     = string.Empty;

@@ -2,19 +2,19 @@ using System.Collections.Generic;
 
 namespace selveNix
 {
-	public class dalvevikEventDocument
+	public class ctgEventDocument
 	{
-		public Dictionary<string, dalvevikEventDevice>		deviceList;
-		public Dictionary<string, dalvevikEventTrigger>		triggerList;
-		public Dictionary<string, dalvevikEventAction>		actionList;
+		public Dictionary<string, ctgEventDevice>		deviceList;
+		public Dictionary<string, ctgEventTrigger>		triggerList;
+		public Dictionary<string, ctgEventAction>		actionList;
 		public string					hueapi				= string.Empty;
 
-		public dalvevikEventDocument()
+		public ctgEventDocument()
 		{
 			Init ();
 		}
 		
-		public static dalvevikEventDocument FromJSONString(string json, out string log)
+		public static ctgEventDocument FromJSONString(string json, out string log)
 		{
 			log 			= string.Empty;
 			
@@ -25,11 +25,11 @@ namespace selveNix
 				return null;
 			}
 			
-			dalvevikEventDocument retVal = new dalvevikEventDocument();
+			ctgEventDocument retVal = new ctgEventDocument();
 			
 			try
 			{
-				Dictionary<string,object> jsonDict = dalvevikGlobalVariables.GetDictionaryFromJson(json);
+				Dictionary<string,object> jsonDict = ctgGlobalVariables.GetDictionaryFromJson(json);
 				
 				List<object> devices								= GetList(jsonDict, "devices");
 				
@@ -44,7 +44,7 @@ namespace selveNix
 					{
 						try
 						{
-							Dictionary<string,object> deviceDict			= dalvevikGlobalVariables.GetDictionaryFromJsonObject(o);
+							Dictionary<string,object> deviceDict			= ctgGlobalVariables.GetDictionaryFromJsonObject(o);
 							
 							string hueapi							= GetString(deviceDict, "hueapi");
 							if (hueapi != string.Empty)
@@ -53,7 +53,7 @@ namespace selveNix
 							}
 							else
 							{
-								dalvevikEventDevice device				= new dalvevikEventDevice();
+								ctgEventDevice device				= new ctgEventDevice();
 							
 								device.id							= GetString(deviceDict, "id").ToLower();
 								device.type							= GetString(deviceDict, "type").ToLower();
@@ -93,9 +93,9 @@ namespace selveNix
 						try
 						{
 							object o										= triggers[j];
-							Dictionary<string,object> triggerDict			= dalvevikGlobalVariables.GetDictionaryFromJsonObject(o);
+							Dictionary<string,object> triggerDict			= ctgGlobalVariables.GetDictionaryFromJsonObject(o);
 							
-							dalvevikEventTrigger trigger							= new dalvevikEventTrigger();
+							ctgEventTrigger trigger							= new ctgEventTrigger();
 						
 							trigger.id										= GetString(triggerDict, "id").ToLower();
 							if (trigger.id == string.Empty)
@@ -142,9 +142,9 @@ namespace selveNix
 					{
 						try
 						{	
-							Dictionary<string,object> actionDict		= dalvevikGlobalVariables.GetDictionaryFromJsonObject(o);
+							Dictionary<string,object> actionDict		= ctgGlobalVariables.GetDictionaryFromJsonObject(o);
 							
-							dalvevikEventAction action						= new dalvevikEventAction();
+							ctgEventAction action						= new ctgEventAction();
 							
 							action.id									= GetString(actionDict, "id").ToLower();
 							
@@ -154,9 +154,9 @@ namespace selveNix
 						
 							for (int i = 0; i < commands.Count; i++)
 							{
-								Dictionary<string,object> command	= dalvevikGlobalVariables.GetDictionaryFromJsonObject(commands[i]);
+								Dictionary<string,object> command	= ctgGlobalVariables.GetDictionaryFromJsonObject(commands[i]);
 							
-								dalvevikEventCommand aCommand 			= new dalvevikEventCommand();
+								ctgEventCommand aCommand 			= new ctgEventCommand();
 								
 								aCommand.what    					= GetString(command, "what").ToLower();
 								aCommand.text						= GetString(command, "text");
@@ -202,7 +202,7 @@ namespace selveNix
 				return;
 			}
 			
-			if (!dalvevikGlobalVariables.IsPC())
+			if (!ctgGlobalVariables.IsPC())
 			{
 				return;
 			}
@@ -215,7 +215,7 @@ namespace selveNix
 		}
 		
 		//#########################################################
-		public dalvevikEventAction GetAction(string action)
+		public ctgEventAction GetAction(string action)
 		{
 			action = action.ToLower();
 			
@@ -228,7 +228,7 @@ namespace selveNix
 		}
 		
 		//#########################################################
-		public dalvevikEventDevice GetDevice(string device)
+		public ctgEventDevice GetDevice(string device)
 		{
 			device = device.ToLower();
 			
@@ -243,9 +243,9 @@ namespace selveNix
 		//#########################################################
 		private void Init()
 		{
-			deviceList		= new Dictionary<string, dalvevikEventDevice>();
-			triggerList		= new Dictionary<string, dalvevikEventTrigger>();
-			actionList		= new Dictionary<string, dalvevikEventAction>();
+			deviceList		= new Dictionary<string, ctgEventDevice>();
+			triggerList		= new Dictionary<string, ctgEventTrigger>();
+			actionList		= new Dictionary<string, ctgEventAction>();
 		}
 		
 		//#####################################################
@@ -319,7 +319,7 @@ namespace selveNix
 					return null;
 				}
 			
-				List<object> list = dalvevikGlobalVariables.GetListFromJsonObject(dict[key]);
+				List<object> list = ctgGlobalVariables.GetListFromJsonObject(dict[key]);
 				return list;
 			}
 			catch
@@ -372,7 +372,7 @@ namespace selveNix
 	}
 	
 	//###################################################################
-	public class dalvevikEventDevice
+	public class ctgEventDevice
 	{
 		public string			id 				= string.Empty;
 		public string			type			= string.Empty;
@@ -385,7 +385,7 @@ namespace selveNix
 		public int				blueChannel;
 		public int				master;
 		
-		public dalvevikEventDevice()
+		public ctgEventDevice()
 		{}
 		
 		//#######################################################
@@ -421,7 +421,7 @@ namespace selveNix
 	
 	
 	//########################################################################
-	public class dalvevikEventTrigger
+	public class ctgEventTrigger
 	{
 		public string		id					= string.Empty;
 		public string		tag					= string.Empty;
@@ -431,7 +431,7 @@ namespace selveNix
 		public int			valueLow			= int.MinValue;
 		public int			valueHigh			= int.MaxValue;
 		
-		public dalvevikEventTrigger()
+		public ctgEventTrigger()
 		{
 		}
 		
@@ -487,18 +487,18 @@ namespace selveNix
 	}
 	
 	//###############################################################
-	public class dalvevikEventAction
+	public class ctgEventAction
 	{
 		public string									id				= string.Empty;
-		public List<dalvevikEventCommand>					commandList		= new List<dalvevikEventCommand>();
+		public List<ctgEventCommand>					commandList		= new List<ctgEventCommand>();
 		
-		public dalvevikEventAction()
+		public ctgEventAction()
 		{
 		}
 	}
 	
 	//########################################################
-	public class dalvevikEventCommand
+	public class ctgEventCommand
 	{
 		public string							what			= string.Empty;
 		public string							text			= string.Empty;
@@ -513,7 +513,7 @@ namespace selveNix
 		public byte[]							bColorStart;
 		public byte[]							bColorEnd;
 		
-		public dalvevikEventCommand()
+		public ctgEventCommand()
 		{
 		}
 		
@@ -768,13 +768,13 @@ namespace selveNix
 	
 	
 	//##########################################################################
-	public class dalvevikEventSystemHandler
+	public class ctgEventSystemHandler
 	{
-		private dalvevikEventAction				action;
+		private ctgEventAction				action;
 		private System.Threading.Thread		thread;
-		private dalvevikEventDocument			eventDoc;
+		private ctgEventDocument			eventDoc;
 		
-		public dalvevikEventSystemHandler(dalvevikEventDocument eventDoc, dalvevikEventAction action)
+		public ctgEventSystemHandler(ctgEventDocument eventDoc, ctgEventAction action)
 		{
 			this.eventDoc		= eventDoc;
 			this.action			= action;
@@ -785,7 +785,7 @@ namespace selveNix
 		//####################################################
 		private void ThreadStart()
 		{
-			foreach(dalvevikEventCommand command in action.commandList)
+			foreach(ctgEventCommand command in action.commandList)
 			{
 				if (command.what == string.Empty)
 				{
@@ -804,7 +804,7 @@ namespace selveNix
 					continue;
 				}
 				
-				dalvevikEventDevice device = eventDoc.GetDevice(command.what);
+				ctgEventDevice device = eventDoc.GetDevice(command.what);
 				
 				if (device == null)
 				{
@@ -837,7 +837,7 @@ namespace selveNix
 		}
 		
 		//###############################################################
-		public static void SetColor(dalvevikEventDocument doc, dalvevikEventDevice device, byte[] color)
+		public static void SetColor(ctgEventDocument doc, ctgEventDevice device, byte[] color)
 		{
 			if (device.type == "dmx")
 			{
@@ -851,7 +851,7 @@ namespace selveNix
 		
 		
 		//###############################################################
-		public static void Fade(dalvevikEventDocument doc, dalvevikEventDevice device, dalvevikEventCommand command)
+		public static void Fade(ctgEventDocument doc, ctgEventDevice device, ctgEventCommand command)
 		{
 			int interval	= 10; // 10 ms interval or 100 times a second.
 			
@@ -902,17 +902,17 @@ namespace selveNix
 		}
 		
 		//#####################################################
-		public static void SetHUEColor(dalvevikEventDocument doc, dalvevikEventDevice device, byte[] color)
+		public static void SetHUEColor(ctgEventDocument doc, ctgEventDevice device, byte[] color)
 		{
 			string path  = doc.hueapi +device.address;
 			path = path + "/state";
 	
-			string body			 = dalvevikEventCommand.HueBody(color);
+			string body			 = ctgEventCommand.HueBody(color);
 			PUTRequest request   = new PUTRequest(path, body);
 		}
 		
 		//####################################################
-		public static void SetDMXColor(dalvevikEventDevice device, byte[] color)
+		public static void SetDMXColor(ctgEventDevice device, byte[] color)
 		{
 			OpenDMX.setDmxValue(device.redChannel, color[0]);
 			OpenDMX.setDmxValue(device.greenChannel, color[1]);

@@ -4,25 +4,25 @@ using System.Collections.Generic;
 
 //-----------------------------------------------------------------
 //
-// Class dalvevikChatChannel
+// Class ctgChatChannel
 //
-public class dalvevikChatChannel
+public class ctgChatChannel
 {
     //-----------------------------------------------------------------
     //
     // Class Variables
     //
-    private dalvevikChat.ChannelType channelType;
+    private ctgChat.ChannelType channelType;
     public int unReadMessages;
 
     // Messages
-    private List<dalvevikChatMessage> messages;
+    private List<ctgChatMessage> messages;
     private int maxMessages = 25;
 
     //-----------------------------------------------------------------
     // Constructor
     //
-    public dalvevikChatChannel(dalvevikChat.ChannelType channelType)
+    public ctgChatChannel(ctgChat.ChannelType channelType)
     {
         this.channelType = channelType;
         Clear();
@@ -31,7 +31,7 @@ public class dalvevikChatChannel
     //-----------------------------------------------------------------
     // GetMessages
     //
-    public List<dalvevikChatMessage> GetMessages(bool clearUnRead)
+    public List<ctgChatMessage> GetMessages(bool clearUnRead)
     {
         if (clearUnRead == true)
         {
@@ -44,7 +44,7 @@ public class dalvevikChatChannel
     //-----------------------------------------------------------------
     // AddMessage
     //
-    public void AddMessage(dalvevikChatMessage msg)
+    public void AddMessage(ctgChatMessage msg)
     {
         if (MessageExists(msg) == true)
         {
@@ -69,14 +69,14 @@ public class dalvevikChatChannel
     //-----------------------------------------------------------------
     // MessageExists
     //
-    public bool MessageExists(dalvevikChatMessage msg)
+    public bool MessageExists(ctgChatMessage msg)
     {
         if (msg.chatMsgID == string.Empty)
         {
             return false;
         }
 
-        foreach (dalvevikChatMessage m in this.messages)
+        foreach (ctgChatMessage m in this.messages)
         {
             if (m.chatMsgID == msg.chatMsgID)
             {
@@ -92,10 +92,10 @@ public class dalvevikChatChannel
     //
     public void Clear()
     {
-        this.messages = new List<dalvevikChatMessage>();
+        this.messages = new List<ctgChatMessage>();
         for (int i = 0; i < this.maxMessages; i++)
         {
-            this.messages.Add(new dalvevikChatMessage(string.Empty));
+            this.messages.Add(new ctgChatMessage(string.Empty));
         }
     }
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public class dalvevikChatMessage
+public class ctgChatMessage
 {
     public string chatMsgID;
     public DateTime dateAdded;
@@ -26,7 +26,7 @@ public class dalvevikChatMessage
 	private string html = string.Empty;
 
     // Init
-    public dalvevikChatMessage(string message)
+    public ctgChatMessage(string message)
     {
         Init(message, Color.white,
              string.Empty, NullColor(),
@@ -34,7 +34,7 @@ public class dalvevikChatMessage
     }
 
     // Init
-    public dalvevikChatMessage(string message, Color messageColor)
+    public ctgChatMessage(string message, Color messageColor)
     {
         Init(message, messageColor,
              string.Empty, NullColor(),
@@ -42,7 +42,7 @@ public class dalvevikChatMessage
     }
 
     // Init
-    public dalvevikChatMessage(string message, Color messageColor, dalvevikStats object1Stats)
+    public ctgChatMessage(string message, Color messageColor, ctgStats object1Stats)
     {
         Init(message, messageColor, 
             object1Stats.objectName, UIHelper.TagColor(object1Stats.tag),
@@ -50,7 +50,7 @@ public class dalvevikChatMessage
     }
 
     // Init
-    public dalvevikChatMessage(string message, Color messageColor, dalvevikStats object1Stats, dalvevikStats object2Stats)
+    public ctgChatMessage(string message, Color messageColor, ctgStats object1Stats, ctgStats object2Stats)
     {
         Init(message, messageColor, 
             object1Stats.objectName, UIHelper.TagColor(object1Stats.tag),
@@ -58,7 +58,7 @@ public class dalvevikChatMessage
     }
 
     // Init
-    public dalvevikChatMessage(string message, Color messageColor, string object1Name, string object2Name)
+    public ctgChatMessage(string message, Color messageColor, string object1Name, string object2Name)
 	{
     	Init(message, messageColor, 
              object1Name, NullColor(),
@@ -66,7 +66,7 @@ public class dalvevikChatMessage
 	}
 	
 	// Init
-    public dalvevikChatMessage(string message, 
+    public ctgChatMessage(string message, 
 		string objectName1, string objectTag1,
 		string objectName2, string obejctTag2)
     {
@@ -76,7 +76,7 @@ public class dalvevikChatMessage
     }
 
     // Init
-	public dalvevikChatMessage(string message, 
+	public ctgChatMessage(string message, 
 		Color messageColor,
 		string objectName1, Color objectColor1,
 		string objectName2, Color objectColor2)

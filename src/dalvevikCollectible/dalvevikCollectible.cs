@@ -3,9 +3,9 @@ using System.Collections.Generic;
 
 //-----------------------------------------------------------------
 //
-// Class dalvevikCollectible
+// Class ctgCollectible
 //
-public class dalvevikCollectible : MonoBehaviour
+public class ctgCollectible : MonoBehaviour
 {
     //-----------------------------------------------------------------
     //
@@ -29,13 +29,13 @@ public class dalvevikCollectible : MonoBehaviour
     //
     // Game Managers
     //
-    dalvevikGameType gameType;
-    dalvevikGlobalVariables dalvevikGlobal = null;
-    dalvevikAudioController dalvevikAudio = null;
-    dalvevikNetworkController dalvevikNet = null;
-    dalvevikNetworkProperties dalvevikNetProp = null;
-    dalvevikStats stats;
-    dalvevikInterface targetInterface;
+    ctgGameType gameType;
+    ctgGlobalVariables ctgGlobal = null;
+    ctgAudioController ctgAudio = null;
+    ctgNetworkController ctgNet = null;
+    ctgNetworkProperties ctgNetProp = null;
+    ctgStats stats;
+    ctgInterface targetInterface;
     bool initialized;
 
     //--------------------------------------------------------------------------------
@@ -86,18 +86,18 @@ public class dalvevikCollectible : MonoBehaviour
     {
         this.pv = GetComponent<PhotonView>();
         this.attachedToObject = null;
-        this.dalvevikGlobal = dalvevikGlobalVariables.GetSceneGlobalVariables();
-        this.dalvevikAudio = dalvevikAudioController.GetSceneAudioController();
-        this.dalvevikNet = dalvevikNetworkController.GetSceneNetworkController();
-        this.dalvevikNetProp = dalvevikNetworkProperties.GetSceneNetworkProperties();
+        this.ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+        this.ctgAudio = ctgAudioController.GetSceneAudioController();
+        this.ctgNet = ctgNetworkController.GetSceneNetworkController();
+        this.ctgNetProp = ctgNetworkProperties.GetSceneNetworkProperties();
         this.timeTracker = new Dictionary<string, float>();
 
         ToggleColliders(true);
         this.transform.LookAt(Vector3.zero);
 
-        this.stats = GetComponent<dalvevikStats>();
-        this.targetInterface = GetComponent<dalvevikInterface>();
-        this.gameType = dalvevikGlobal.GetGameType();
+        this.stats = GetComponent<ctgStats>();
+        this.targetInterface = GetComponent<ctgInterface>();
+        this.gameType = ctgGlobal.GetGameType();
 
         this.initialized = true;
 
@@ -123,19 +123,19 @@ public class dalvevikCollectible : MonoBehaviour
             return;
         }
 
-        dalvevikStats stats = this.attachedToObject.GetComponent<dalvevikStats>();
+        ctgStats stats = this.attachedToObject.GetComponent<ctgStats>();
         if (stats == null)
         {
             return;
         }
 
-        dalvevikInterface iFace = this.attachedToObject.GetComponent<dalvevikInterface>();
+        ctgInterface iFace = this.attachedToObject.GetComponent<ctgInterface>();
         if (iFace == null)
         {
             return;
         }
 
-        dalvevikInterface baseInterface = go.GetComponent<dalvevikInterface>();
+        ctgInterface baseInterface = go.GetComponent<ctgInterface>();
         if (baseInterface == null)
         {
             return;
@@ -167,7 +167,7 @@ public class dalvevikCollectible : MonoBehaviour
 
             for (int i = 0; i < destroyedFlags.Length; i++)
             {
-                dalvevikCollectible otherFlagCollectible = destroyedFlags[i].GetComponent<dalvevikCollectible>();
+                ctgCollectible otherFlagCollectible = destroyedFlags[i].GetComponent<ctgCollectible>();
                 if (otherFlagCollectible == null)
                 {
                     continue;
@@ -194,23 +194,23 @@ public class dalvevikCollectible : MonoBehaviour
     [PunRPC]
     public void RPCDropOff(string objectName)
     {
-        dalvevikAudio.PlaySoundEffect(this.dropoffSound, this.transform.position);
+        ctgAudio.PlaySoundEffect(this.dropoffSound, this.transform.position);
 
-        if (dalvevikNetworkController.IsMaster() == true)
+        if (ctgNetworkController.IsMaster() == true)
         {
-            dalvevikTeam team = dalvevikTeam.FindTeam(dalvevikNetProp, objectName);
+            ctgTeam team = ctgTeam.FindTeam(ctgNetProp, objectName);
             if (team != null)
             {
                 team.points += 1;
-                team.Save(dalvevikNetProp);
+                team.Save(ctgNetProp);
             }
 
             //-----------------------------------------------------------------
             // Destroy this object
             //
-            if (dalvevikNetworkController.IsConnected() == true)
+            if (ctgNetworkController.IsConnected() == true)
             {
-                dalvevikNet.NetworkDestroyObject(this.gameObject, "dalvevikCollectible.RPCDropOff");
+                ctgNet.NetworkDestroyObject(this.gameObject, "ctgCollectible.RPCDropOff");
             }
             else
             {
@@ -222,7 +222,7 @@ public class dalvevikCollectible : MonoBehaviour
     //-----------------------------------------------------------------
     // Pickup
     //
-    public void Pickup( dalvevikStats who, dalvevikInterface iface)
+    public void Pickup( ctgStats who, ctgInterface iface)
     {
         if (this.pv != null)
         {
@@ -246,7 +246,7 @@ public class dalvevikCollectible : MonoBehaviour
     [PunRPC]
     public void RPCGoHome(string objectName)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), "RPCGoHome: "+ this.stats.objectName + " - " + objectName);
+        ctgServer.Logger.Log(GetType().ToString(), "RPCGoHome: "+ this.stats.objectName + " - " + objectName);
         
         GoHome();
     }
@@ -257,9 +257,9 @@ public class dalvevikCollectible : MonoBehaviour
     [PunRPC]
     public void RPCPickup(string objectName)
     {
-		this.dalvevikAudio.PlaySoundEffect(this.pickupSound, this.transform.position);
+		this.ctgAudio.PlaySoundEffect(this.pickupSound, this.transform.position);
 
-        GameObject go = dalvevikInterface.FindByObjectID(objectName);
+        GameObject go = ctgInterface.FindByObjectID(objectName);
 
         if (this.attachWhenPickedUp == true)
         {
@@ -312,7 +312,7 @@ public class dalvevikCollectible : MonoBehaviour
         {
             if (this.attachedToObject == null)
             {
-                if (dalvevikNetworkController.IsMaster() == true && this.pv != null)
+                if (ctgNetworkController.IsMaster() == true && this.pv != null)
                 {
                     this.pv.RPC("RPCDetach", PhotonTargets.All, transform.position);
                 }
@@ -327,7 +327,7 @@ public class dalvevikCollectible : MonoBehaviour
         //
         // Only the master client should move/destroy or do anything
         //
-        if (dalvevikNetworkController.IsMaster() == false)
+        if (ctgNetworkController.IsMaster() == false)
         {
             return;
         }
@@ -400,7 +400,7 @@ public class dalvevikCollectible : MonoBehaviour
 
         for (int i = 0; i < bases.Length; i++)
         {
-            dalvevikInterface baseInterface = bases[i].GetComponent<dalvevikInterface>();
+            ctgInterface baseInterface = bases[i].GetComponent<ctgInterface>();
             if (baseInterface == null)
             {
                 continue;
@@ -457,7 +457,7 @@ public class dalvevikCollectible : MonoBehaviour
     [PunRPC]
     private void RPCDetach(Vector3 pos)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), "RPCDetach");
+        ctgServer.Logger.Log(GetType().ToString(), "RPCDetach");
 
         transform.position = pos;
         this.attachCountDownLeft = this.attachCountDown;
@@ -490,13 +490,13 @@ public class dalvevikCollectible : MonoBehaviour
             }
 		}
 		
-        dalvevikStats stats = dalvevikStats.GetObjectStats(other.gameObject);
+        ctgStats stats = ctgStats.GetObjectStats(other.gameObject);
         if (stats == null)
         {
             return;
         }
 
-        dalvevikInterface iFace = stats.GetParentInterface();
+        ctgInterface iFace = stats.GetParentInterface();
         if (iFace == null)
         {
             return;
@@ -514,19 +514,19 @@ public class dalvevikCollectible : MonoBehaviour
         // get the local players team, is must be ane of these values,
         // but don't let them pickup the flag while they ahve an active team
         //
-        string teamName = this.dalvevikGlobal.Get("teamName");
+        string teamName = this.ctgGlobal.Get("teamName");
         if (stats.objectName != teamName)
         {
             return;
         }
 
-        dalvevikTeam t = dalvevikTeam.FindTeam(this.dalvevikNetProp, teamName);
+        ctgTeam t = ctgTeam.FindTeam(this.ctgNetProp, teamName);
         if (t == null)
         {
             return;
         }
 
-        if (t.captain != dalvevikNetworkController.GetPlayerName() )
+        if (t.captain != ctgNetworkController.GetPlayerName() )
         {
             return;
         }
@@ -579,12 +579,12 @@ public class dalvevikCollectible : MonoBehaviour
             return;
         }
 
-        if (dalvevikNetworkController.IsMaster() == false)
+        if (ctgNetworkController.IsMaster() == false)
         {
             return;
         }
 
-        dalvevikStats stats = dalvevikStats.GetObjectStats(other.gameObject);
+        ctgStats stats = ctgStats.GetObjectStats(other.gameObject);
         if (stats == null)
         {
             return;
@@ -610,15 +610,15 @@ public class dalvevikCollectible : MonoBehaviour
         elapsedTime += Time.fixedDeltaTime;
         if (elapsedTime >= 1.0f)
         {
-            this.dalvevikNetProp.WaitForBusy();
+            this.ctgNetProp.WaitForBusy();
 
-            dalvevikTeam t = dalvevikTeam.FindTeam(this.dalvevikNetProp, stats.objectName);
+            ctgTeam t = ctgTeam.FindTeam(this.ctgNetProp, stats.objectName);
             if (t != null)
             {
                 t.points += this.pointsPerSecond;
-                t.Save(this.dalvevikNetProp);
+                t.Save(this.ctgNetProp);
 
-                this.dalvevikAudio.PlaySoundEffect(this.timeSound, this.transform.position);
+                this.ctgAudio.PlaySoundEffect(this.timeSound, this.transform.position);
 
                 if (this.pv != null)
                 {
@@ -626,7 +626,7 @@ public class dalvevikCollectible : MonoBehaviour
                 }
             }
 
-            this.dalvevikNetProp.ClearBusy();
+            this.ctgNetProp.ClearBusy();
         
             elapsedTime = 0.0f;
         }
@@ -640,7 +640,7 @@ public class dalvevikCollectible : MonoBehaviour
     [PunRPC]
     private void RPCPointSound()
     {
-        this.dalvevikAudio.PlaySoundEffect(this.timeSound, this.transform.position);
+        this.ctgAudio.PlaySoundEffect(this.timeSound, this.transform.position);
     }
 
     //-----------------------------------------------------------------
@@ -682,7 +682,7 @@ public class dalvevikCollectible : MonoBehaviour
                 continue;
             }
 
-            dalvevikCollectible cc = obj.GetComponent<dalvevikCollectible>();
+            ctgCollectible cc = obj.GetComponent<ctgCollectible>();
             if (cc == null)
             {
                 continue;
@@ -725,7 +725,7 @@ public class dalvevikCollectible : MonoBehaviour
                 this.stats.tagColorOverride = UIHelper.HexToColor(this.gameType.teamColorList[i]);
                 SetupMaterial(this.stats.tagColorOverride);
                 
-                if (dalvevikNetworkController.IsMaster() == true)
+                if (ctgNetworkController.IsMaster() == true)
                 {
                     this.GoHome();
                 }

@@ -2,9 +2,9 @@ using UnityEngine;
 
 //-----------------------------------------------------------------
 //
-// Class dalvevikComponentSetting
+// Class ctgComponentSetting
 //
-public class dalvevikComponentSetting
+public class ctgComponentSetting
 {
     public bool mountCycle = false;
 

@@ -2,12 +2,12 @@ using UnityEngine;
 
 
 
-public class dalvevikShipComponent : MonoBehaviour
+public class ctgShipComponent : MonoBehaviour
 {
-  public dalvevikInterface parentInterface;
-  public dalvevikStats parentStats;
-  protected UIHelper dalvevikUIHelper;
-  protected dalvevikUIBuilder uiBuilder;
+  public ctgInterface parentInterface;
+  public ctgStats parentStats;
+  protected UIHelper ctgUIHelper;
+  protected ctgUIBuilder uiBuilder;
   public string componentName;
   public float coolDown;
   public float coolDownLeft;
@@ -28,15 +28,15 @@ public class dalvevikShipComponent : MonoBehaviour
   public bool autoLockOn;
   public float timeForLock = 3;
   public float timeForLockLeft;
-  public dalvevikMountHandler[] mountList;
+  public ctgMountHandler[] mountList;
   public Transform currentMountTransform;
   public string currentMountName = string.Empty;
   public bool mountCycle;
 
-  private dalvevikAudioController dalvevikAudio;
-  private dalvevikNetworkController dalvevikNet;
-  protected dalvevikGlobalVariables dalvevikGlobal;
-  public dalvevikGameType currentGameType;
+  private ctgAudioController ctgAudio;
+  private ctgNetworkController ctgNet;
+  protected ctgGlobalVariables ctgGlobal;
+  public ctgGameType currentGameType;
 
   public bool canSeeObjectLastValue;
   public float canSeeObjectCalmDownLeft;
@@ -65,8 +65,8 @@ public class dalvevikShipComponent : MonoBehaviour
   bool isUnityEditor;
 
   protected GameObject targetObject;
-  protected dalvevikStats targetObjectStats;
-  protected dalvevikInterface targetObjectInterface;
+  protected ctgStats targetObjectStats;
+  protected ctgInterface targetObjectInterface;
 
 
   public string termRange = "range";
@@ -114,15 +114,15 @@ public class dalvevikShipComponent : MonoBehaviour
 
   public void LoadBasics()
   {
-    dalvevikAudio = dalvevikAudioController.GetSceneAudioController();
-    dalvevikNet = dalvevikNetworkController.GetSceneNetworkController();
+    ctgAudio = ctgAudioController.GetSceneAudioController();
+    ctgNet = ctgNetworkController.GetSceneNetworkController();
 
-    dalvevikGlobal = dalvevikGlobalVariables.GetSceneGlobalVariables();
-    dalvevikUIHelper = UIHelper.GetSceneUIHelper();
-    uiBuilder = dalvevikUIBuilder.GetSceneUIBuilder();
-    isUnityEditor = dalvevikGlobalVariables.IsUnityEditor(); ;
+    ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+    ctgUIHelper = UIHelper.GetSceneUIHelper();
+    uiBuilder = ctgUIBuilder.GetSceneUIBuilder();
+    isUnityEditor = ctgGlobalVariables.IsUnityEditor(); ;
 
-    currentGameType = dalvevikGlobal.GetGameType();
+    currentGameType = ctgGlobal.GetGameType();
 
     if (currentMountTransform == null)
     {
@@ -166,8 +166,8 @@ public class dalvevikShipComponent : MonoBehaviour
         targetObjectInterface = null;
         return;
       }
-      targetObjectStats = go.GetComponent<dalvevikStats>();
-      targetObjectInterface = go.GetComponent<dalvevikInterface>();
+      targetObjectStats = go.GetComponent<ctgStats>();
+      targetObjectInterface = go.GetComponent<ctgInterface>();
     }
   }
 
@@ -182,8 +182,8 @@ public class dalvevikShipComponent : MonoBehaviour
     }
     else
     {
-      targetObjectStats = go.GetComponent<dalvevikStats>();
-      targetObjectInterface = go.GetComponent<dalvevikInterface>();
+      targetObjectStats = go.GetComponent<ctgStats>();
+      targetObjectInterface = go.GetComponent<ctgInterface>();
     }
   }
 
@@ -201,7 +201,7 @@ public class dalvevikShipComponent : MonoBehaviour
     this.mountCycle = mountCycle;
 
     string[] names = mount.Split(new char[] { ',' });
-    mountList = new dalvevikMountHandler[names.Length];
+    mountList = new ctgMountHandler[names.Length];
 
     for (int i = 0; i < names.Length; i++)
     {
@@ -214,10 +214,10 @@ public class dalvevikShipComponent : MonoBehaviour
         continue;
       }
 
-      mountList[i] = new dalvevikMountHandler(this, t, dalvevikMountHandler.Method.Advanced);
-      if (friendlyName.ToLower() == "turret" && GetType() == typeof(dalvevikWeapon))
+      mountList[i] = new ctgMountHandler(this, t, ctgMountHandler.Method.Advanced);
+      if (friendlyName.ToLower() == "turret" && GetType() == typeof(ctgWeapon))
       {
-        dalvevikWeapon wep = (dalvevikWeapon)this;
+        ctgWeapon wep = (ctgWeapon)this;
         if (wep.timeForLock >= 3)
         {
           wep.timeForLock = 2;
@@ -265,7 +265,7 @@ public class dalvevikShipComponent : MonoBehaviour
         return null;
       }
 
-      return dalvevikGlobalVariables.FindChildTrandform(model, "mount-" + name);
+      return ctgGlobalVariables.FindChildTrandform(model, "mount-" + name);
 
     }
 
@@ -308,7 +308,7 @@ public class dalvevikShipComponent : MonoBehaviour
     try
     {
       currentMountTransform = mountList[which].mount;
-      currentMountName = dalvevikGlobalVariables.UpperCaseFirstLetter(currentMountTransform.name.Replace("mount-", string.Empty));
+      currentMountName = ctgGlobalVariables.UpperCaseFirstLetter(currentMountTransform.name.Replace("mount-", string.Empty));
     }
     catch (System.Exception ex)
     {
@@ -346,7 +346,7 @@ public class dalvevikShipComponent : MonoBehaviour
 
     if (mountList != null)
     {
-      foreach (dalvevikMountHandler mh in mountList)
+      foreach (ctgMountHandler mh in mountList)
       {
         if (mh == null) { continue; }
         mh.HandleUpdate();
@@ -465,7 +465,7 @@ public class dalvevikShipComponent : MonoBehaviour
       return null;
     }
 
-    dalvevikShield shield = transformRootCurrentObject.GetComponentInChildren<dalvevikShield>();
+    ctgShield shield = transformRootCurrentObject.GetComponentInChildren<ctgShield>();
     if (shield != null)
     {
       return shield.transform;
@@ -477,7 +477,7 @@ public class dalvevikShipComponent : MonoBehaviour
       return null;
     }
 
-    shield = transformRootCurrentObject.GetComponentInChildren<dalvevikShield>();
+    shield = transformRootCurrentObject.GetComponentInChildren<ctgShield>();
     if (shield != null)
     {
       return shield.transform;
@@ -489,7 +489,7 @@ public class dalvevikShipComponent : MonoBehaviour
       return null;
     }
 
-    shield = transformRootCurrentObject.GetComponentInChildren<dalvevikShield>();
+    shield = transformRootCurrentObject.GetComponentInChildren<ctgShield>();
     if (shield != null)
     {
       return shield.transform;
@@ -514,12 +514,12 @@ public class dalvevikShipComponent : MonoBehaviour
     {
       return;
     }
-    if (dalvevikAudio == null)
+    if (ctgAudio == null)
     {
-      dalvevikAudio = dalvevikAudioController.GetSceneAudioController();
-      if (dalvevikAudio == null)
+      ctgAudio = ctgAudioController.GetSceneAudioController();
+      if (ctgAudio == null)
       {
-        dalvevikServer.Logger.Log(GetType().ToString(), "dalvevikAudio is null");
+        ctgServer.Logger.Log(GetType().ToString(), "ctgAudio is null");
         return;
       }
     }
@@ -533,7 +533,7 @@ public class dalvevikShipComponent : MonoBehaviour
     {  
       pos = parentInterface.transform.position;
     }
-    dalvevikAudio.PlaySoundEffect(soundEffect, pos);
+    ctgAudio.PlaySoundEffect(soundEffect, pos);
   }
 
   public virtual bool CanActivate()
@@ -577,8 +577,8 @@ public class dalvevikShipComponent : MonoBehaviour
   {
     if (mountList == null)
     {
-      mountList = new dalvevikMountHandler[1];
-      mountList[0] = new dalvevikMountHandler(this, transform, dalvevikMountHandler.Method.Advanced);
+      mountList = new ctgMountHandler[1];
+      mountList[0] = new ctgMountHandler(this, transform, ctgMountHandler.Method.Advanced);
     }
 
     if (mountList.Length <= 1)
@@ -588,7 +588,7 @@ public class dalvevikShipComponent : MonoBehaviour
 
     if (mountCycle == false)
     {
-      foreach (dalvevikMountHandler mh in mountList)
+      foreach (ctgMountHandler mh in mountList)
       {
         if (mh.mount == currentMountTransform)
         {
@@ -600,7 +600,7 @@ public class dalvevikShipComponent : MonoBehaviour
 
     for (int i = 0; i < mountList.Length; i++)
     {
-      dalvevikMountHandler mh = mountList[i];
+      ctgMountHandler mh = mountList[i];
       if (mh.CanSeeTarget(targetObject, targetObjectStats, targetObjectInterface))
       {
         SwitchMount(i);
@@ -622,7 +622,7 @@ public class dalvevikShipComponent : MonoBehaviour
     Vector3 targetPos = targetObject.transform.position;
 
     Vector3 alternateTargetPos = Vector3.zero;
-    float distanceFromMe = dalvevikStats.GetDistanceFromStats( targetObject, targetObjectStats, myPos, out alternateTargetPos );
+    float distanceFromMe = ctgStats.GetDistanceFromStats( targetObject, targetObjectStats, myPos, out alternateTargetPos );
     if (distanceFromMe > CalculatedRange())
     {
       return false;
@@ -830,7 +830,7 @@ public class dalvevikShipComponent : MonoBehaviour
     {
       return null;
     }
-    dalvevikStats stats = dalvevikStats.GetObjectStats( o );
+    ctgStats stats = ctgStats.GetObjectStats( o );
     if( stats == null )
     {
       return null;
@@ -870,7 +870,7 @@ public class dalvevikShipComponent : MonoBehaviour
     bool nowhere = false;
     if (useLineCast)
     {
-      dalvevikGlobalVariables.RayCastToTargetAdvanced(currentMountTransform, parentInterface.GetStats(), targetObject, targetObjectStats, this, false, out lastBeamHit);
+      ctgGlobalVariables.RayCastToTargetAdvanced(currentMountTransform, parentInterface.GetStats(), targetObject, targetObjectStats, this, false, out lastBeamHit);
       if (lastBeamHit.collider != null)
       {
         nowhere = true;
@@ -878,7 +878,7 @@ public class dalvevikShipComponent : MonoBehaviour
     }
     else
     {
-      nowhere = Physics.Raycast(myPos, toTarget, out lastBeamHit, (float)CalculatedRange(), dalvevikGlobalVariables.layersForRayCasting);
+      nowhere = Physics.Raycast(myPos, toTarget, out lastBeamHit, (float)CalculatedRange(), ctgGlobalVariables.layersForRayCasting);
     }
 
     if (nowhere)
@@ -893,23 +893,23 @@ public class dalvevikShipComponent : MonoBehaviour
     return 0;
   }
 
-  public virtual bool Draw(dalvevikInterface targetInterface, int which, float xScale, float yScale, int buttonID )
+  public virtual bool Draw(ctgInterface targetInterface, int which, float xScale, float yScale, int buttonID )
   {
     if (!initialized)
     {
       Initialize();
     }
 
-    if (dalvevikUIHelper == null)
+    if (ctgUIHelper == null)
     {
       return false;
     }
 
-    Color colorState = dalvevikUIHelper.colorBlue;
+    Color colorState = ctgUIHelper.colorBlue;
     string titleMain = componentName;
     string titleText = "Activate";
     string subTitle = string.Empty;
-    Color txtColor = dalvevikUIHelper.colorGreen;
+    Color txtColor = ctgUIHelper.colorGreen;
     bool disableElement = false;
 
 
@@ -939,7 +939,7 @@ public class dalvevikShipComponent : MonoBehaviour
 
 
     string subText = GetSubText();
-    uiBuilder.DisplayFunction(0, dalvevikUIBuilder.FunctionType.Default, canUse, "componentButtonID_" + buttonID.ToString(), titleMain, titleText, subText, subTitle, null, "");
+    uiBuilder.DisplayFunction(0, ctgUIBuilder.FunctionType.Default, canUse, "componentButtonID_" + buttonID.ToString(), titleMain, titleText, subText, subTitle, null, "");
 
     if (uiBuilder.InputDown("buttonid_" + buttonID.ToString()) && canUse)
     {
@@ -948,7 +948,7 @@ public class dalvevikShipComponent : MonoBehaviour
     return true;
   }
 
-  bool DoubleCheckCloak(bool objectCloaked, dalvevikInterface objectInterface)
+  bool DoubleCheckCloak(bool objectCloaked, ctgInterface objectInterface)
   {
     if (objectInterface.createdByTeam == parentInterface.GetObjectName())
     {
@@ -965,13 +965,13 @@ public class dalvevikShipComponent : MonoBehaviour
     }
     if (targetObject == null)
     {
-      return dalvevikUIHelper.LanguageFilter("Select a  target");
+      return ctgUIHelper.LanguageFilter("Select a  target");
     }
 
     string effect = string.Empty;
     if (targetObjectInterface == null)
     {
-      return dalvevikUIHelper.LanguageFilter("Can not target");
+      return ctgUIHelper.LanguageFilter("Can not target");
     }
 
     bool canIntWithTarg = CanInterfaceWithTarget(out effect);
@@ -979,21 +979,21 @@ public class dalvevikShipComponent : MonoBehaviour
     Vector3 myPos = transform.position;
 
     Vector3 altPos = Vector3.zero;
-    float distance = dalvevikStats.GetDistanceFromStats(targetObject, targetObjectStats, myPos, out altPos);
+    float distance = ctgStats.GetDistanceFromStats(targetObject, targetObjectStats, myPos, out altPos);
     string rangeInt = distance.ToString("0");
     if (canIntWithTarg == false)
     {
-      return dalvevikUIHelper.LanguageFilter("Can not interface");
+      return ctgUIHelper.LanguageFilter("Can not interface");
     }
 
     if (isCloaked)
     {
-      return dalvevikUIHelper.LanguageFilter("Target is cloaked");
+      return ctgUIHelper.LanguageFilter("Target is cloaked");
     }
 
     if (jamTimeLeft > 0)
     {
-      return dalvevikUIHelper.LanguageFilter("Lock on jammed");
+      return ctgUIHelper.LanguageFilter("Lock on jammed");
     }
     if (CanSeeTarget() == false)
     {
@@ -1001,40 +1001,40 @@ public class dalvevikShipComponent : MonoBehaviour
       {
         float deltaRange = distance - CalculatedRange();
 
-        return dalvevikUIHelper.LanguageFilter("Outside of range") + ": " + deltaRange.ToString("0");
+        return ctgUIHelper.LanguageFilter("Outside of range") + ": " + deltaRange.ToString("0");
 
       }
       else
       {
-        return dalvevikUIHelper.LanguageFilter("Outside of view");
+        return ctgUIHelper.LanguageFilter("Outside of view");
       }
 
     }
-    if (GetType() == typeof(dalvevikWeapon))
+    if (GetType() == typeof(ctgWeapon))
     {
-      dalvevikWeapon wep = (dalvevikWeapon)this;
-      dalvevikWeapon.LockStatus lockStatus = wep.GetLockStatus();
+      ctgWeapon wep = (ctgWeapon)this;
+      ctgWeapon.LockStatus lockStatus = wep.GetLockStatus();
       if (wep.nextWeaponFrequency >= 0)
       {
-        return dalvevikUIHelper.LanguageFilter("Switching...");
+        return ctgUIHelper.LanguageFilter("Switching...");
       }
-      if (lockStatus == dalvevikWeapon.LockStatus.NoLock)
+      if (lockStatus == ctgWeapon.LockStatus.NoLock)
       {
         return string.Empty;
       }
-      else if (lockStatus == dalvevikWeapon.LockStatus.AttemptingLock)
+      else if (lockStatus == ctgWeapon.LockStatus.AttemptingLock)
       {
         string lockMessage = wep.timeForLockLeft.ToString("0.0") + "s";
-        return dalvevikUIHelper.LanguageFilter("Locking on") + ": " + "<span style=\"color:" + dalvevikUIHelper.colorRedHex + ";\">" + lockMessage + "</span>";
+        return ctgUIHelper.LanguageFilter("Locking on") + ": " + "<span style=\"color:" + ctgUIHelper.colorRedHex + ";\">" + lockMessage + "</span>";
       }
-      else if (lockStatus == dalvevikWeapon.LockStatus.Locked)
+      else if (lockStatus == ctgWeapon.LockStatus.Locked)
       {
         if (wep.soundPending)
         {
           wep.soundPending = false;
-          dalvevikAudio.PlaySoundEffect(wep.lockSound, transform);
+          ctgAudio.PlaySoundEffect(wep.lockSound, transform);
         }
-        return "<span style=\"color:" + dalvevikUIHelper.colorRedHex + ";\">" + dalvevikUIHelper.LanguageFilter("Locked") + "</span>";
+        return "<span style=\"color:" + ctgUIHelper.colorRedHex + ";\">" + ctgUIHelper.LanguageFilter("Locked") + "</span>";
       }
     }
     else
@@ -1062,7 +1062,7 @@ public class dalvevikShipComponent : MonoBehaviour
     return "Ready";
   }
 
-  public virtual void ConsoleActivate( dalvevikInterface targetInterface, int which )
+  public virtual void ConsoleActivate( ctgInterface targetInterface, int which )
   {
     if ( targetInterface == null )
     {
@@ -1096,7 +1096,7 @@ public class dalvevikShipComponent : MonoBehaviour
 
 
 
-public class dalvevikMountHandler
+public class ctgMountHandler
 {
 
   public enum Method
@@ -1110,7 +1110,7 @@ public class dalvevikMountHandler
   bool debugRay = false;
 
   public Transform mount;
-  dalvevikShipComponent shipComponent;
+  ctgShipComponent shipComponent;
   Method method;
 
   bool canSeeObjectLastValue;
@@ -1118,7 +1118,7 @@ public class dalvevikMountHandler
   float canSeeObjectCalmDownLeft;
   float canSeeObjectCalmDown = 0.25f;
 
-  public dalvevikMountHandler(dalvevikShipComponent shipComponent, Transform mount, Method method)
+  public ctgMountHandler(ctgShipComponent shipComponent, Transform mount, Method method)
   {
     this.shipComponent = shipComponent;
     this.mount = mount;
@@ -1135,11 +1135,11 @@ public class dalvevikMountHandler
     canSeeObjectCalmDownLeft = Mathf.Clamp(canSeeObjectCalmDownLeft - Time.deltaTime, 0, canSeeObjectCalmDown);
   }
 
-  public bool CanSeeTarget(GameObject targetObject, dalvevikStats targetObjectStats, dalvevikInterface targetInterface)
+  public bool CanSeeTarget(GameObject targetObject, ctgStats targetObjectStats, ctgInterface targetInterface)
   {
     if (debugCanSee)
     {
-      dalvevikServer.Logger.Log(GetType().ToString(), "CanSeeTarget...");
+      ctgServer.Logger.Log(GetType().ToString(), "CanSeeTarget...");
     }
 
     if (targetObject == null)
@@ -1158,14 +1158,14 @@ public class dalvevikMountHandler
     }
     if (debugCanSee)
     {
-      dalvevikServer.Logger.Log(GetType().ToString(), "So far so good...");
+      ctgServer.Logger.Log(GetType().ToString(), "So far so good...");
     }
 
     Vector3 myPos = mount.position;
     Vector3 targetPos = targetObject.transform.position;
 
     Vector3 alternateTargetPos = Vector3.zero;
-    float distanceFromMe = dalvevikStats.GetDistanceFromStats( targetObject, targetObjectStats, myPos, out alternateTargetPos );
+    float distanceFromMe = ctgStats.GetDistanceFromStats( targetObject, targetObjectStats, myPos, out alternateTargetPos );
 
     if (distanceFromMe > shipComponent.CalculatedRange())
     {
@@ -1195,7 +1195,7 @@ public class dalvevikMountHandler
     bool nowhere = false;
     if (debugCanSee)
     {
-      dalvevikServer.Logger.Log(GetType().ToString(), shipComponent.firingArc.ToString() + ":" + angleOfLine.ToString());
+      ctgServer.Logger.Log(GetType().ToString(), shipComponent.firingArc.ToString() + ":" + angleOfLine.ToString());
     }
 
     if (angleOfLine <= (shipComponent.firingArc / 2) || shipComponent.firingArc == 0)
@@ -1207,15 +1207,15 @@ public class dalvevikMountHandler
       bool debugBool = false;
       if (method == Method.LineCast)
       {
-        nowhere = Physics.Linecast(myPos, targetPos, out hit, dalvevikGlobalVariables.layersForRayCasting);
+        nowhere = Physics.Linecast(myPos, targetPos, out hit, ctgGlobalVariables.layersForRayCasting);
       }
       else if (method == Method.RayCast)
       {
-        nowhere = Physics.Raycast(myPos, toTarget, out hit, shipComponent.CalculatedRange(), dalvevikGlobalVariables.layersForRayCasting);
+        nowhere = Physics.Raycast(myPos, toTarget, out hit, shipComponent.CalculatedRange(), ctgGlobalVariables.layersForRayCasting);
       }
       else
       {
-        dalvevikGlobalVariables.RayCastToTargetAdvanced(
+        ctgGlobalVariables.RayCastToTargetAdvanced(
            mount, shipComponent.parentInterface.GetStats(),
            targetObject, targetObjectStats,
            shipComponent, debugBool, out hit
@@ -1229,7 +1229,7 @@ public class dalvevikMountHandler
       if (nowhere)
       {
         canSeeObjectCalmDownLeft = canSeeObjectCalmDown;
-        GameObject go = dalvevikShipComponent.GetRoot(hit);
+        GameObject go = ctgShipComponent.GetRoot(hit);
         if (go == targetObject)
         {
           canSeeObjectLastValue = true;
@@ -1242,9 +1242,9 @@ public class dalvevikMountHandler
     if (debugRay || debugCanSee)
     {
       debugRay = false;
-      dalvevikServer.Logger.Log(GetType().ToString(), "RayCastHit:" + nowhere.ToString());
-      dalvevikServer.Logger.Log(GetType().ToString(), distanceFromMe.ToString() + ":" + shipComponent.CalculatedRange().ToString());
-      dalvevikServer.Logger.Log(GetType().ToString(), angleOfLine.ToString());
+      ctgServer.Logger.Log(GetType().ToString(), "RayCastHit:" + nowhere.ToString());
+      ctgServer.Logger.Log(GetType().ToString(), distanceFromMe.ToString() + ":" + shipComponent.CalculatedRange().ToString());
+      ctgServer.Logger.Log(GetType().ToString(), angleOfLine.ToString());
       if (debugRay)
       {
         Debug.DrawRay(myPos, toTarget * shipComponent.CalculatedRange(), Color.red, 600);

@@ -2,9 +2,9 @@ using UnityEngine;
 
 //-----------------------------------------------------------------
 //
-// Class dalvevikColliderTest
+// Class ctgColliderTest
 //
-public class dalvevikColliderTest : MonoBehaviour
+public class ctgColliderTest : MonoBehaviour
 {
     //-----------------------------------------------------------------
     //
@@ -28,27 +28,27 @@ public class dalvevikColliderTest : MonoBehaviour
     //
     void OnCollisionEnter(Collision collision)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), this.name + " collided with " + collision.gameObject.name);
+        ctgServer.Logger.Log(GetType().ToString(), this.name + " collided with " + collision.gameObject.name);
     }
 
     // OnCollisionStay
     //
     void OnCollisionStay(Collision collision)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), this.name + " collided with " + collision.gameObject.name);
+        ctgServer.Logger.Log(GetType().ToString(), this.name + " collided with " + collision.gameObject.name);
     }
 
     // OnTriggerEnter
     //
     void OnTriggerEnter(Collider collider)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), this.name + " trigger with " + collider.gameObject.name );
+        ctgServer.Logger.Log(GetType().ToString(), this.name + " trigger with " + collider.gameObject.name );
     }
 
     // OnTriggerStay
     //
     void OnTriggerStay(Collider collider)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), this.name + " trigger with " + collider.gameObject.name );
+        ctgServer.Logger.Log(GetType().ToString(), this.name + " trigger with " + collider.gameObject.name );
     }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public class dalvevikConfig
+public class ctgConfig
 {
 	public string               id = string.Empty;
 	public string               consoleList = string.Empty;
@@ -17,30 +17,30 @@ public class dalvevikConfig
 
 	private float               modulateMultiplier = 1.0f;
 
-	private List<dalvevikComponentSetting> componentSettings;
-	private List<dalvevikMount> 		mountList;
+	private List<ctgComponentSetting> componentSettings;
+	private List<ctgMount> 		mountList;
 
 	//############################################################
-    public dalvevikConfig(Dictionary<string, object> configDict)
+    public ctgConfig(Dictionary<string, object> configDict)
     {
-		id				= dalvevikGameType.GetString(configDict, "id");
-		consoleList		= dalvevikGameType.GetString(configDict, "consoles");
+		id				= ctgGameType.GetString(configDict, "id");
+		consoleList		= ctgGameType.GetString(configDict, "consoles");
 		
-		hull			= dalvevikGameType.GetFloat(configDict, "hull");
-		shieldMax		= dalvevikGameType.GetFloat(configDict, "shield", -1f);
-		autoHeal		= dalvevikGameType.GetFloat(configDict, "autoHeal");
+		hull			= ctgGameType.GetFloat(configDict, "hull");
+		shieldMax		= ctgGameType.GetFloat(configDict, "shield", -1f);
+		autoHeal		= ctgGameType.GetFloat(configDict, "autoHeal");
 		
-		mass			= dalvevikGameType.GetFloat(configDict, "mass");
-		thrust			= dalvevikGameType.GetFloat(configDict, "thrust");
-		rotate  		= dalvevikGameType.GetFloat(configDict, "rotate");
-		roll   	 		= dalvevikGameType.GetFloat(configDict, "roll");
+		mass			= ctgGameType.GetFloat(configDict, "mass");
+		thrust			= ctgGameType.GetFloat(configDict, "thrust");
+		rotate  		= ctgGameType.GetFloat(configDict, "rotate");
+		roll   	 		= ctgGameType.GetFloat(configDict, "roll");
 
 		if (mass <= 0)
 		{
 			Debug.LogError("Mass is zero!");
 		}
 
-		modulateMultiplier = dalvevikGameType.GetFloat(configDict, "modulateMultiplier");
+		modulateMultiplier = ctgGameType.GetFloat(configDict, "modulateMultiplier");
 		if (modulateMultiplier == 0)
 		{
 			modulateMultiplier = 1.0f;
@@ -53,9 +53,9 @@ public class dalvevikConfig
 	//############################################################
     private void ParseMounts(Dictionary<string, object> configDict)
     {
-		mountList = new List<dalvevikMount>();
+		mountList = new List<ctgMount>();
 		
-		var list = dalvevikGameType.GetList(configDict, "mounts");
+		var list = ctgGameType.GetList(configDict, "mounts");
 		
 		if (list == null)
 			return;
@@ -65,16 +65,16 @@ public class dalvevikConfig
 		
 		for (int i = 0; i < list.Count; i++)
 		{
-			Dictionary<string, object> dict = dalvevikGlobalVariables.GetDictionaryFromJsonObject(list[i]);
+			Dictionary<string, object> dict = ctgGlobalVariables.GetDictionaryFromJsonObject(list[i]);
 			
-			dalvevikMount mount 		= new dalvevikMount();
-			mount.id 			= dalvevikGameType.GetString(dict, "id");
+			ctgMount mount 		= new ctgMount();
+			mount.id 			= ctgGameType.GetString(dict, "id");
 			
-			string pos			= dalvevikGameType.GetString(dict, "position");
-			string rot			= dalvevikGameType.GetString(dict, "rotation");
+			string pos			= ctgGameType.GetString(dict, "position");
+			string rot			= ctgGameType.GetString(dict, "rotation");
 			
-			mount.localPosition = dalvevikGameType.ParsePosition(pos, true);
-			mount.localRotation = dalvevikGameType.ParseRotation(rot, true);
+			mount.localPosition = ctgGameType.ParsePosition(pos, true);
+			mount.localRotation = ctgGameType.ParseRotation(rot, true);
 			
 			mountList.Add(mount);
 		}
@@ -83,9 +83,9 @@ public class dalvevikConfig
 	//############################################################
     private void ParseComponents(Dictionary<string, object> configDict)
     {
-		componentSettings = new List<dalvevikComponentSetting>();
+		componentSettings = new List<ctgComponentSetting>();
 		
-		var list = dalvevikGameType.GetList(configDict, "components");
+		var list = ctgGameType.GetList(configDict, "components");
 		
 		if (list == null)
 			return;
@@ -95,15 +95,15 @@ public class dalvevikConfig
 		
 		for (int i = 0; i < list.Count; i++)
 		{
-			Dictionary<string, object> dict = dalvevikGlobalVariables.GetDictionaryFromJsonObject(list[i]);
+			Dictionary<string, object> dict = ctgGlobalVariables.GetDictionaryFromJsonObject(list[i]);
 			
-			dalvevikComponentSetting setting = new dalvevikComponentSetting();
+			ctgComponentSetting setting = new ctgComponentSetting();
 			
-			setting.resourceName			= dalvevikGameType.GetString(dict, "resourceName").Trim();
-			setting.name	    			= dalvevikGameType.GetString(dict, "name").Trim();
+			setting.resourceName			= ctgGameType.GetString(dict, "resourceName").Trim();
+			setting.name	    			= ctgGameType.GetString(dict, "name").Trim();
 
-			setting.console    	  			= dalvevikGameType.GetString(dict, "console").Trim().ToLower();
-			setting.index		    		= dalvevikGameType.GetInt(dict, "index");
+			setting.console    	  			= ctgGameType.GetString(dict, "console").Trim().ToLower();
+			setting.index		    		= ctgGameType.GetInt(dict, "index");
 
 			if (setting.index < 0)
 			{
@@ -115,43 +115,43 @@ public class dalvevikConfig
 				setting.name = setting.resourceName.ToLower();
 			}
 
-			setting.mount	    			= dalvevikGameType.GetString(dict, "mount").Trim();
-			setting.mountCycle				= dalvevikGameType.GetBool(dict, "mountCycle", false);
+			setting.mount	    			= ctgGameType.GetString(dict, "mount").Trim();
+			setting.mountCycle				= ctgGameType.GetBool(dict, "mountCycle", false);
 
-			setting.range					= dalvevikGameType.GetFloat(dict, "range", 1f);
-			setting.strength				= dalvevikGameType.GetFloat(dict, "strength", 1f);
-			setting.cooldown				= dalvevikGameType.GetFloat(dict, "cooldown", 1f);
+			setting.range					= ctgGameType.GetFloat(dict, "range", 1f);
+			setting.strength				= ctgGameType.GetFloat(dict, "strength", 1f);
+			setting.cooldown				= ctgGameType.GetFloat(dict, "cooldown", 1f);
 
-			setting.dps						= dalvevikGameType.GetFloat		(dict, "dps"			, 1f);
-			setting.duration				= dalvevikGameType.GetFloat		(dict, "duration"		, 1f);
-			setting.health					= dalvevikGameType.GetFloat		(dict, "health"			, 0f);
-			setting.arc						= dalvevikGameType.GetFloat		(dict, "arc"			, -1f);
-			setting.timeForLock				= dalvevikGameType.GetFloat		(dict, "timeForLock"	, -1f);
-			setting.color					= dalvevikGameType.GetString		(dict, "color"			).Trim();
+			setting.dps						= ctgGameType.GetFloat		(dict, "dps"			, 1f);
+			setting.duration				= ctgGameType.GetFloat		(dict, "duration"		, 1f);
+			setting.health					= ctgGameType.GetFloat		(dict, "health"			, 0f);
+			setting.arc						= ctgGameType.GetFloat		(dict, "arc"			, -1f);
+			setting.timeForLock				= ctgGameType.GetFloat		(dict, "timeForLock"	, -1f);
+			setting.color					= ctgGameType.GetString		(dict, "color"			).Trim();
 
-			setting.subList					= dalvevikGameType.GetString		(dict, "subList"		).Trim();
-			setting.dpsSubList				= dalvevikGameType.GetString		(dict, "dpsSubList"		).Trim();
-			setting.cooldownSubList			= dalvevikGameType.GetString		(dict, "cooldownSubList").Trim();
+			setting.subList					= ctgGameType.GetString		(dict, "subList"		).Trim();
+			setting.dpsSubList				= ctgGameType.GetString		(dict, "dpsSubList"		).Trim();
+			setting.cooldownSubList			= ctgGameType.GetString		(dict, "cooldownSubList").Trim();
 
-			string pos						= dalvevikGameType.GetString		(dict, "position").Trim();
+			string pos						= ctgGameType.GetString		(dict, "position").Trim();
 		
 			if (pos != string.Empty)
 			{
-				setting.position		= dalvevikGameType.ParsePosition(pos, true);
+				setting.position		= ctgGameType.ParsePosition(pos, true);
 			}
 			
-			string rot						= dalvevikGameType.GetString		(dict, "rotation").Trim();
+			string rot						= ctgGameType.GetString		(dict, "rotation").Trim();
 			
 			if (rot != string.Empty)
 			{
-				setting.rotation		= dalvevikGameType.ParseRotation(rot, true);			
+				setting.rotation		= ctgGameType.ParseRotation(rot, true);			
 			}
 			
-			string scl						= dalvevikGameType.GetString		(dict, "scale").Trim();
+			string scl						= ctgGameType.GetString		(dict, "scale").Trim();
 			
 			if (scl != string.Empty)
 			{
-				setting.scale			= dalvevikGameType.ParsePosition(scl, true);			
+				setting.scale			= ctgGameType.ParsePosition(scl, true);			
 			}
 			
 			componentSettings.Add(setting);
@@ -181,7 +181,7 @@ public class dalvevikConfig
 		
 		int objCount		  		= 0;
 		
-		foreach(dalvevikComponentSetting setting in componentSettings)
+		foreach(ctgComponentSetting setting in componentSettings)
 		{
 			if (setting.resourceName == string.Empty)
 			{
@@ -240,7 +240,7 @@ public class dalvevikConfig
 					}
 					else
 					{
-						dalvevikServer.Logger.Log(GetType().ToString(), "No Light Found!");
+						ctgServer.Logger.Log(GetType().ToString(), "No Light Found!");
 					}
 				}
 				catch {}
@@ -248,7 +248,7 @@ public class dalvevikConfig
 			else
 			{
 			
-				dalvevikShipComponent shipComponent = resource.GetComponentInChildren<dalvevikShipComponent>();
+				ctgShipComponent shipComponent = resource.GetComponentInChildren<ctgShipComponent>();
 				
 				if (shipComponent == null)
 				{
@@ -258,7 +258,7 @@ public class dalvevikConfig
 				// Set the shield max now
 				if (shipComponent.componentName == "Shield")
 				{
-					dalvevikShield shield		= (dalvevikShield)shipComponent;
+					ctgShield shield		= (ctgShield)shipComponent;
 					shield.shieldMax		= setting.health;
 					shield.freqChangeMultiplier = modulateMultiplier;
 					shield.SetHealth();
@@ -266,7 +266,7 @@ public class dalvevikConfig
 				
 				if (setting.resourceName == "WeaponCannon" || setting.resourceName == "WeaponMulti")
 				{
-					dalvevikWeapon weapon		= (dalvevikWeapon)shipComponent;
+					ctgWeapon weapon		= (ctgWeapon)shipComponent;
 					
 					weapon.projectileList	= setting.subList;
 					
@@ -306,27 +306,27 @@ public class dalvevikConfig
 				
 				if (setting.console == "captain")
 				{
-					shipComponent.consoleType = dalvevikShipComponent.ConsoleType.Captain;
+					shipComponent.consoleType = ctgShipComponent.ConsoleType.Captain;
 				}
 				
 				if (setting.console == "helm")
 				{
-					shipComponent.consoleType = dalvevikShipComponent.ConsoleType.Helm;
+					shipComponent.consoleType = ctgShipComponent.ConsoleType.Helm;
 				}
 				
 				if (setting.console == "tactical")
 				{
-					shipComponent.consoleType = dalvevikShipComponent.ConsoleType.Tactical;
+					shipComponent.consoleType = ctgShipComponent.ConsoleType.Tactical;
 				}
 				
 				if (setting.console == "engineering")
 				{
-					shipComponent.consoleType = dalvevikShipComponent.ConsoleType.Engineering;
+					shipComponent.consoleType = ctgShipComponent.ConsoleType.Engineering;
 				}
 				
 				if (setting.console == "science")
 				{
-					shipComponent.consoleType = dalvevikShipComponent.ConsoleType.Science;
+					shipComponent.consoleType = ctgShipComponent.ConsoleType.Science;
 				}
 				
 				//  Set up the mounts...
@@ -349,7 +349,7 @@ public class dalvevikConfig
 		
 		for (int i = 0; i < mountList.Count; i++)
 		{
-			dalvevikMount mount = mountList[i];
+			ctgMount mount = mountList[i];
 			
 			GameObject mountPrefab				= AddResource(go.transform, "Mount");
 			mountPrefab.transform.localPosition = mount.localPosition;
@@ -401,7 +401,7 @@ public class dalvevikConfig
 			rb.mass 		= this.mass;
 		}
 		
-		dalvevikStats stats		= go.GetComponent<dalvevikStats>();
+		ctgStats stats		= go.GetComponent<ctgStats>();
 		
 		if (stats != null)
 		{
@@ -410,14 +410,14 @@ public class dalvevikConfig
 			stats.autoHeal 				= this.autoHeal;
 		}
 			
-		dalvevikInterface inter  = go.GetComponent<dalvevikInterface>();
+		ctgInterface inter  = go.GetComponent<ctgInterface>();
 		
 		if (inter == null)
 			return;
 
 		inter.consoleList = consoleList;		
 		
-		dalvevikEngine[] engines = inter.GetEngines();
+		ctgEngine[] engines = inter.GetEngines();
 		
 		if (engines != null && engines.Length > 0)
 		{
@@ -428,7 +428,7 @@ public class dalvevikConfig
 		
 		if (shieldMax >= 0.0f)
 		{
-			dalvevikShield shield = inter.GetTheShield();
+			ctgShield shield = inter.GetTheShield();
 			if (shield != null)
 			{
 				shield.shieldMax = shieldMax;
@@ -438,7 +438,7 @@ public class dalvevikConfig
 }
 
 
-public class dalvevikMount
+public class ctgMount
 {
 	public string				id;
 	public Vector3				localPosition;

@@ -3,7 +3,7 @@ using System.Text;
 using System.Security.Cryptography;
 using UnityEngine;
 
-public class dalvevikTeam 
+public class ctgTeam 
 {
     public string deviceid = string.Empty;
     public string teamName = string.Empty;
@@ -30,15 +30,15 @@ public class dalvevikTeam
     public string currentMissionInfo = string.Empty;
 	public string consoleLock = string.Empty; 
 
-    public dalvevikTeam()
+    public ctgTeam()
     {
         Init();
     }
-    public dalvevikTeam(string s)
+    public ctgTeam(string s)
     {
         ProcessString(s);
     }
-    public dalvevikTeam(string deviceid, string teamName, string captain, string shipType, string password, bool pvp, int faction, string hashedPassword, string shipStatus, string currentMissionInfo)
+    public ctgTeam(string deviceid, string teamName, string captain, string shipType, string password, bool pvp, int faction, string hashedPassword, string shipStatus, string currentMissionInfo)
     {
         this.deviceid = deviceid;
         this.teamName = teamName;
@@ -208,7 +208,7 @@ public class dalvevikTeam
             consoleLock;
     }
 
-	public static void LockConsole(dalvevikNetworkProperties dalvevikNet, string teamName, string consoleName)
+	public static void LockConsole(ctgNetworkProperties ctgNet, string teamName, string consoleName)
 	{ // expects strings like "helm", "extraSeat1"
 		if(consoleName.Length < 1)
 		{
@@ -216,7 +216,7 @@ public class dalvevikTeam
 		}
 
 		// get the team
-		dalvevikTeam ct = FindTeam(dalvevikNet, teamName);
+		ctgTeam ct = FindTeam(ctgNet, teamName);
 		
 		// strip "extraseat" so extra seats lock by their digit and don't conflict with engineering's e
 		string lockChar = consoleName.ToLower().Replace("extraseat", string.Empty).Substring(0,1);
@@ -228,10 +228,10 @@ public class dalvevikTeam
 		ct.consoleLock += lockChar;
 
 		// save the team
-		ct.Save(dalvevikNet);
+		ct.Save(ctgNet);
 	}
 
-	public static void UnlockConsole(dalvevikNetworkProperties dalvevikNet, string teamName, string consoleName)
+	public static void UnlockConsole(ctgNetworkProperties ctgNet, string teamName, string consoleName)
 	{	// expects strings like "helm", "extraSeat1"
 		if(consoleName.Length < 1)
 		{
@@ -239,7 +239,7 @@ public class dalvevikTeam
 		}
 		
 		// get the team
-		dalvevikTeam ct = FindTeam(dalvevikNet, teamName);
+		ctgTeam ct = FindTeam(ctgNet, teamName);
 		
 		// strip "extraseat" so extra seats lock by their digit and don't conflict with engineering's e
 		string lockChar = consoleName.ToLower().Replace("extraseat", string.Empty).Substring(0,1);
@@ -248,17 +248,17 @@ public class dalvevikTeam
 		ct.consoleLock = ct.consoleLock.Replace(lockChar,string.Empty);
 		
 		// save the team
-		ct.Save(dalvevikNet);		
+		ct.Save(ctgNet);		
 	}
 
     // find a team in the team list
-    public static dalvevikTeam FindTeam(dalvevikNetworkProperties dalvevikNet, string teamName)
+    public static ctgTeam FindTeam(ctgNetworkProperties ctgNet, string teamName)
     {
         // get each team from the teamlist
-        string roomTeamList = dalvevikNet.GetRoomProperty("teamList");
+        string roomTeamList = ctgNet.GetRoomProperty("teamList");
         return FindTeam(roomTeamList, teamName);
     }
-    public static dalvevikTeam FindTeam(string teamList, string teamName)
+    public static ctgTeam FindTeam(string teamList, string teamName)
     {
         if (teamList == string.Empty)
         {
@@ -276,7 +276,7 @@ public class dalvevikTeam
         // search for specific team
         for(int i = 0; i < arrList.Length; i++)
         {
-            dalvevikTeam t = new dalvevikTeam(arrList[i]);
+            ctgTeam t = new ctgTeam(arrList[i]);
             if(t.teamName.ToLower() == teamName.ToLower())
             {
                 return t;
@@ -314,10 +314,10 @@ public class dalvevikTeam
     }
 
     // remove a player from the room team list
-    public static void RemovePlayer(dalvevikNetworkProperties dalvevikNetProp, string playerName)
+    public static void RemovePlayer(ctgNetworkProperties ctgNetProp, string playerName)
     {
         // get each team from the teamlist
-        string roomTeamList = dalvevikNetProp.GetRoomProperty("teamList");
+        string roomTeamList = ctgNetProp.GetRoomProperty("teamList");
 
         if(! roomTeamList.Contains(":" + playerName + ":"))
         {
@@ -325,20 +325,20 @@ public class dalvevikTeam
         }
 
         roomTeamList = RemovePlayer(roomTeamList, playerName);
-        dalvevikNetProp.SetRoomProperty("teamList", roomTeamList);
+        ctgNetProp.SetRoomProperty("teamList", roomTeamList);
     }
     public static string RemovePlayer(string teamList, string playerName)
     {
         return teamList.Replace(":" + playerName + ":", "::");
     }
 
-    public static dalvevikTeam[] FromTeamList(dalvevikNetworkProperties dalvevikNetProp)
+    public static ctgTeam[] FromTeamList(ctgNetworkProperties ctgNetProp)
     {
        // get each team from the teamlist
-        string roomTeamList = dalvevikNetProp.GetRoomProperty("teamList");
+        string roomTeamList = ctgNetProp.GetRoomProperty("teamList");
         return FromTeamList(roomTeamList);
     }
-    public static dalvevikTeam[] FromTeamList(string teamList)
+    public static ctgTeam[] FromTeamList(string teamList)
     {
 
         if (teamList == string.Empty)
@@ -353,11 +353,11 @@ public class dalvevikTeam
             return null;
         }
 
-        dalvevikTeam[] teamArr = new dalvevikTeam[arrList.Length];
+        ctgTeam[] teamArr = new ctgTeam[arrList.Length];
         for (int i = 0; i < arrList.Length; i++)
         {
 
-            teamArr[i] = new dalvevikTeam(arrList[i]);
+            teamArr[i] = new ctgTeam(arrList[i]);
         }
 
         return teamArr;
@@ -367,12 +367,12 @@ public class dalvevikTeam
     {
         if (hashedPassword == null)
         {
-            dalvevikServer.Logger.Log(GetType().ToString(), "hashedPassword is null");
+            ctgServer.Logger.Log(GetType().ToString(), "hashedPassword is null");
         }
 
         if (hashedPassword == string.Empty)
         {
-            dalvevikServer.Logger.Log(GetType().ToString(), "hashedPassword is blank");
+            ctgServer.Logger.Log(GetType().ToString(), "hashedPassword is blank");
         }
 
         if (PasswordToHash(password) == hashedPassword)
@@ -405,7 +405,7 @@ public class dalvevikTeam
 
         if (crypto == null)
         {
-            dalvevikServer.Logger.Log(GetType().ToString(), "Crypto is null");
+            ctgServer.Logger.Log(GetType().ToString(), "Crypto is null");
         }
 
         crypt = crypto.ComputeHash(newpass);
@@ -420,17 +420,17 @@ public class dalvevikTeam
         return helper;
     }
 
-    public void Delete(dalvevikNetworkProperties dalvevikNetProp)
+    public void Delete(ctgNetworkProperties ctgNetProp)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), "Deleting Team: " + teamName);
+        ctgServer.Logger.Log(GetType().ToString(), "Deleting Team: " + teamName);
 
         // get each team from the teamlist
-        string roomTeamList = dalvevikNetProp.GetRoomProperty("teamList");
-        dalvevikTeam[] teamArr = FromTeamList(roomTeamList);
+        string roomTeamList = ctgNetProp.GetRoomProperty("teamList");
+        ctgTeam[] teamArr = FromTeamList(roomTeamList);
         string newTeamList = string.Empty;
 
         // compile teamlist without team to be deleted
-        foreach (dalvevikTeam team in teamArr)
+        foreach (ctgTeam team in teamArr)
         {
             if (team.teamName != this.teamName)
             {
@@ -439,17 +439,17 @@ public class dalvevikTeam
         }
 
         // set the new team list
-        dalvevikNetProp.SetRoomProperty("teamList", newTeamList);
+        ctgNetProp.SetRoomProperty("teamList", newTeamList);
     }
-    public void Save(dalvevikNetworkProperties dalvevikNetProp)
+    public void Save(ctgNetworkProperties ctgNetProp)
     {
         // get each team from the teamlist
-        string roomTeamList = dalvevikNetProp.GetRoomProperty("teamList");
-        dalvevikTeam[] teamArr = FromTeamList(roomTeamList);
+        string roomTeamList = ctgNetProp.GetRoomProperty("teamList");
+        ctgTeam[] teamArr = FromTeamList(roomTeamList);
 
         if (teamArr == null)
         {
-            dalvevikNetProp.SetRoomProperty("teamList", this.ToString());
+            ctgNetProp.SetRoomProperty("teamList", this.ToString());
         }
         else
         {
@@ -458,7 +458,7 @@ public class dalvevikTeam
             string newTeamList = string.Empty;
 
             bool exists = false;
-            foreach (dalvevikTeam team in teamArr)
+            foreach (ctgTeam team in teamArr)
             {
                 if (team.teamName == this.teamName)
                 {
@@ -475,17 +475,17 @@ public class dalvevikTeam
                 newTeamList += this.ToString();
             }
             // set the new team list
-            dalvevikNetProp.SetRoomProperty("teamList", newTeamList);
+            ctgNetProp.SetRoomProperty("teamList", newTeamList);
         }
     }
-    public void DeleteIfEmpty(dalvevikNetworkProperties dalvevikNetProp)
+    public void DeleteIfEmpty(ctgNetworkProperties ctgNetProp)
     {
         if (!EmptyTeam())
         {
             return;
         }
 
-        Delete(dalvevikNetProp);
+        Delete(ctgNetProp);
     }
     public bool EmptyTeam()
     {

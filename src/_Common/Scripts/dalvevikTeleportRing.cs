@@ -1,10 +1,10 @@
 using UnityEngine;
 using System.Collections;
 
-public class dalvevikTeleportRing : MonoBehaviour 
+public class ctgTeleportRing : MonoBehaviour 
 {
-    private dalvevikGlobalVariables dalvevikGlobal;
-    private dalvevikAudioController dalvevikAudio;
+    private ctgGlobalVariables ctgGlobal;
+    private ctgAudioController ctgAudio;
     public AudioClip effectSound;
 
     private Color color = Color.white;
@@ -16,8 +16,8 @@ public class dalvevikTeleportRing : MonoBehaviour
     
     private void Initialize()
     {
-        this.dalvevikGlobal = dalvevikGlobalVariables.GetSceneGlobalVariables();
-        this.dalvevikAudio = dalvevikAudioController.GetSceneAudioController();
+        this.ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+        this.ctgAudio = ctgAudioController.GetSceneAudioController();
 
         string word = transform.parent.name;
         string colorHex = UIHelper.GetWordColor(word.Replace("TeleportRing-", string.Empty).Replace("(Clone)", string.Empty).Trim());
@@ -76,15 +76,15 @@ public class dalvevikTeleportRing : MonoBehaviour
 
     void HandleIt(Collider other)
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), other.name);
-        dalvevikServer.Logger.Log(GetType().ToString(), other.transform.root.name);
+        ctgServer.Logger.Log(GetType().ToString(), other.name);
+        ctgServer.Logger.Log(GetType().ToString(), other.transform.root.name);
 
         if (teleTimeLeft > 0)
         {
             return;
         }
 
-        dalvevikAudio.PlaySoundEffect(effectSound, transform.position);
+        ctgAudio.PlaySoundEffect(effectSound, transform.position);
 
         if (other.attachedRigidbody == null)
         {
@@ -107,7 +107,7 @@ public class dalvevikTeleportRing : MonoBehaviour
                 {
                     continue;
                 }
-                dalvevikTeleportRing tr = go.GetComponentInChildren<dalvevikTeleportRing>();
+                ctgTeleportRing tr = go.GetComponentInChildren<ctgTeleportRing>();
                 if (tr == null)
                 {
                     continue;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class dalvevikTest : MonoBehaviour 
+public class ctgTest : MonoBehaviour 
 {
     private Material newMaterial;
     private LineRenderer lineRenderer;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class dalvevikTween 
+public class ctgTween 
 {
     private float preDelayInSeconds;
     private float preDelayLeft;

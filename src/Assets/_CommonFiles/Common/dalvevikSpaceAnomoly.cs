@@ -2,8 +2,8 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-public class dalvevikSpaceAnomoly : MonoBehaviour {
-	private dalvevikHack[] hacks;
+public class ctgSpaceAnomoly : MonoBehaviour {
+	private ctgHack[] hacks;
 	public float[] hackDelays;
 	private string findByTag = "LocalPlayer" +
 		"|EnemyPlayer" +
@@ -19,20 +19,20 @@ public class dalvevikSpaceAnomoly : MonoBehaviour {
 		"|Team4Player" +
 		"";
 
-	private dalvevikWeapon[] weapons;
+	private ctgWeapon[] weapons;
 	public float[] weaponDelays;
 
 	private int hackCount;
 	private int weaponCount;
-	private dalvevikStats stats;
-	private dalvevikInterface targetInterface;
+	private ctgStats stats;
+	private ctgInterface targetInterface;
 
 	private string[] hackTypes = new string[]{"e","w","s"};
 	// Use this for initialization
 	void Start () {
-		stats = GetComponent<dalvevikStats>();
-		targetInterface = GetComponent<dalvevikInterface>();
-		hacks = GetComponentsInChildren<dalvevikHack>();
+		stats = GetComponent<ctgStats>();
+		targetInterface = GetComponent<ctgInterface>();
+		hacks = GetComponentsInChildren<ctgHack>();
 		if (hacks != null) {
 			hackCount = hacks.Length;
 			hackDelays = new float[hackCount];
@@ -40,7 +40,7 @@ public class dalvevikSpaceAnomoly : MonoBehaviour {
 				hackDelays[j] = UnityEngine.Random.Range(15f,30f);
 			}
 		}
-		weapons = GetComponentsInChildren<dalvevikWeapon>();
+		weapons = GetComponentsInChildren<ctgWeapon>();
 		if (weapons != null) {
 			weaponCount = weapons.Length;
 			weaponDelays = new float[weaponCount];
@@ -65,7 +65,7 @@ public class dalvevikSpaceAnomoly : MonoBehaviour {
 			return;
 		}
 		for (int i=0;i<hackCount;i++){
-			dalvevikHack hack = hacks[i];
+			ctgHack hack = hacks[i];
 			if (hack.coolDownLeft > 0){
 				continue;
 			}
@@ -76,11 +76,11 @@ public class dalvevikSpaceAnomoly : MonoBehaviour {
 				if (targetObject == null) {
 					continue;
 				}
-				dalvevikStats targetStats = targetObject.GetComponent<dalvevikStats>();
+				ctgStats targetStats = targetObject.GetComponent<ctgStats>();
 				if (targetStats == null) {
 					continue;
 				}
-				dalvevikInterface targetInterface = targetObject.GetComponent<dalvevikInterface>();
+				ctgInterface targetInterface = targetObject.GetComponent<ctgInterface>();
 				if (targetInterface == null) {
 					continue;
 				}
@@ -93,7 +93,7 @@ public class dalvevikSpaceAnomoly : MonoBehaviour {
 					continue;
 				}
 				Vector3 theirPos = Vector3.zero;
-				float dist = dalvevikStats.GetDistanceFromStats(targetObject,targetStats, transform.position,out theirPos);
+				float dist = ctgStats.GetDistanceFromStats(targetObject,targetStats, transform.position,out theirPos);
 				float rng = hack.CalculatedRange();
 				if (rng < dist) {
 					continue;
@@ -111,7 +111,7 @@ public class dalvevikSpaceAnomoly : MonoBehaviour {
 			return;
 		}
 		for (int i=0;i<weaponCount;i++){
-			dalvevikWeapon weapon = weapons[i];
+			ctgWeapon weapon = weapons[i];
 			if (weapon.coolDownLeft > 0){
 				continue;
 			}
@@ -157,10 +157,10 @@ public class dalvevikSpaceAnomoly : MonoBehaviour {
 	}
 
 	public bool IControlThis() {
-		if (!dalvevikNetworkController.IsConnected()) {
+		if (!ctgNetworkController.IsConnected()) {
 			return true;
 		}
-		if (dalvevikNetworkController.IsMaster()) {
+		if (ctgNetworkController.IsMaster()) {
 			return true;
 		}
 		return false;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class dalvevikSpawningPoint : MonoBehaviour {
+public class ctgSpawningPoint : MonoBehaviour {
 	public bool isOK = true;
 	public bool debugTrigger;
 
@@ -22,7 +22,7 @@ public class dalvevikSpawningPoint : MonoBehaviour {
 	void OnTriggerEnter (Collider other) { 
 		isOK = false;
 		if (debugTrigger) {
-			dalvevikServer.Logger.Log (GetType().ToString(), name + " trigger: " + other.gameObject.name); 
+			ctgServer.Logger.Log (GetType().ToString(), name + " trigger: " + other.gameObject.name); 
 		}
 	} 
 	void OnTriggerExit (Collider other) { 

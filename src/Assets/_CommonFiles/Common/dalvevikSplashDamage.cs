@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class dalvevikSplashDamage : MonoBehaviour {
+public class ctgSplashDamage : MonoBehaviour {
 	private Material mat;
 	private MeshRenderer mr;
 
@@ -16,15 +16,15 @@ public class dalvevikSplashDamage : MonoBehaviour {
 	private float timeToLive= 1f;	//lifetime of the effect in seconds
 	private float alphaStep = 1f;
 	private Transform parentTransform;
-	private dalvevikInterface parentInterface;
+	private ctgInterface parentInterface;
 	private int faction;
-	private Dictionary<string,dalvevikStats> objectList = new Dictionary<string, dalvevikStats>();
+	private Dictionary<string,ctgStats> objectList = new Dictionary<string, ctgStats>();
 	public bool debugSplash = false;
 	public bool pushForce = false;
 	public float force = 1000f;
 	
 	
-	public void SetSplashDamage(dalvevikInterface parentInterface, float distance, float damage) {
+	public void SetSplashDamage(ctgInterface parentInterface, float distance, float damage) {
 		this.parentInterface = parentInterface;
 		faction = parentInterface.currentFaction;
 		parentTransform = parentInterface.transform;
@@ -47,7 +47,7 @@ public class dalvevikSplashDamage : MonoBehaviour {
 		}
 
 		if (objectList == null) {
-			objectList = new Dictionary<string, dalvevikStats>();
+			objectList = new Dictionary<string, ctgStats>();
 		}
 	}
 	public void SetSplashColor(Color c){
@@ -95,21 +95,21 @@ public class dalvevikSplashDamage : MonoBehaviour {
 		Rigidbody theirRigidBody = theirCollider.attachedRigidbody;
 		if (theirRigidBody != null) {
 			if (debugSplash && theirRigidBody.tag == "Projectile") {
-				dalvevikServer.Logger.Log (GetType().ToString(), theirRigidBody.tag); 
+				ctgServer.Logger.Log (GetType().ToString(), theirRigidBody.tag); 
 			}
-			dalvevikProjectile proj = theirRigidBody.GetComponent<dalvevikProjectile>();
+			ctgProjectile proj = theirRigidBody.GetComponent<ctgProjectile>();
 			if (proj != null) {
 				AddForce(theirRigidBody,1f);
 				return;
 			}
 		}
-		dalvevikStats stats = dalvevikStats.GetObjectStats(theirCollider.gameObject);
+		ctgStats stats = ctgStats.GetObjectStats(theirCollider.gameObject);
 		if (stats != null) {
 			if (objectList.ContainsKey (stats.objectName) ) {
 				return;
 			}
 			if (debugSplash) {
-				dalvevikServer.Logger.Log (GetType().ToString(), "Splash: " + stats.objectName); 
+				ctgServer.Logger.Log (GetType().ToString(), "Splash: " + stats.objectName); 
 			}
 			objectList.Add (stats.objectName,stats);
 		}
@@ -120,7 +120,7 @@ public class dalvevikSplashDamage : MonoBehaviour {
 		if (damage == 0) {
 			return;
 		}
-		dalvevikInterface theirInterface = dalvevikInterface.GetObjectInterface(theirCollider.gameObject);
+		ctgInterface theirInterface = ctgInterface.GetObjectInterface(theirCollider.gameObject);
 		if (theirInterface != null) {
 			// if this is the same, then don't make it hurt yourself...
 			if (theirInterface == parentInterface){
@@ -142,7 +142,7 @@ public class dalvevikSplashDamage : MonoBehaviour {
 				}
 			}
 
-			if (!dalvevikNetworkController.IsMaster()) {
+			if (!ctgNetworkController.IsMaster()) {
 				return;
 			}
 			
@@ -159,7 +159,7 @@ public class dalvevikSplashDamage : MonoBehaviour {
 			if (faction >= 0) {
 				if (theirInterface.currentFaction == faction) {	//this is our teammate... don't hurt them
 					if (debugSplash) {
-						dalvevikServer.Logger.Log (GetType().ToString(), "Not hurting my own teammate: " + theirInterface.GetObjectName()); 
+						ctgServer.Logger.Log (GetType().ToString(), "Not hurting my own teammate: " + theirInterface.GetObjectName()); 
 					}
 					return;
 				}
@@ -167,7 +167,7 @@ public class dalvevikSplashDamage : MonoBehaviour {
 			if (parentObjectName != string.Empty) {
 				if (theirInterface.GetObjectName() == parentObjectName) {	//this is our own object,
 					if (debugSplash) {
-						dalvevikServer.Logger.Log (GetType().ToString(), "Not hurting my own self." + theirInterface.GetObjectName()); 
+						ctgServer.Logger.Log (GetType().ToString(), "Not hurting my own self." + theirInterface.GetObjectName()); 
 					}
 					return;
 				}
@@ -175,7 +175,7 @@ public class dalvevikSplashDamage : MonoBehaviour {
 			if (createdByObjectName != string.Empty) {
 				if (theirInterface.GetObjectName() == createdByObjectName) {	//this is our own owner,
 					if (debugSplash) {
-						dalvevikServer.Logger.Log (GetType().ToString(), "Not hurting my own creator." + theirInterface.GetObjectName()); 
+						ctgServer.Logger.Log (GetType().ToString(), "Not hurting my own creator." + theirInterface.GetObjectName()); 
 					}
 					return;
 				}
@@ -208,10 +208,10 @@ public class dalvevikSplashDamage : MonoBehaviour {
 
 	private void SendDamage(Collider theirCollider, float finalDamage) {
 		if (debugSplash) {
-			dalvevikServer.Logger.Log (GetType().ToString(), "Splash Damage - " + theirCollider.name); 
+			ctgServer.Logger.Log (GetType().ToString(), "Splash Damage - " + theirCollider.name); 
 		}
 		
-		dalvevikShield shield = theirCollider.GetComponent<dalvevikShield>();
+		ctgShield shield = theirCollider.GetComponent<ctgShield>();
 		string target = theirCollider.name;
 		
 		if (shield != null) {
@@ -220,11 +220,11 @@ public class dalvevikSplashDamage : MonoBehaviour {
 		GameObject theirObject = theirCollider.gameObject;
 		if (theirObject != null) {
 			if (debugSplash) {
-				dalvevikServer.Logger.Log (GetType().ToString(), "Sending splash push"); 
+				ctgServer.Logger.Log (GetType().ToString(), "Sending splash push"); 
 			}
-			dalvevikInterface theirInterface = dalvevikInterface.GetObjectInterface(theirObject);
+			ctgInterface theirInterface = ctgInterface.GetObjectInterface(theirObject);
 			Rigidbody theirRB= theirCollider.attachedRigidbody;
-			dalvevikProjectile proj = theirRB != null ? theirRB.GetComponent<dalvevikProjectile>() : null;
+			ctgProjectile proj = theirRB != null ? theirRB.GetComponent<ctgProjectile>() : null;
 			if (theirInterface != null || proj != null) {
 				if (theirRB != null && theirRB.tag != "Station" && theirRB.tag != "Asteroid") {
 					Vector3 theirVector = theirRB.transform.position - transform.position;
@@ -236,7 +236,7 @@ public class dalvevikSplashDamage : MonoBehaviour {
 			
 			if (theirInterface != null) {
 				if (debugSplash) {
-					dalvevikServer.Logger.Log (GetType().ToString(), "Sending splash damage"); 
+					ctgServer.Logger.Log (GetType().ToString(), "Sending splash damage"); 
 				}
 				if (finalDamage > 0 && !pushForce) {
 					if (parentObjectName != string.Empty && theirInterface.GetObjectName() != string.Empty) {

@@ -1,4 +1,4 @@
-public class dalvevikMultiEffectControl : dalvevikShipComponent
+public class ctgMultiEffectControl : ctgShipComponent
 {
 	public UnityEngine.GameObject multiEffectResource;
 	
@@ -26,7 +26,7 @@ public class dalvevikMultiEffectControl : dalvevikShipComponent
 	
 	public void DoShieldModulate()
 	{
-		dalvevikShield shieldToModulate = parentInterface.GetTheShield();
+		ctgShield shieldToModulate = parentInterface.GetTheShield();
 		
 		if(shieldToModulate == null){
 			return;
@@ -57,7 +57,7 @@ public class dalvevikMultiEffectControl : dalvevikShipComponent
 			}
 			
 			UnityEngine.GameObject mv = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(multiEffectResource, currentMountTransform.position, currentMountTransform.rotation);
-			dalvevikMultiEffect me = mv.GetComponent<dalvevikMultiEffect>();
+			ctgMultiEffect me = mv.GetComponent<ctgMultiEffect>();
 			
 			if(me == null){
 				return;

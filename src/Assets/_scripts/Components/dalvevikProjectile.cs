@@ -1,9 +1,9 @@
 using System.Linq;
 using System.Collections.Generic;
 
-public class dalvevikProjectile : UnityEngine.MonoBehaviour
+public class ctgProjectile : UnityEngine.MonoBehaviour
 {
-	private dalvevikAudioController dalvevikAudio;
+	private ctgAudioController ctgAudio;
 	public float fixedDamage; // If non zero, will override damage DPS below, this will be the damage done on a collision
 	public float splashDamage; // If non zero the projectile will do splash damage on collision  
 	public float splashDistance; // The distance of the splash
@@ -27,18 +27,18 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 	
 	public UnityEngine.GameObject hitExplosion;
 	public UnityEngine.AudioClip explosionSound;
-	private dalvevikWeapon launcher;
+	private ctgWeapon launcher;
 	public bool armed = false;
 	
 	UnityEngine.GameObject targetObject;
-	dalvevikInterface targetObjectInterface;
+	ctgInterface targetObjectInterface;
 	
 	bool targetHasCloak = false;
 	
 	public UnityEngine.GameObject createOnImpact;
 	public UnityEngine.AudioClip launchSound;
 	
-	private dalvevikNetworkProperties dalvevikNetProp;
+	private ctgNetworkProperties ctgNetProp;
 	
 	public enum EffectType
 	{
@@ -48,10 +48,10 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		Hunter=11,
 	}
 	
-	public dalvevikProjectile.EffectType effectType;
+	public ctgProjectile.EffectType effectType;
 	
-	dalvevikInterface parentInterface;
-	dalvevikStats parentStats;
+	ctgInterface parentInterface;
+	ctgStats parentStats;
 	
 	public bool setcolor = false;
 	
@@ -66,7 +66,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 	
 	bool hasIgnoredColliders = false;
 	
-	dalvevikInterface lastHitObjectInterface;
+	ctgInterface lastHitObjectInterface;
 
 	bool madeASplash = false;
 
@@ -81,11 +81,11 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		
 		startPos = transform.position;
 		
-		dalvevikNetProp = dalvevikNetworkProperties.GetSceneNetworkProperties();		
-		dalvevikGlobalVariables.SloMoObject(gameObject);
+		ctgNetProp = ctgNetworkProperties.GetSceneNetworkProperties();		
+		ctgGlobalVariables.SloMoObject(gameObject);
 	}
 	
-	public void SetLauncher(dalvevikWeapon launcher, dalvevikInterface iface, float dps)
+	public void SetLauncher(ctgWeapon launcher, ctgInterface iface, float dps)
 	{
 		this.launcher = launcher;
 		
@@ -117,22 +117,22 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		
 		if (debug)
 		{
-			dalvevikServer.Logger.Log(GetType().ToString(),"Damage: " + damage);
+			ctgServer.Logger.Log(GetType().ToString(),"Damage: " + damage);
 		}
 		
 		if (setcolor)
 		{
 			string m_type = iface.name.ToLower();
 			
-			UnityEngine.Color my_color = dalvevikWeapon.GetColor(m_type);
+			UnityEngine.Color my_color = ctgWeapon.GetColor(m_type);
 			
 			//this is set to look at all your childer and set their colors appropriately
-			dalvevikWeapon.SetColors(gameObject, my_color);
+			ctgWeapon.SetColors(gameObject, my_color);
 		}
 	}
 	
 	//Sets a refernce for this to its parent, so it can damage everyhting else *penetrate parent...
-	public void SetupParent(dalvevikStats parentStats, dalvevikInterface parentInterface)
+	public void SetupParent(ctgStats parentStats, ctgInterface parentInterface)
 	{
 		this.parentStats = parentStats;
 		this.parentInterface = parentInterface;
@@ -145,7 +145,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		IgnoreColliders(parentInterface, false);
 	}
 	
-	private void IgnoreColliders(dalvevikInterface iface, bool debug)
+	private void IgnoreColliders(ctgInterface iface, bool debug)
 	{
 		if (iface == null)
 		{
@@ -164,7 +164,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 			
 			if (debug)
 			{
-				dalvevikServer.Logger.Log(GetType().ToString(),"Ignoring: " + shipCollider.name);
+				ctgServer.Logger.Log(GetType().ToString(),"Ignoring: " + shipCollider.name);
 			}
 			
 			try
@@ -192,10 +192,10 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 			{
 				if (debug)
 				{
-					dalvevikServer.Logger.Log(GetType().ToString(), hit.transform.root.tag);
+					ctgServer.Logger.Log(GetType().ToString(), hit.transform.root.tag);
 				}
 				
-				dalvevikStats stats = dalvevikStats.GetObjectStats(hit.collider.gameObject);
+				ctgStats stats = ctgStats.GetObjectStats(hit.collider.gameObject);
 
 				if(stats != null)
 				{
@@ -235,7 +235,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 			this.targetObject = targetObject;
 		}
 		
-		targetObjectInterface = dalvevikInterface.GetObjectInterface(this.targetObject);
+		targetObjectInterface = ctgInterface.GetObjectInterface(this.targetObject);
 		
 		if (targetObjectInterface != null)
 		{
@@ -244,7 +244,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		
 		armed = true;
 		
-		dalvevikAudio = dalvevikAudioController.GetSceneAudioController();
+		ctgAudio = ctgAudioController.GetSceneAudioController();
 		
 		timeLeft = lifeTimeInSeconds;
 		
@@ -308,7 +308,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		}
 		
 		UnityEngine.GameObject mv = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(multiEffectResource, transform.position, transform.rotation);
-		dalvevikMultiEffect me = mv.GetComponent<dalvevikMultiEffect>();
+		ctgMultiEffect me = mv.GetComponent<ctgMultiEffect>();
 		
 		if(me == null){
 			return;
@@ -348,8 +348,8 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 	{
 		if (debug)
 		{
-			dalvevikServer.Logger.Log(GetType().ToString(), theirCollider.tag);
-			dalvevikServer.Logger.Log(GetType().ToString(), theirCollider.transform.root.name);
+			ctgServer.Logger.Log(GetType().ToString(), theirCollider.tag);
+			ctgServer.Logger.Log(GetType().ToString(), theirCollider.transform.root.name);
 		}
 		
 		if (!armed)
@@ -367,7 +367,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		if (theirCollider.isTrigger)
 		{
 			//if it was a trigger, but not a shield?
-			if (theirCollider.GetComponent<dalvevikShieldSegment>() == null)
+			if (theirCollider.GetComponent<ctgShieldSegment>() == null)
 			{
 				return;
 			}
@@ -378,7 +378,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 			return;
 		}
 
-		dalvevikInterface theirInterface = dalvevikInterface.GetObjectInterface(theirCollider.gameObject);
+		ctgInterface theirInterface = ctgInterface.GetObjectInterface(theirCollider.gameObject);
 		
 		if (theirInterface != null)
 		{
@@ -406,7 +406,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		if (hitExplosion != null)
 		{
 			UnityEngine.GameObject explo = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(hitExplosion, hitPos, transform.rotation);
-			dalvevikAudio.PlaySoundEffect(explosionSound, transform);
+			ctgAudio.PlaySoundEffect(explosionSound, transform);
 		}
 		
 		Impact(hitPos);
@@ -432,7 +432,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		{
 			UnityEngine.GameObject pp = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(createOnImpact, pos, transform.rotation);
 			
-			dalvevikGravityWell gs = pp.GetComponent<dalvevikGravityWell>();
+			ctgGravityWell gs = pp.GetComponent<ctgGravityWell>();
 			
 			if(gs != null)
 			{
@@ -455,7 +455,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		
 		string hitObjectName = theirCollider.name;
 		
-		dalvevikShield s = theirCollider.GetComponent<dalvevikShield>();
+		ctgShield s = theirCollider.GetComponent<ctgShield>();
 		
 		if (s != null)
 		{
@@ -472,7 +472,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		//Sends damage
 		if (theirObject != null)
 		{
-			dalvevikInterface theirInterface = dalvevikInterface.GetObjectInterface(theirObject);
+			ctgInterface theirInterface = ctgInterface.GetObjectInterface(theirObject);
 
 			if (theirInterface != null)
 			{
@@ -567,17 +567,17 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		
 		madeASplash = true;
 		
-		dalvevikServer.Logger.Log(GetType().ToString(),"Instantiating Splash Damage");		
+		ctgServer.Logger.Log(GetType().ToString(),"Instantiating Splash Damage");		
 		
-		UnityEngine.GameObject newSplash = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(dalvevikGlobalVariables.resourceEnvironmentSplashDamage), transform.position, transform.rotation);
+		UnityEngine.GameObject newSplash = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(ctgGlobalVariables.resourceEnvironmentSplashDamage), transform.position, transform.rotation);
 		newSplash.transform.position = transform.position;
 		newSplash.transform.rotation = transform.rotation;
 		
-		dalvevikSplashDamage splash = newSplash.GetComponent<dalvevikSplashDamage>();
+		ctgSplashDamage splash = newSplash.GetComponent<ctgSplashDamage>();
 		
 		if(splash == null)
 		{
-			dalvevikServer.Logger.Log(GetType().ToString(),"splashDamageObject had no SplashDamage Script");
+			ctgServer.Logger.Log(GetType().ToString(),"splashDamageObject had no SplashDamage Script");
 			UnityEngine.Object.Destroy(newSplash);
 			return;
 		}
@@ -596,10 +596,10 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 	{
 		if (debugEffect)
 		{
-			dalvevikServer.Logger.Log(GetType().ToString(),"Send Effect - " + theirCollider.name);
+			ctgServer.Logger.Log(GetType().ToString(),"Send Effect - " + theirCollider.name);
 		}
 		
-		dalvevikShield s = theirCollider.GetComponent<dalvevikShield>();
+		ctgShield s = theirCollider.GetComponent<ctgShield>();
 		
 		string hitObjectName = theirCollider.name;
 		
@@ -615,11 +615,11 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		
 		if(theirObject != null)
 		{
-			dalvevikInterface theirInterface = dalvevikInterface.GetObjectInterface(theirObject);
+			ctgInterface theirInterface = ctgInterface.GetObjectInterface(theirObject);
 			
 			if(theirInterface != null)
 			{
-				isEnemy = dalvevikGlobalVariables.EffectEnemy(parentInterface, theirInterface);
+				isEnemy = ctgGlobalVariables.EffectEnemy(parentInterface, theirInterface);
 
 				if (theirInterface.gameObject.name.Contains("Thing-"))
 				{
@@ -628,7 +628,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 				
 				if (debugEffect)
 				{
-					dalvevikServer.Logger.Log(GetType().ToString(),parentInterface.GetObjectName() + "splash " + theirInterface.GetObjectName() + " - isEnemy: " + isEnemy + " - isDAT: " + isDAT);
+					ctgServer.Logger.Log(GetType().ToString(),parentInterface.GetObjectName() + "splash " + theirInterface.GetObjectName() + " - isEnemy: " + isEnemy + " - isDAT: " + isDAT);
 				}
 				
 				if(effectType != EffectType.None)
@@ -674,7 +674,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 				continue;
 			}
 			
-			dalvevikInterface iface2 = item.GetComponent<dalvevikInterface>();
+			ctgInterface iface2 = item.GetComponent<ctgInterface>();
 			
 			if (iface2 == null)
 			{
@@ -691,12 +691,12 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 				continue;
 			}
 			
-			if (dalvevikAI.IgnoreTarget(dalvevikNetProp, null, parentInterface.gameObject, parentStats, parentInterface, string.Empty, item))
+			if (ctgAI.IgnoreTarget(ctgNetProp, null, parentInterface.gameObject, parentStats, parentInterface, string.Empty, item))
 			{
 				continue;
 			}
 			
-			if (!dalvevikGlobalVariables.EffectEnemy(parentInterface, iface2))
+			if (!ctgGlobalVariables.EffectEnemy(parentInterface, iface2))
 			{
 				continue;
 			}
@@ -735,7 +735,7 @@ public class dalvevikProjectile : UnityEngine.MonoBehaviour
 		
 		if (debug)
 		{
-			UnityEngine.Debug.Log("Chose Target: " + closest.GetComponent<dalvevikStats>().objectName);
+			UnityEngine.Debug.Log("Chose Target: " + closest.GetComponent<ctgStats>().objectName);
 		}
 		
 	    return closest;		

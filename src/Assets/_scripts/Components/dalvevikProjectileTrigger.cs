@@ -1,11 +1,11 @@
-public class dalvevikProjectileTrigger : UnityEngine.MonoBehaviour
+public class ctgProjectileTrigger : UnityEngine.MonoBehaviour
 {
-	dalvevikProjectile myParentProjectile;
+	ctgProjectile myParentProjectile;
 	
 	// Use this for initialization
 	void Start()
 	{
-		myParentProjectile = transform.parent.GetComponent<dalvevikProjectile>();
+		myParentProjectile = transform.parent.GetComponent<ctgProjectile>();
 	}
 	
 	void OnTriggerEnter(UnityEngine.Collider theirCollider)
@@ -18,7 +18,7 @@ public class dalvevikProjectileTrigger : UnityEngine.MonoBehaviour
 		
 		UnityEngine.Vector3 hitPos = transform.position;
 		
-		transform.parent.GetComponent<dalvevikProjectile>().HandleCollision(theirCollider, hitPos);
+		transform.parent.GetComponent<ctgProjectile>().HandleCollision(theirCollider, hitPos);
 		
 		UnityEngine.Rigidbody rb = theirCollider.attachedRigidbody;
 		

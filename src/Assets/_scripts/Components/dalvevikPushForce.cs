@@ -1,4 +1,4 @@
-public class dalvevikPushForce : dalvevikShipComponent
+public class ctgPushForce : ctgShipComponent
 {
 	private UnityEngine.MeshRenderer mr;
 	private UnityEngine.Transform child;
@@ -31,8 +31,8 @@ public class dalvevikPushForce : dalvevikShipComponent
 	{
 		base.EffectOn();
 		
-		UnityEngine.GameObject mv = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(dalvevikGlobalVariables.resourceEnvironmentPushForce), currentMountTransform.position, currentMountTransform.rotation);
-		dalvevikSplashDamage sd = mv.GetComponent<dalvevikSplashDamage>();
+		UnityEngine.GameObject mv = (UnityEngine.GameObject) UnityEngine.Object.Instantiate(UnityEngine.Resources.Load(ctgGlobalVariables.resourceEnvironmentPushForce), currentMountTransform.position, currentMountTransform.rotation);
+		ctgSplashDamage sd = mv.GetComponent<ctgSplashDamage>();
 		
 		sd.pushForce = true;
 		

@@ -1,4 +1,4 @@
-public class dalvevikRam : dalvevikShipComponent
+public class ctgRam : ctgShipComponent
 {
 	private UnityEngine.MeshRenderer mr;
 	private UnityEngine.Transform child;

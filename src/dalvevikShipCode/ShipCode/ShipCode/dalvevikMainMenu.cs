@@ -5,28 +5,28 @@ using UnityExtender;
 using SampleClassLibrary;
 using UnityEngine.UI;
 
-public partial class dalvevikMainMenu : dalvevikScene {
+public partial class ctgMainMenu : ctgScene {
 
 	void DrawNeedNewVersion(){
 		float ww= 1600*xScale;
 		float hh=  400*yScale;
-		dalvevikUIHelper.BlackOut(0.5f);
+		ctgUIHelper.BlackOut(0.5f);
 		Rect r = new Rect((Screen.width/2)-(ww/2),(Screen.height/2)-(hh/2),ww,hh);
 	    GUILayout.BeginArea(r);
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
-	    dalvevikUIHelper.GUILayoutLabel( "There is a newer version of Quintet." , dalvevikUIHelper.largeHeading);
+	    ctgUIHelper.GUILayoutLabel( "There is a newer version of Quintet." , ctgUIHelper.largeHeading);
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
 		
 		GUILayout.Space(20*yScale);
-		dalvevikUIHelper.GUILayoutLabel( "It is required so you can play with other players." , dalvevikUIHelper.normalTextCentered);
+		ctgUIHelper.GUILayoutLabel( "It is required so you can play with other players." , ctgUIHelper.normalTextCentered);
 		
 		GUILayout.Space(20*yScale);
 		
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
-		if (dalvevikUIHelper.GreenMediumButton("Go", r)||joystick.AButtonPressed()||joystick.BButtonPressed()){
+		if (ctgUIHelper.GreenMediumButton("Go", r)||joystick.AButtonPressed()||joystick.BButtonPressed()){
             Application.OpenURL(version.GetNewVersionURL());
 		}
 		GUILayout.FlexibleSpace();
@@ -39,7 +39,7 @@ public partial class dalvevikMainMenu : dalvevikScene {
 	
 	void SetCurrentServer(int i){
 		PlayButtonPress();
-	    dalvevikNet.SetCurrentServer(i);	
+	    ctgNet.SetCurrentServer(i);	
 		timeOffLineLeft=0;
 	    menuIndex=0;
 		Logout();	
@@ -57,15 +57,15 @@ public partial class dalvevikMainMenu : dalvevikScene {
 						
 		bool wasSelected=false;
 
-        dalvevikUIHelper.BlackOut(0.5f);
+        ctgUIHelper.BlackOut(0.5f);
 		float ww= 1100*xScale;
 		float hh= 1100*yScale;
-		Texture2D tex = dalvevikUIHelper.roundRectGrid;
-		Color c = dalvevikUIHelper.colorBlue;
-		GUIStyle style = dalvevikUIHelper.normalTextCentered;
-		GUIStyle style2= dalvevikUIHelper.normalTextCentered;
+		Texture2D tex = ctgUIHelper.roundRectGrid;
+		Color c = ctgUIHelper.colorBlue;
+		GUIStyle style = ctgUIHelper.normalTextCentered;
+		GUIStyle style2= ctgUIHelper.normalTextCentered;
 
-	    Color oc = dalvevikUIHelper.colorBlue; oc.a=0.8f;
+	    Color oc = ctgUIHelper.colorBlue; oc.a=0.8f;
 		Rect r = new Rect((Screen.width/2)-(ww/2),(Screen.height/2)-(hh/2),ww,hh);
 		GUI.color=oc;
 		GUI.DrawTexture(r,tex);
@@ -74,7 +74,7 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		GUILayout.Space (40*yScale);
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
-	    dalvevikUIHelper.GUILayoutLabel( "Network Setup" , dalvevikUIHelper.largeHeading);
+	    ctgUIHelper.GUILayoutLabel( "Network Setup" , ctgUIHelper.largeHeading);
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
 		
@@ -85,10 +85,10 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		GUILayout.BeginHorizontal();
 		    GUILayout.Space(lssh);
 		    GUILayout.BeginVertical();
-			    dalvevikUIHelper.GUILayoutLabel( "Offline" , dalvevikUIHelper.normalText );
+			    ctgUIHelper.GUILayoutLabel( "Offline" , ctgUIHelper.normalText );
 			    GUILayout.Space(5*yScale); 
 			    GUI.color = new Color(0.5f,0.5f,0.5f,1);
-			    dalvevikUIHelper.GUILayoutLabel( "Just you. Absolutely no networking." , dalvevikUIHelper.smallText );
+			    ctgUIHelper.GUILayoutLabel( "Just you. Absolutely no networking." , ctgUIHelper.smallText );
 			    GUI.color = Color.white;
 			GUILayout.EndVertical();
 		
@@ -102,10 +102,10 @@ public partial class dalvevikMainMenu : dalvevikScene {
 						wasSelected=true;
 					}
 				}
-			    if(dalvevikNet.networkSystem==dalvevikNetworkController.NetworkSystem.Offline) {
+			    if(ctgNet.networkSystem==ctgNetworkController.NetworkSystem.Offline) {
 					GUI.SetNextControlName("btnNetworkSetupOffline");
-		            if(dalvevikUIHelper.BlueSmallButtonOn("Switch")||wasSelected) {
-					    dalvevikNet.SetNetworkSystem(dalvevikNetworkController.NetworkSystem.Offline);
+		            if(ctgUIHelper.BlueSmallButtonOn("Switch")||wasSelected) {
+					    ctgNet.SetNetworkSystem(ctgNetworkController.NetworkSystem.Offline);
 					    timeOffLineLeft=0;
 	                    menuIndex=0;
 		                Logout();
@@ -113,9 +113,9 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		        }
 		        else {
 					GUI.SetNextControlName("btnNetworkSetupOffline");
-		            if(dalvevikUIHelper.BlueSmallButtonOff("Switch")||wasSelected) {
+		            if(ctgUIHelper.BlueSmallButtonOff("Switch")||wasSelected) {
 						PlayButtonPress();
-					    dalvevikNet.SetNetworkSystem(dalvevikNetworkController.NetworkSystem.Offline);
+					    ctgNet.SetNetworkSystem(ctgNetworkController.NetworkSystem.Offline);
 					    timeOffLineLeft=0;
 	                    menuIndex=0;
 		                Logout();
@@ -131,10 +131,10 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		GUILayout.BeginHorizontal();
 		    GUILayout.Space(lssh);
 		    GUILayout.BeginVertical();
-			    dalvevikUIHelper.GUILayoutLabel( "Internet" , dalvevikUIHelper.normalText );
+			    ctgUIHelper.GUILayoutLabel( "Internet" , ctgUIHelper.normalText );
 			    GUILayout.Space(5*yScale); 
 			    GUI.color = new Color(0.5f,0.5f,0.5f,1);
-			    dalvevikUIHelper.GUILayoutLabel( "Play with everyone everywhere!" , dalvevikUIHelper.smallText );
+			    ctgUIHelper.GUILayoutLabel( "Play with everyone everywhere!" , ctgUIHelper.smallText );
 			    GUI.color = Color.white;
 			GUILayout.EndVertical();
 		
@@ -147,10 +147,10 @@ public partial class dalvevikMainMenu : dalvevikScene {
 						wasSelected=true;
 					}
 				}
-			    if(dalvevikNet.networkSystem==dalvevikNetworkController.NetworkSystem.Internet) {
+			    if(ctgNet.networkSystem==ctgNetworkController.NetworkSystem.Internet) {
 					GUI.SetNextControlName("btnNetworkSetupInternet");
-		            if(dalvevikUIHelper.BlueSmallButtonOn("Switch")||wasSelected) {
-					    dalvevikNet.SetNetworkSystem(dalvevikNetworkController.NetworkSystem.Internet);
+		            if(ctgUIHelper.BlueSmallButtonOn("Switch")||wasSelected) {
+					    ctgNet.SetNetworkSystem(ctgNetworkController.NetworkSystem.Internet);
 					    timeOffLineLeft=0;
 	                    menuIndex=0;
 		                Logout();
@@ -158,9 +158,9 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		        }
 		        else {
 					GUI.SetNextControlName("btnNetworkSetupInternet");
-		            if(dalvevikUIHelper.BlueSmallButtonOff("Switch")||wasSelected) {
+		            if(ctgUIHelper.BlueSmallButtonOff("Switch")||wasSelected) {
 						PlayButtonPress();
-					    dalvevikNet.SetNetworkSystem(dalvevikNetworkController.NetworkSystem.Internet);
+					    ctgNet.SetNetworkSystem(ctgNetworkController.NetworkSystem.Internet);
 					    timeOffLineLeft=0;
 	                    menuIndex=0;
 		                Logout();
@@ -176,15 +176,15 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		GUILayout.Space(20*yScale);
 		GUILayout.BeginHorizontal();
 		    GUILayout.Space(lssh);
-		    for(int i=0;i<dalvevikNetworkController.serverArray.Length;i++){
+		    for(int i=0;i<ctgNetworkController.serverArray.Length;i++){
 			    if(i>0) {
 				    GUILayout.Space(10*xScale);
 			    }
-			    if (i==dalvevikNet.currentServer){
-					dalvevikUIHelper.GreenButton( dalvevikNetworkController.serverArrayNames[i], dalvevikUIHelper.superSmallButtonOnWide,true , r);
+			    if (i==ctgNet.currentServer){
+					ctgUIHelper.GreenButton( ctgNetworkController.serverArrayNames[i], ctgUIHelper.superSmallButtonOnWide,true , r);
 			    }
 			    else {
-				    if(dalvevikUIHelper.GreenButton( dalvevikNetworkController.serverArrayNames[i], dalvevikUIHelper.superSmallButtonOffWide,true , r)) {
+				    if(ctgUIHelper.GreenButton( ctgNetworkController.serverArrayNames[i], ctgUIHelper.superSmallButtonOffWide,true , r)) {
 					    SetCurrentServer(i);
 				    }
 			    }
@@ -208,11 +208,11 @@ public partial class dalvevikMainMenu : dalvevikScene {
 			}
 		}
 		GUI.SetNextControlName("btnNetworkSetupOK");
-		if(dalvevikUIHelper.GreenMediumButton("OK",r)||wasSelected) {
+		if(ctgUIHelper.GreenMediumButton("OK",r)||wasSelected) {
 			PlayButtonSelect();
 	        menuIndex=0;
 		    drawingNetworkSettings=false;
-		    PlayerPrefs.SetString("lanServer"  , dalvevikNet.lanServer.Trim());
+		    PlayerPrefs.SetString("lanServer"  , ctgNet.lanServer.Trim());
 		}	
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
@@ -223,22 +223,22 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		
 		GUILayout.EndArea();
 		
-		btnNetworkSettingsListIndex=dalvevikUIHelper.HandleJoystick(btnNetworkSettingsListIndex,btnNetworkSettingsListCurrent);
+		btnNetworkSettingsListIndex=ctgUIHelper.HandleJoystick(btnNetworkSettingsListIndex,btnNetworkSettingsListCurrent);
 	}
 	
 	void DrawCredits(){
 		
-		bool isIOS = dalvevikGlobalVariables.IsIOS();
+		bool isIOS = ctgGlobalVariables.IsIOS();
 
-        dalvevikUIHelper.BlackOut(0.5f);		
+        ctgUIHelper.BlackOut(0.5f);		
 		float ww= 940*xScale;
 		float hh=  940*yScale;
-		Texture2D tex = dalvevikUIHelper.roundRectGrid;
-		Color c = dalvevikUIHelper.colorBlue;
-		GUIStyle style = dalvevikUIHelper.normalTextCentered;
-		GUIStyle style2= dalvevikUIHelper.normalTextCentered;
+		Texture2D tex = ctgUIHelper.roundRectGrid;
+		Color c = ctgUIHelper.colorBlue;
+		GUIStyle style = ctgUIHelper.normalTextCentered;
+		GUIStyle style2= ctgUIHelper.normalTextCentered;
 
-	    Color oc = dalvevikUIHelper.colorBlue; oc.a=0.8f;
+	    Color oc = ctgUIHelper.colorBlue; oc.a=0.8f;
 		Rect r = new Rect((Screen.width/2)-(ww/2),(Screen.height/2)-(hh/2),ww,hh);
 		GUI.color=oc;
 		GUI.DrawTexture(r,tex,ScaleMode.ScaleToFit);
@@ -248,44 +248,44 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		GUILayout.Space (40*yScale);
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
-	    dalvevikUIHelper.GUILayoutLabel( "Credits" , dalvevikUIHelper.largeHeading);
+	    ctgUIHelper.GUILayoutLabel( "Credits" , ctgUIHelper.largeHeading);
 		GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();
 
 			
 			GUILayout.Space(40*yScale);
-			dalvevikUIHelper.GUILayoutLabel( "Concept, Programming and Design" , style);
+			ctgUIHelper.GUILayoutLabel( "Concept, Programming and Design" , style);
 			GUILayout.Space(5*yScale); 
 			GUI.color = c;
 			if (isIOS){
-				dalvevikUIHelper.GUILayoutLabel( "Alex R. Doe" , style2);
+				ctgUIHelper.GUILayoutLabel( "Alex R. Doe" , style2);
 			}
 			else {
-				dalvevikUIHelper.GUILayoutLabel( "Alex R. Doe - www.alex-doe.example" , style2);
+				ctgUIHelper.GUILayoutLabel( "Alex R. Doe - www.alex-doe.example" , style2);
 			}
 			GUI.color = Color.white;
 			
 			GUILayout.Space(40*yScale);
-			dalvevikUIHelper.GUILayoutLabel( "Music" , style);
+			ctgUIHelper.GUILayoutLabel( "Music" , style);
 			GUILayout.Space(5*yScale); 
 			GUI.color = c;
 			if (isIOS){
-				dalvevikUIHelper.GUILayoutLabel( "Sam Porter" , style2);
+				ctgUIHelper.GUILayoutLabel( "Sam Porter" , style2);
 			}
 			else {
-				dalvevikUIHelper.GUILayoutLabel( "Sam Porter - www.music-library.example" , style2);
+				ctgUIHelper.GUILayoutLabel( "Sam Porter - www.music-library.example" , style2);
 			}
 			GUI.color = Color.white;
 
 		
 			GUILayout.Space(40*yScale);
-			dalvevikUIHelper.GUILayoutLabel( "Special Thanks" , style);
+			ctgUIHelper.GUILayoutLabel( "Special Thanks" , style);
 			GUILayout.Space(5*yScale); 
 			GUI.color = c;
-			dalvevikUIHelper.GUILayoutLabel( "Ana, Ben, Cole, Dana, Eli, Finn, Gwen, Hugo" , style2);
-			dalvevikUIHelper.GUILayoutLabel( "Ivy & Jay, Kai, Liam, Max, Nia, Omar" , style2);
-			dalvevikUIHelper.GUILayoutLabel( "Pia, Quinn, Rex and Sol" , style2);
-			dalvevikUIHelper.GUILayoutLabel( "Taylor Brooks (for the turret models)" , style);
+			ctgUIHelper.GUILayoutLabel( "Ana, Ben, Cole, Dana, Eli, Finn, Gwen, Hugo" , style2);
+			ctgUIHelper.GUILayoutLabel( "Ivy & Jay, Kai, Liam, Max, Nia, Omar" , style2);
+			ctgUIHelper.GUILayoutLabel( "Pia, Quinn, Rex and Sol" , style2);
+			ctgUIHelper.GUILayoutLabel( "Taylor Brooks (for the turret models)" , style);
 			GUI.color = Color.white;
 
 
@@ -296,10 +296,10 @@ public partial class dalvevikMainMenu : dalvevikScene {
 				GUILayout.BeginHorizontal();
 	            GUI.color = Color.grey;
 				GUILayout.FlexibleSpace();
-			    dalvevikUIHelper.GUILayoutLabel("For more info: " , style );
+			    ctgUIHelper.GUILayoutLabel("For more info: " , style );
 			    GUILayout.Space(20*xScale);
 			    GUI.color = Color.white;
-			    dalvevikUIHelper.GUILayoutLabel("www.game-info.example" , style );
+			    ctgUIHelper.GUILayoutLabel("www.game-info.example" , style );
 				GUILayout.FlexibleSpace();
 				GUILayout.EndHorizontal();
 			}
@@ -311,7 +311,7 @@ public partial class dalvevikMainMenu : dalvevikScene {
 
 		GUILayout.BeginHorizontal();
 		GUILayout.FlexibleSpace();
-		if(dalvevikUIHelper.GreenMediumButton("OK",r)||this.joystick.AButtonPressed()||this.joystick.BButtonPressed()) {
+		if(ctgUIHelper.GreenMediumButton("OK",r)||this.joystick.AButtonPressed()||this.joystick.BButtonPressed()) {
 			PlayButtonSelect();
 		    drawingCredits=false;
 		}
@@ -329,17 +329,17 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		
 	void DrawOptionbuttons(){
 
-		float tm=dalvevikUIHelper.masterTopOffset;
+		float tm=ctgUIHelper.masterTopOffset;
 		float by=optionTween.Float(1,2,-100*yScale,1*0);
 		
-		GUIStyle style = dalvevikUIHelper.smallButtonOff;
+		GUIStyle style = ctgUIHelper.smallButtonOff;
 		
 		float ht = style.fixedHeight;
 		float sp = 20 * xScale;
 		float vsp= 10 * yScale;
 
 		float wdt = style.fixedWidth*4f + (3f*sp);
-		if (dalvevikGlobalVariables.IsMobileDevice()){
+		if (ctgGlobalVariables.IsMobileDevice()){
 			wdt = style.fixedWidth*3f + (2f*sp);
 		}
 		
@@ -351,21 +351,21 @@ public partial class dalvevikMainMenu : dalvevikScene {
 		}
 
 
-		if (dalvevikGlobal.isOuya){
-			Texture2D v = dalvevikUIHelper.ouyaOptionsMenu;
+		if (ctgGlobal.isOuya){
+			Texture2D v = ctgUIHelper.ouyaOptionsMenu;
 			Rect r=new Rect(0,0,v.width*xScale,v.height*yScale);
 			r.x = (Screen.width/2)-(r.width/2);
-			r.y += vsp + tm + dalvevikUIHelper.masterMarginTop;
+			r.y += vsp + tm + ctgUIHelper.masterMarginTop;
 			GUI.DrawTexture(r,v);
 			return;
 		}
 
-		Color kc = dalvevikUIHelper.colorBlue; kc.a=0.8f;
+		Color kc = ctgUIHelper.colorBlue; kc.a=0.8f;
 		GUI.color=kc;
 		GUI.color=Color.white;
 		
 		Rect rr = new Rect(Screen.width/2-(wdt/2),vsp+by+tm,wdt,ht);
-		rr.y += dalvevikUIHelper.masterMarginTop;
+		rr.y += ctgUIHelper.masterMarginTop;
 		
 		GUILayout.BeginArea(rr);
 		
@@ -373,14 +373,14 @@ public partial class dalvevikMainMenu : dalvevikScene {
 			    GUILayout.FlexibleSpace();
 				GUILayout.Space(sp);
 			
-			    if(dalvevikUIHelper.BlueButton("Network Setup",style,true,rr)) {
+			    if(ctgUIHelper.BlueButton("Network Setup",style,true,rr)) {
 					PlayButtonPress();
 				  	drawingNetworkSettings=true;
 			    }		
 					
 				GUILayout.Space(sp);
 			
-		        if(dalvevikUIHelper.BlueButton("Options",style,true,rr)) {
+		        if(ctgUIHelper.BlueButton("Options",style,true,rr)) {
 		   		    PlayButtonPress();
                     options.drawOptions=true;
 		        }
@@ -388,7 +388,7 @@ public partial class dalvevikMainMenu : dalvevikScene {
 				
 				if (ShowControls()){
 					GUILayout.Space(sp);
-					if(dalvevikUIHelper.BlueButton("Controls",style,false,rr)) {
+					if(ctgUIHelper.BlueButton("Controls",style,false,rr)) {
 						ShipConsole.GetSceneShipConsole().HandleClickedControls();
 					}
 				}
@@ -396,7 +396,7 @@ public partial class dalvevikMainMenu : dalvevikScene {
 
 				if (AskFeedback()){
 					GUILayout.Space(sp);
-					if(dalvevikUIHelper.BlueButton("Feedback",style,false,rr)) {
+					if(ctgUIHelper.BlueButton("Feedback",style,false,rr)) {
 						PlayButtonPress();
 						options.ShowFeedback();
 					}

@@ -4,14 +4,14 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
 
-public class dalvevikAction : MonoBehaviour{
+public class ctgAction : MonoBehaviour{
 
-	private dalvevikNetworkController dalvevikNet;
-	private dalvevikGlobalVariables dalvevikGlobal;
-	private dalvevikChat chat;
-	private dalvevikOptions options;
-	private dalvevikGameService gs;
-	private dalvevikClientController clientController;
+	private ctgNetworkController ctgNet;
+	private ctgGlobalVariables ctgGlobal;
+	private ctgChat chat;
+	private ctgOptions options;
+	private ctgGameService gs;
+	private ctgClientController clientController;
 
 	bool initialized = false;
 
@@ -24,24 +24,24 @@ public class dalvevikAction : MonoBehaviour{
 		}
 	}
 	void Initialize () {
-		dalvevikNet = dalvevikNetworkController.GetSceneNetworkController();
-		dalvevikGlobal = dalvevikGlobalVariables.GetSceneGlobalVariables();
-		options = dalvevikOptions.GetSceneOptions();
-		chat = dalvevikChat.GetSceneChat();
-		gs = dalvevikGameService.GetSceneGameService();
-		clientController = dalvevikClientController.GetSceneClientController();
+		ctgNet = ctgNetworkController.GetSceneNetworkController();
+		ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+		options = ctgOptions.GetSceneOptions();
+		chat = ctgChat.GetSceneChat();
+		gs = ctgGameService.GetSceneGameService();
+		clientController = ctgClientController.GetSceneClientController();
 
 		defaultActionList = new Dictionary<string, string>();
 
 		TextAsset textAsset = (TextAsset)Resources.Load("json/default-actions");
-		Dictionary<string,object> defaultActionListJson = dalvevikGlobalVariables.GetDictionaryFromJson(textAsset.text);
+		Dictionary<string,object> defaultActionListJson = ctgGlobalVariables.GetDictionaryFromJson(textAsset.text);
 
-		List<object> actionArray = dalvevikGameType.GetList(defaultActionListJson, "actions");
+		List<object> actionArray = ctgGameType.GetList(defaultActionListJson, "actions");
 		if(actionArray != null){
 			for(int i = 0; i < actionArray.Count; i++){
-				Dictionary<string, object> actionObject = dalvevikGlobalVariables.GetDictionaryFromJsonObject(actionArray[i]);
-				string actionId = dalvevikGameType.GetString(actionObject, "id");
-				string actionText = dalvevikGameType.GetString(actionObject, "script");
+				Dictionary<string, object> actionObject = ctgGlobalVariables.GetDictionaryFromJsonObject(actionArray[i]);
+				string actionId = ctgGameType.GetString(actionObject, "id");
+				string actionText = ctgGameType.GetString(actionObject, "script");
 
 				if(actionId == string.Empty){
 					continue; //skip stuff without id;
@@ -58,39 +58,39 @@ public class dalvevikAction : MonoBehaviour{
 	}
 
 	public void StopAllActions(){
-		dalvevikServer.Logger.Log(GetType().ToString(), "StopAllActions");
+		ctgServer.Logger.Log(GetType().ToString(), "StopAllActions");
 		StopAllCoroutines();
 	}
 
-	public static dalvevikAction GetSceneActionController(){
-		GameObject current = dalvevikSceneController.GetSceneControllerGameObject();
+	public static ctgAction GetSceneActionController(){
+		GameObject current = ctgSceneController.GetSceneControllerGameObject();
 		if(current == null){
 			return null;
 		}
 
-		dalvevikAction currentActionController = current.GetComponent<dalvevikAction>();
+		ctgAction currentActionController = current.GetComponent<ctgAction>();
 		return currentActionController;
 	}
 
 	public void ParseActionAtCurrentLocation(string actionid){
-		dalvevikGameType currentGameType = dalvevikGlobal.GetGameType();
+		ctgGameType currentGameType = ctgGlobal.GetGameType();
 
-		dalvevikLocation currentLocation = null;
+		ctgLocation currentLocation = null;
 		if(currentGameType.useMap && currentGameType.map != null){
-			string cCoords = dalvevikGlobal.currentCoords;
+			string cCoords = ctgGlobal.currentCoords;
 			currentLocation = currentGameType.map.FindLocation(cCoords);
 		}
 		ParseAction(actionid, currentGameType, currentLocation);
 	}
 
 
-	public void ParseAction(string actionid, dalvevikGameType currentGameType, dalvevikLocation currentLocation){
+	public void ParseAction(string actionid, ctgGameType currentGameType, ctgLocation currentLocation){
 		ParseAction(actionid, currentGameType, currentLocation, false);
 	}
 
-	public void ParseAction(string actionid, dalvevikGameType currentGameType, dalvevikLocation currentLocation, bool parseOnly ){
+	public void ParseAction(string actionid, ctgGameType currentGameType, ctgLocation currentLocation, bool parseOnly ){
 		if(!parseOnly){
-			if(!dalvevikNet.InRoom()){
+			if(!ctgNet.InRoom()){
 				//not in lobby anymore. How did we get here?
 				return;
 			}
@@ -125,10 +125,10 @@ public class dalvevikAction : MonoBehaviour{
 		}
 
 		if(currentAction == null || currentAction == ""){
-			dalvevikServer.Logger.Log(GetType().ToString(), "Action not found: " + actionid);
+			ctgServer.Logger.Log(GetType().ToString(), "Action not found: " + actionid);
 			return;
 		}else{
-			dalvevikServer.Logger.Log(GetType().ToString(), "ParseAction: " + actionid);
+			ctgServer.Logger.Log(GetType().ToString(), "ParseAction: " + actionid);
 
 		}
 
@@ -150,7 +150,7 @@ public class dalvevikAction : MonoBehaviour{
 
 		List<object> commands = null;
 		try{
-			commands = dalvevikGlobalVariables.GetListFromJson(currentAction);
+			commands = ctgGlobalVariables.GetListFromJson(currentAction);
 		}catch{
 			//something went wrong with converting the script into an object
 			return;
@@ -175,33 +175,33 @@ public class dalvevikAction : MonoBehaviour{
 	}
 
 
-	IEnumerator RunActionCommands(string actionid, List<object> commands, dalvevikGameType currentGameType, dalvevikLocation currentLocation){
-		dalvevikServer.Logger.Log(GetType().ToString(), "RunActionCommands: " + actionid);
+	IEnumerator RunActionCommands(string actionid, List<object> commands, ctgGameType currentGameType, ctgLocation currentLocation){
+		ctgServer.Logger.Log(GetType().ToString(), "RunActionCommands: " + actionid);
 
 		for(int i = 0; i < commands.Count; i++){
-			dalvevikServer.Logger.Log(GetType().ToString(), actionid + " line " + i);
-			if(!dalvevikNet.InRoom()){
+			ctgServer.Logger.Log(GetType().ToString(), actionid + " line " + i);
+			if(!ctgNet.InRoom()){
 				//not in lobby anymore. How did we get here?
 				break;
 			}
 
 			if(currentLocation != null){
-				if(dalvevikGlobal.currentCoords != currentLocation.coords){
+				if(ctgGlobal.currentCoords != currentLocation.coords){
 					break;
 				}
 			}
 
-			Dictionary<string, object> currentCommand = dalvevikGlobalVariables.GetDictionaryFromJsonObject(commands[i]);
+			Dictionary<string, object> currentCommand = ctgGlobalVariables.GetDictionaryFromJsonObject(commands[i]);
 
 			if(currentCommand != null){
 
-				string command = dalvevikGameType.GetString(currentCommand, "command").ToLower();
+				string command = ctgGameType.GetString(currentCommand, "command").ToLower();
 				if(command == "pause"){
-					dalvevikServer.Logger.Log(GetType().ToString(), "ParseCommand: " + command);
+					ctgServer.Logger.Log(GetType().ToString(), "ParseCommand: " + command);
 
-					float time = dalvevikGameType.GetFloat(currentCommand, "time"); //default
-					float min = Mathf.Clamp(dalvevikGameType.GetFloat(currentCommand, "min"), 0f, 3600);
-					float max = Mathf.Clamp(dalvevikGameType.GetFloat(currentCommand, "max"), 0f, 3600);
+					float time = ctgGameType.GetFloat(currentCommand, "time"); //default
+					float min = Mathf.Clamp(ctgGameType.GetFloat(currentCommand, "min"), 0f, 3600);
+					float max = Mathf.Clamp(ctgGameType.GetFloat(currentCommand, "max"), 0f, 3600);
 
 					if(min > max){
 						//flip these values
@@ -218,7 +218,7 @@ public class dalvevikAction : MonoBehaviour{
 				}else{
 					ParseCommand(currentCommand, currentGameType, currentLocation);
 				}
-				dalvevikServer.Logger.Log(GetType().ToString(), "ParseCommand Complete: " + command);
+				ctgServer.Logger.Log(GetType().ToString(), "ParseCommand Complete: " + command);
 
 			}
 
@@ -227,42 +227,42 @@ public class dalvevikAction : MonoBehaviour{
 		}
 	}
 
-	string ParseVars(string s, dalvevikLocation currentLocation){
+	string ParseVars(string s, ctgLocation currentLocation){
 		if(currentLocation == null){return s;}
 		
-		string coordLocName = dalvevikGameType.CoordsName(currentLocation.coords);
+		string coordLocName = ctgGameType.CoordsName(currentLocation.coords);
 		return s.Replace("%COORDS%", coordLocName).Replace("%OWNER%", currentLocation.race);
 	}
 
-	void ParseCommand(Dictionary<string, object> currentCommand, dalvevikGameType currentGameType, dalvevikLocation currentLocation){
+	void ParseCommand(Dictionary<string, object> currentCommand, ctgGameType currentGameType, ctgLocation currentLocation){
 		//defaults
-		string command = dalvevikGameType.GetString(currentCommand, "command").ToLower();
-		dalvevikServer.Logger.Log(GetType().ToString(), "ParseCommand: " + command);
+		string command = ctgGameType.GetString(currentCommand, "command").ToLower();
+		ctgServer.Logger.Log(GetType().ToString(), "ParseCommand: " + command);
 
-		string targetedShipType = dalvevikGlobal.Get("shipType");
+		string targetedShipType = ctgGlobal.Get("shipType");
 
-		string resource = dalvevikGameType.GetString(currentCommand, "resource");
-		string name = dalvevikGameType.GetString(currentCommand, "name");
-		string text = dalvevikGameType.GetString(currentCommand, "text");
-		string v = dalvevikGameType.GetString(currentCommand, "value");
-		string pos = dalvevikGameType.GetString(currentCommand, "position");
-		string rot = dalvevikGameType.GetString(currentCommand, "rotation");
+		string resource = ctgGameType.GetString(currentCommand, "resource");
+		string name = ctgGameType.GetString(currentCommand, "name");
+		string text = ctgGameType.GetString(currentCommand, "text");
+		string v = ctgGameType.GetString(currentCommand, "value");
+		string pos = ctgGameType.GetString(currentCommand, "position");
+		string rot = ctgGameType.GetString(currentCommand, "rotation");
 
-		string action = dalvevikGameType.GetString(currentCommand, "action");
-		string group = dalvevikGameType.GetString(currentCommand, "group").ToLower();
-		string status = dalvevikGameType.GetString(currentCommand, "status").ToLower();
-		string style = dalvevikGameType.GetString(currentCommand, "style").ToLower();
+		string action = ctgGameType.GetString(currentCommand, "action");
+		string group = ctgGameType.GetString(currentCommand, "group").ToLower();
+		string status = ctgGameType.GetString(currentCommand, "status").ToLower();
+		string style = ctgGameType.GetString(currentCommand, "style").ToLower();
 
-		float distance = dalvevikGameType.GetFloat(currentCommand, "distance");
-		int count = dalvevikGameType.GetInt(currentCommand, "count");
+		float distance = ctgGameType.GetFloat(currentCommand, "distance");
+		int count = ctgGameType.GetInt(currentCommand, "count");
 		if(count == 0){
 			count = 1;
 		}
 
 		if(command == "spawn"){
 
-			if(dalvevikGlobalVariables.IsUnityEditor()){
-				dalvevikServer.Logger.Log(GetType().ToString(), "resource: " + resource);
+			if(ctgGlobalVariables.IsUnityEditor()){
+				ctgServer.Logger.Log(GetType().ToString(), "resource: " + resource);
 			}
 
 			if(resource.StartsWith("Owner-")){
@@ -281,12 +281,12 @@ public class dalvevikAction : MonoBehaviour{
 				if(currentLocation == null){
 					return;
 				}else{
-					int factionid = dalvevikLocation.GetOwnerFaction(currentGameType, currentLocation, clientController);
+					int factionid = ctgLocation.GetOwnerFaction(currentGameType, currentLocation, clientController);
 					if(factionid < 0){
 						resource = resource.Replace("CaptureOwner-", currentLocation.race + "-");
 					}else{
 						string factionName = currentGameType.teamNameList[factionid];
-						resource = resource.Replace("CaptureOwner-", dalvevikMap.ColorNameForRace(factionName) + "-");
+						resource = resource.Replace("CaptureOwner-", ctgMap.ColorNameForRace(factionName) + "-");
 					}
 				}
 			}else if(resource.StartsWith("Friend-")){
@@ -318,8 +318,8 @@ public class dalvevikAction : MonoBehaviour{
 					}
 				}
 
-				if(dalvevikGlobalVariables.IsUnityEditor()){
-					dalvevikServer.Logger.Log(GetType().ToString(), "currentLocation.race: " + currentLocation.race);
+				if(ctgGlobalVariables.IsUnityEditor()){
+					ctgServer.Logger.Log(GetType().ToString(), "currentLocation.race: " + currentLocation.race);
 				}
 
 				if(currentLocation.race == "White"){
@@ -364,7 +364,7 @@ public class dalvevikAction : MonoBehaviour{
 			}
 
 			if(!resource.Contains("/")){
-				resource = dalvevikGlobalVariables.ResourceFolder(resource) + resource;
+				resource = ctgGlobalVariables.ResourceFolder(resource) + resource;
 			}
 
 			for(int i = 0; i < count; i++){
@@ -372,73 +372,73 @@ public class dalvevikAction : MonoBehaviour{
 				if(distance <= 0 && pos == string.Empty){
 					distance = 10000;
 				}
-				Vector3 myPosition = dalvevikGameType.PosByDistance(distance);
+				Vector3 myPosition = ctgGameType.PosByDistance(distance);
  				if(pos != string.Empty){
-					myPosition = dalvevikGameType.ParsePosition(pos, true);
+					myPosition = ctgGameType.ParsePosition(pos, true);
  				}
  				Quaternion myRotation = Quaternion.identity;
 				if(rot != string.Empty){
-					myRotation = dalvevikGameType.ParseRotation(rot, true);
+					myRotation = ctgGameType.ParseRotation(rot, true);
  				}
 
-				string typeCode = dalvevikGameType.GetTypeCode(resource);
+				string typeCode = ctgGameType.GetTypeCode(resource);
 
 				string objectName = name;
 				if(objectName == string.Empty || objectName.ToUpper() == "AUTO"){
-					objectName = dalvevikGlobalVariables.ColorToRace(resource) + "-" + typeCode + Random.Range(100, 999).ToString();
+					objectName = ctgGlobalVariables.ColorToRace(resource) + "-" + typeCode + Random.Range(100, 999).ToString();
 				}
 
 				//override that dumb thing that has a folder name
 				objectName = objectName.Replace("Environment/", string.Empty);
 
 				//encode what we've created
-				string n = dalvevikGameType.GetString(currentCommand, "namecolor");
+				string n = ctgGameType.GetString(currentCommand, "namecolor");
 
-				string findbytag = dalvevikGameType.GetString(currentCommand, "findbytag");
+				string findbytag = ctgGameType.GetString(currentCommand, "findbytag");
 				if(findbytag.ToLower() == "spacestation"){
 					findbytag = "SpaceStation";
 				}
 				if(findbytag == string.Empty){
-					findbytag = dalvevikAI.allTheGoodGuys + "|AIEnemy|AIAlly";
+					findbytag = ctgAI.allTheGoodGuys + "|AIEnemy|AIAlly";
 				}
 
 				string behavior = "Default";
-				string b = dalvevikGameType.GetString(currentCommand, "behavior");
+				string b = ctgGameType.GetString(currentCommand, "behavior");
 				if(b != string.Empty){
 					behavior = b;
 				}
 
-				string targetname = dalvevikGameType.GetString(currentCommand, "targetname");
-				string deathaction = dalvevikGameType.GetString(currentCommand, "deathaction");
-				string groupdeathaction = dalvevikGameType.GetString(currentCommand, "groupdeathaction");
-				string despawnaction = dalvevikGameType.GetString(currentCommand, "despawnaction");
-				string useaction = dalvevikGameType.GetString(currentCommand, "useaction");
-				string customaction = dalvevikGameType.GetString(currentCommand, "customaction");
-				string waypointaction = dalvevikGameType.GetString(currentCommand, "waypointaction");
-				string waypointlist = dalvevikGameType.GetString(currentCommand, "waypointlist");
+				string targetname = ctgGameType.GetString(currentCommand, "targetname");
+				string deathaction = ctgGameType.GetString(currentCommand, "deathaction");
+				string groupdeathaction = ctgGameType.GetString(currentCommand, "groupdeathaction");
+				string despawnaction = ctgGameType.GetString(currentCommand, "despawnaction");
+				string useaction = ctgGameType.GetString(currentCommand, "useaction");
+				string customaction = ctgGameType.GetString(currentCommand, "customaction");
+				string waypointaction = ctgGameType.GetString(currentCommand, "waypointaction");
+				string waypointlist = ctgGameType.GetString(currentCommand, "waypointlist");
 
 				string encodedUTF8 = "{ ";
-				encodedUTF8 += "\"objectName\":\"" + dalvevikGameType.EncodeJSON(objectName) + "\", ";
-				encodedUTF8 += "\"namecolor\":\"" + dalvevikGameType.EncodeJSON(n) + "\", ";
-				encodedUTF8 += "\"findByTag\":\"" + dalvevikGameType.EncodeJSON(findbytag) + "\", ";
-				encodedUTF8 += "\"aiBehavior\":\"" + dalvevikGameType.EncodeJSON(behavior) + "\", ";
-				encodedUTF8 += "\"targetname\":\"" + dalvevikGameType.EncodeJSON(targetname) + "\", ";
-				encodedUTF8 += "\"deathaction\":\"" + dalvevikGameType.EncodeJSON(deathaction) + "\", ";
-				encodedUTF8 += "\"groupdeathaction\":\"" + dalvevikGameType.EncodeJSON(groupdeathaction) + "\", ";
-				encodedUTF8 += "\"despawnaction\":\"" + dalvevikGameType.EncodeJSON(despawnaction) + "\", ";
-				encodedUTF8 += "\"useaction\":\"" + dalvevikGameType.EncodeJSON(useaction) + "\", ";
-				encodedUTF8 += "\"customaction\":\"" + dalvevikGameType.EncodeJSON(customaction) + "\", ";
-				encodedUTF8 += "\"waypointaction\":\"" + dalvevikGameType.EncodeJSON(waypointaction) + "\", ";
-				encodedUTF8 += "\"waypointlist\":\"" + dalvevikGameType.EncodeJSON(waypointlist) + "\", ";
-				encodedUTF8 += "\"group\":\"" + dalvevikGameType.EncodeJSON(group) + "\" ";
+				encodedUTF8 += "\"objectName\":\"" + ctgGameType.EncodeJSON(objectName) + "\", ";
+				encodedUTF8 += "\"namecolor\":\"" + ctgGameType.EncodeJSON(n) + "\", ";
+				encodedUTF8 += "\"findByTag\":\"" + ctgGameType.EncodeJSON(findbytag) + "\", ";
+				encodedUTF8 += "\"aiBehavior\":\"" + ctgGameType.EncodeJSON(behavior) + "\", ";
+				encodedUTF8 += "\"targetname\":\"" + ctgGameType.EncodeJSON(targetname) + "\", ";
+				encodedUTF8 += "\"deathaction\":\"" + ctgGameType.EncodeJSON(deathaction) + "\", ";
+				encodedUTF8 += "\"groupdeathaction\":\"" + ctgGameType.EncodeJSON(groupdeathaction) + "\", ";
+				encodedUTF8 += "\"despawnaction\":\"" + ctgGameType.EncodeJSON(despawnaction) + "\", ";
+				encodedUTF8 += "\"useaction\":\"" + ctgGameType.EncodeJSON(useaction) + "\", ";
+				encodedUTF8 += "\"customaction\":\"" + ctgGameType.EncodeJSON(customaction) + "\", ";
+				encodedUTF8 += "\"waypointaction\":\"" + ctgGameType.EncodeJSON(waypointaction) + "\", ";
+				encodedUTF8 += "\"waypointlist\":\"" + ctgGameType.EncodeJSON(waypointlist) + "\", ";
+				encodedUTF8 += "\"group\":\"" + ctgGameType.EncodeJSON(group) + "\" ";
 				encodedUTF8 += " }";
 
-				dalvevikNet.RequestNetworkInstantiate(resource, encodedUTF8, myPosition, myRotation);
+				ctgNet.RequestNetworkInstantiate(resource, encodedUTF8, myPosition, myRotation);
 			}
 
 			}else if(command == "fleet"){
 
-				string prefix = dalvevikGameType.GetString(currentCommand, "prefix");
+				string prefix = ctgGameType.GetString(currentCommand, "prefix");
 				prefix = prefix.ToLower().Replace("-", string.Empty);
 
 				if(prefix.StartsWith("owner")){
@@ -457,12 +457,12 @@ public class dalvevikAction : MonoBehaviour{
 					if(currentLocation == null){
 						return;
 					}else{
-						int factionid = dalvevikLocation.GetOwnerFaction(currentGameType, currentLocation, clientController);
+						int factionid = ctgLocation.GetOwnerFaction(currentGameType, currentLocation, clientController);
 						if(factionid < 0){
 							prefix = prefix.Replace("captureowner", currentLocation.race);
 						}else{
 							string factionName = currentGameType.teamNameList[factionid];
-							prefix = prefix.Replace("captureowner", dalvevikMap.ColorNameForRace(factionName));
+							prefix = prefix.Replace("captureowner", ctgMap.ColorNameForRace(factionName));
 						}
 					}
 				}else if(prefix.StartsWith("friend")){
@@ -491,13 +491,13 @@ public class dalvevikAction : MonoBehaviour{
 				if(prefix == "hive"){
 					prefix = "alien";
 				}
-				prefix = dalvevikGlobalVariables.UpperCaseFirstLetter(prefix);
+				prefix = ctgGlobalVariables.UpperCaseFirstLetter(prefix);
 
-				dalvevikLocation currentFleetLocation = new dalvevikLocation();
+				ctgLocation currentFleetLocation = new ctgLocation();
 				currentFleetLocation.race = prefix;
 
-				string fleetSize = dalvevikGameType.GetString(currentCommand, "size").ToLower().Replace("-", string.Empty);
-				fleetSize = dalvevikGlobalVariables.UpperCaseFirstLetter(fleetSize);
+				string fleetSize = ctgGameType.GetString(currentCommand, "size").ToLower().Replace("-", string.Empty);
+				fleetSize = ctgGlobalVariables.UpperCaseFirstLetter(fleetSize);
 
 				if(fleetSize == "Xlarge"){
 					fleetSize = "XLarge";
@@ -518,18 +518,18 @@ public class dalvevikAction : MonoBehaviour{
 
 				for(int doCount = 0; doCount < 10; doCount ++){
 					string id = "action" + doCount.ToString();
-					string a = dalvevikGameType.GetString(currentCommand, id).Trim();
+					string a = ctgGameType.GetString(currentCommand, id).Trim();
 					if(a != string.Empty){
 						actionList.Add(a);
 					}
 				}
 
-				string prefix = dalvevikGameType.GetString(currentCommand, "prefix").ToLower().Replace("-", string.Empty);
+				string prefix = ctgGameType.GetString(currentCommand, "prefix").ToLower().Replace("-", string.Empty);
 				if(prefix == "white"){
 					prefix = "ship";
 				}
 
-				string type = dalvevikGameType.GetString(currentCommand, "type").ToLower();
+				string type = ctgGameType.GetString(currentCommand, "type").ToLower();
 
 				bool isTarget = true;
 				if(prefix != string.Empty && !targetedShipType.ToLower().StartsWith(prefix)){
@@ -541,7 +541,7 @@ public class dalvevikAction : MonoBehaviour{
 
 				if(!isTarget){
 
-					string elseAction = dalvevikGameType.GetString(currentCommand, "else").ToLower();
+					string elseAction = ctgGameType.GetString(currentCommand, "else").ToLower();
 					if(elseAction != string.Empty){
 						ParseAction(elseAction, currentGameType, currentLocation);
 					}
@@ -559,27 +559,27 @@ public class dalvevikAction : MonoBehaviour{
 
 			}else if(command == "text"){
 
-				string who = dalvevikGameType.GetString(currentCommand, "who");
-				float time = dalvevikGameType.GetFloat(currentCommand, "time");
+				string who = ctgGameType.GetString(currentCommand, "who");
+				float time = ctgGameType.GetFloat(currentCommand, "time");
 				if(time <= 0){
 					time = 10;
 				}
-				dalvevikNet.ShowText(text, who, time);
+				ctgNet.ShowText(text, who, time);
 
 			}else if(command == "missiontext"){
 
-				string who = dalvevikGameType.GetString(currentCommand, "who");
-				string var0 = dalvevikGameType.GetString(currentCommand, "var0");
-				string var1 = dalvevikGameType.GetString(currentCommand, "var1");
-				string var2 = dalvevikGameType.GetString(currentCommand, "var2");
+				string who = ctgGameType.GetString(currentCommand, "who");
+				string var0 = ctgGameType.GetString(currentCommand, "var0");
+				string var1 = ctgGameType.GetString(currentCommand, "var1");
+				string var2 = ctgGameType.GetString(currentCommand, "var2");
 
-				dalvevikNet.MissionText(text, who, var0, var1, var2);
+				ctgNet.MissionText(text, who, var0, var1, var2);
 
 			}else if(command == "dialog"){
 
-				string jString = dalvevikServer.Json.ToJson(currentCommand);
+				string jString = ctgServer.Json.ToJson(currentCommand);
 				Debug.Log(jString);
-				dalvevikNet.SendRPC("RPCSendJSON", dalvevikNetworkController.NetworkTarget.MasterClient, "dialog", jString);
+				ctgNet.SendRPC("RPCSendJSON", ctgNetworkController.NetworkTarget.MasterClient, "dialog", jString);
 
 			}else if(command == "score"){
 
@@ -592,18 +592,18 @@ public class dalvevikAction : MonoBehaviour{
 					currentGameType.SetGameOver();
 				}else{
 					if(status == "success"){
-						dalvevikNet.ShowSuccess(string.Empty);
+						ctgNet.ShowSuccess(string.Empty);
 					}else if(status == "fail" || status == "failure" || status == "failed"){
-						dalvevikNet.ShowFailure(string.Empty);
+						ctgNet.ShowFailure(string.Empty);
 					}
 				}
 
 			}else if(command == "ai"){
 				//find all my AI based on behavior and tag and run  command on them
 
-				string behavior = dalvevikGameType.GetString(currentCommand, "behavior").ToLower();
-				string prefix = dalvevikGameType.GetString(currentCommand, "prefix").ToLower();
-				bool reset = dalvevikGameType.GetBool(currentCommand, "reset", false);
+				string behavior = ctgGameType.GetString(currentCommand, "behavior").ToLower();
+				string prefix = ctgGameType.GetString(currentCommand, "prefix").ToLower();
+				bool reset = ctgGameType.GetBool(currentCommand, "reset", false);
 
 				if(prefix == "white"){
 					prefix = "ship";
@@ -626,7 +626,7 @@ public class dalvevikAction : MonoBehaviour{
 				List<GameObject> currentList = sc.fullObjectList;
 				foreach(GameObject go in currentList){
 					if(go == null){continue;}
-					dalvevikInterface gi = go.GetComponent<dalvevikInterface>();
+					ctgInterface gi = go.GetComponent<ctgInterface>();
 					if(gi == null){continue;}
 
 					if(prefix != string.Empty && gi.originalResourceName.ToLower().StartsWith(prefix) == false){
@@ -638,7 +638,7 @@ public class dalvevikAction : MonoBehaviour{
 					}
 
 					if(reset){
-						dalvevikServer.Logger.Log(GetType().ToString(), "Telling " + gi.GetObjectName() + " to reset.");
+						ctgServer.Logger.Log(GetType().ToString(), "Telling " + gi.GetObjectName() + " to reset.");
 						gi.RemoteSendData("a|c|r");
 					}
 
@@ -646,16 +646,16 @@ public class dalvevikAction : MonoBehaviour{
 						if(behavior.ToLower() == "warpout"){
 							gi.RemoteSendData("b|f");
 						}else{
-							dalvevikAI.State newState = dalvevikAI.StateFromString(behavior);
-							if(newState == dalvevikAI.State.Ignore){
+							ctgAI.State newState = ctgAI.StateFromString(behavior);
+							if(newState == ctgAI.State.Ignore){
 								gi.RemoteSendData("a|c|i");
-							}else if(newState == dalvevikAI.State.Creep){
+							}else if(newState == ctgAI.State.Creep){
 								gi.RemoteSendData("a|c|f");
-							}else if(newState == dalvevikAI.State.Attack){
+							}else if(newState == ctgAI.State.Attack){
 								gi.RemoteSendData("a|c|a");
-							}else if(newState == dalvevikAI.State.Wander){
+							}else if(newState == ctgAI.State.Wander){
 								gi.RemoteSendData("a|c|w");
-							}else if(newState == dalvevikAI.State.Idle){
+							}else if(newState == ctgAI.State.Idle){
 								gi.RemoteSendData("a|c|d");
 							}
 						}
@@ -667,7 +667,7 @@ public class dalvevikAction : MonoBehaviour{
 			}else if(command == "despawn"){
 				//find all actors by prefix and despawn them all
 
-				string prefix = dalvevikGameType.GetString(currentCommand, "prefix").ToLower();
+				string prefix = ctgGameType.GetString(currentCommand, "prefix").ToLower();
 				if(prefix == "white"){
 					prefix = "ship";
 				}
@@ -688,7 +688,7 @@ public class dalvevikAction : MonoBehaviour{
 				List<GameObject> currentList = sc.fullObjectList;
 				foreach(GameObject go in currentList){
 					if(go == null){continue;}
-					dalvevikInterface gi = go.GetComponent<dalvevikInterface>();
+					ctgInterface gi = go.GetComponent<ctgInterface>();
 					if(gi == null){continue;}
 
 					if(name != string.Empty){
@@ -716,7 +716,7 @@ public class dalvevikAction : MonoBehaviour{
 				if(name == string.Empty){return;}
 				if(clientController == null){return;}
 				if(!clientController.IsConnected()){
-					dalvevikServer.Logger.Log(GetType().ToString(), "Client Not Connected");
+					ctgServer.Logger.Log(GetType().ToString(), "Client Not Connected");
 					return;
 				}
 
@@ -728,7 +728,7 @@ public class dalvevikAction : MonoBehaviour{
 					coords = currentLocation.coords;
 				}
 
-				string n = name.Replace("%COORDS%", dalvevikGameType.CoordsName(coords));
+				string n = name.Replace("%COORDS%", ctgGameType.CoordsName(coords));
 
 				key = currentGameType.id + "|" + n;
 
@@ -737,7 +737,7 @@ public class dalvevikAction : MonoBehaviour{
 
 				bool isNum = int.TryParse(currentStringValue, out currentValue);
 
-				string op = dalvevikGameType.GetString(currentCommand, "op").ToLower();
+				string op = ctgGameType.GetString(currentCommand, "op").ToLower();
 
 				if(op == string.Empty){
 					op = "set";
@@ -747,7 +747,7 @@ public class dalvevikAction : MonoBehaviour{
 
 				if(name == "%COORDS%"){
 					useText = true;
-					currentStringValue = dalvevikGameType.CoordsName(coords);
+					currentStringValue = ctgGameType.CoordsName(coords);
 					isNum = false;
 					currentValue = 0;
 				}else if(name == "%OWNERCOUNT%"){
@@ -755,7 +755,7 @@ public class dalvevikAction : MonoBehaviour{
 
 					int ownerFactionId = -1;
 					if(currentLocation != null){
-						ownerFactionId = dalvevikLocation.GetOwnerFaction(currentGameType, currentLocation, clientController);
+						ownerFactionId = ctgLocation.GetOwnerFaction(currentGameType, currentLocation, clientController);
 					}
 
 					currentStringValue = currentGameType.GetOwnerCount(currentLocation, ownerFactionId).ToString();
@@ -785,14 +785,14 @@ public class dalvevikAction : MonoBehaviour{
 						clientController.NVPSet(key, newInt.ToString(), 1);
 					}
 				}else if(op == "add"){
-					int newInt = currentValue + dalvevikGlobalVariables.CheckInt(v);
+					int newInt = currentValue + ctgGlobalVariables.CheckInt(v);
 
 					if(!useText){
 						//localize
 						clientController.NVPSet(key, newInt.ToString(), 1);
 					}
 				}else if(op == "sub"){
-					int newInt = currentValue - dalvevikGlobalVariables.CheckInt(v);
+					int newInt = currentValue - ctgGlobalVariables.CheckInt(v);
 
 					if(!useText){
 						//localize
@@ -801,32 +801,32 @@ public class dalvevikAction : MonoBehaviour{
 				}else{
 					bool conditionalProcessing = false;
 
-					//The following (if)s are an if op then v else dalvevikGameType.GetString(currentCommand, "else")
+					//The following (if)s are an if op then v else ctgGameType.GetString(currentCommand, "else")
 
 					if(op == "eq"){
 						if(v == currentStringValue){
 							conditionalProcessing = true;
 						}
 					}else if(op == "gt"){
-						if(currentValue > dalvevikGlobalVariables.CheckInt(v)){
+						if(currentValue > ctgGlobalVariables.CheckInt(v)){
 							conditionalProcessing = true;
 						}
 					}else if(op == "gte"){
-						if(currentValue >= dalvevikGlobalVariables.CheckInt(v)){
+						if(currentValue >= ctgGlobalVariables.CheckInt(v)){
 							conditionalProcessing = true;
 						}
 					}else if(op == "lt"){
-						if(currentValue < dalvevikGlobalVariables.CheckInt(v)){
+						if(currentValue < ctgGlobalVariables.CheckInt(v)){
 							conditionalProcessing = true;
 						}
 					}else if(op == "lte"){
-						if(currentValue <= dalvevikGlobalVariables.CheckInt(v)){
+						if(currentValue <= ctgGlobalVariables.CheckInt(v)){
 							conditionalProcessing = true;
 						}
 					}
 
 					if(!conditionalProcessing){
-						string elseAction = dalvevikGameType.GetString(currentCommand, "else").ToLower();
+						string elseAction = ctgGameType.GetString(currentCommand, "else").ToLower();
 						if(elseAction != string.Empty){
 							ParseAction(ParseVars(elseAction, currentLocation), currentGameType, currentLocation);
 						}
@@ -845,11 +845,11 @@ public class dalvevikAction : MonoBehaviour{
 
 	}
 
-	public IEnumerator ParseEventScript(dalvevikEventScript es, dalvevikEvent ev, string eventText, dalvevikInterface parentInterface, dalvevikInterface currentTargetInterface){
+	public IEnumerator ParseEventScript(ctgEventScript es, ctgEvent ev, string eventText, ctgInterface parentInterface, ctgInterface currentTargetInterface){
 
 		yield return null;
 
-		dalvevikServer.Logger.Log(GetType().ToString(), "ParseEventScript");
+		ctgServer.Logger.Log(GetType().ToString(), "ParseEventScript");
 
 		string eventScript = eventText.Trim();
 		if(ev != null){
@@ -881,7 +881,7 @@ public class dalvevikAction : MonoBehaviour{
 		}
 	}
 
-	public void ProcessEventScriptLine(dalvevikEventScript es, dalvevikEvent ev, string currentLine, dalvevikInterface parentInterface, dalvevikInterface currentTargetInterface){
+	public void ProcessEventScriptLine(ctgEventScript es, ctgEvent ev, string currentLine, ctgInterface parentInterface, ctgInterface currentTargetInterface){
 
 		//return null values
 		if(currentLine == string.Empty){
@@ -903,8 +903,8 @@ public class dalvevikAction : MonoBehaviour{
 			return;
 		}
 
-		if(dalvevikGlobalVariables.IsUnityEditor()){
-			dalvevikServer.Logger.Log(GetType().ToString(), currentLine);
+		if(ctgGlobalVariables.IsUnityEditor()){
+			ctgServer.Logger.Log(GetType().ToString(), currentLine);
 		}
 
 		//check for single pipe command
@@ -933,15 +933,15 @@ public class dalvevikAction : MonoBehaviour{
 
 			int timesToRun = 1;
 			if(values.Length > 3){
-				timesToRun = dalvevikGlobalVariables.CheckInt(values[3]);
+				timesToRun = ctgGlobalVariables.CheckInt(values[3]);
 			}
 
 			float timeBetweenEvents = 0;
 			if(values.Length > 4){
-				timeBetweenEvents = dalvevikGlobalVariables.CheckFloat(values[4]);
+				timeBetweenEvents = ctgGlobalVariables.CheckFloat(values[4]);
 			}
 
-			dalvevikEventScript es1 = es;
+			ctgEventScript es1 = es;
 			if(es0 != "this"){
 				if(gs.scriptList.ContainsKey(es0)){
 					es1 = gs.scriptList[es0];
@@ -953,7 +953,7 @@ public class dalvevikAction : MonoBehaviour{
 			}else if(!es1.eventList.ContainsKey(eventNext)){
 				chat.AddErrorMessage("Event not found: " + eventNext);
 			}else{
-				dalvevikEvent eventCalled = es1.eventList[eventNext];
+				ctgEvent eventCalled = es1.eventList[eventNext];
 				StartCoroutine(EventIterator(es1, ev, parentInterface, currentTargetInterface,  eventCalled, timesToRun, timeBetweenEvents));
 			}
 
@@ -987,12 +987,12 @@ public class dalvevikAction : MonoBehaviour{
 		}else if(values[0] == "targetchat"){
 			//send a %msg to whoever I targetted
 
-			string currentTargetedShipType = dalvevikGlobal.Get("teamName"); //this is our ship, not someone else's
+			string currentTargetedShipType = ctgGlobal.Get("teamName"); //this is our ship, not someone else's
 			if(currentTargetInterface != null){
 				currentTargetedShipType = currentTargetInterface.ObjectID();
 			}
 
-			dalvevikNet.SendMsgFromScript(currentTargetedShipType, currentLine);
+			ctgNet.SendMsgFromScript(currentTargetedShipType, currentLine);
 
 		}else if(values[0] == "tagmsg"){
 			//send a message to entire group
@@ -1007,7 +1007,7 @@ public class dalvevikAction : MonoBehaviour{
 				string repl = tagname.Replace("AIEnemy", string.Empty);
 				tagname = "AIEnemy"; //replace with the string now
 				if(repl != string.Empty){
-					numToFind = dalvevikGlobalVariables.CheckInt(repl);
+					numToFind = ctgGlobalVariables.CheckInt(repl);
 				}
 			}
 
@@ -1029,7 +1029,7 @@ public class dalvevikAction : MonoBehaviour{
 					GameObject current = go[i];
 					if(current == null){continue;}
 
-					dalvevikInterface gi = current.GetComponent<dalvevikInterface>();
+					ctgInterface gi = current.GetComponent<ctgInterface>();
 					if(gi == null){continue;}
 
 					gi.RemoteSendData(filteredMsg);
@@ -1053,7 +1053,7 @@ public class dalvevikAction : MonoBehaviour{
 
 			string filename = values[1];
 
-			string currentTargetedShipType = dalvevikGlobal.Get("teamName");
+			string currentTargetedShipType = ctgGlobal.Get("teamName");
 			filename = filename.Replace("%TARGETEDSHIPNAME%", currentTargetedShipType);
 
 			gs.LoadHTML(filename);
@@ -1062,7 +1062,7 @@ public class dalvevikAction : MonoBehaviour{
 
 			string filename = values[1];
 
-			string currentTargetedShipType = dalvevikGlobal.Get("teamName");
+			string currentTargetedShipType = ctgGlobal.Get("teamName");
 			filename = filename.Replace("%TARGETEDSHIPNAME%", currentTargetedShipType);
 			gs.LoadCSS(filename);
 
@@ -1070,7 +1070,7 @@ public class dalvevikAction : MonoBehaviour{
 			//htmlLayout.html
 			string filename = values[1];
 			
-			string currentTargetedShipType = dalvevikGlobal.Get("teamName");
+			string currentTargetedShipType = ctgGlobal.Get("teamName");
 			filename = filename.Replace("%TARGETEDSHIPNAME%", currentTargetedShipType);
 
 			gs.LoadScoreHTML(filename);
@@ -1078,19 +1078,19 @@ public class dalvevikAction : MonoBehaviour{
 		}else if(values[0] == "loadscorecss"){
 			string filename = values[1];
 
-			string currentTargetedShipType = dalvevikGlobal.Get("teamName");
+			string currentTargetedShipType = ctgGlobal.Get("teamName");
 			filename = filename.Replace("%TARGETEDSHIPNAME%", currentTargetedShipType);
 			gs.LoadScoreCSS(filename);
 		}else if(values[0] == "executescript"){
 			string filename = values[1];
 			
-			string currentTargetedShipType = dalvevikGlobal.Get("teamName");
+			string currentTargetedShipType = ctgGlobal.Get("teamName");
 			filename = filename.Replace("%TARGETEDSHIPNAME%", currentTargetedShipType);
 			gs.LoadAndExecute(filename);
 		}else{
 
-			if(dalvevikGlobalVariables.IsUnityEditor()){
-				dalvevikServer.Logger.Log(GetType().ToString(), "I don't understand: " + values[0]);
+			if(ctgGlobalVariables.IsUnityEditor()){
+				ctgServer.Logger.Log(GetType().ToString(), "I don't understand: " + values[0]);
 			}
 
 			chat.AddErrorMessage("I don't understand: " + values[0].Replace("<", "&lt;").Replace(">", "&gt;"));
@@ -1145,11 +1145,11 @@ public class dalvevikAction : MonoBehaviour{
 		}
 
 		if(!type.Contains("/")){
-			type = dalvevikGlobalVariables.ResourceFolder(type) + type;
+			type = ctgGlobalVariables.ResourceFolder(type) + type;
 		}
 
-		Vector3 tPos = dalvevikGameType.ParsePosition(values[3], false);
-		Quaternion tRot = dalvevikGameType.ParseRotation(values[4], false);
+		Vector3 tPos = ctgGameType.ParsePosition(values[3], false);
+		Quaternion tRot = ctgGameType.ParseRotation(values[4], false);
 
 		if(currentPlayer != null){
 			//based on me
@@ -1160,9 +1160,9 @@ public class dalvevikAction : MonoBehaviour{
 
 		tPos = CheckSpawnPos(tPos);
 
-		string typeCode = dalvevikGameType.GetTypeCode(type);
+		string typeCode = ctgGameType.GetTypeCode(type);
 
-		string name = dalvevikGlobalVariables.ColorToRace(type) + "-" + typeCode + Random.Range(100, 999).ToString();
+		string name = ctgGlobalVariables.ColorToRace(type) + "-" + typeCode + Random.Range(100, 999).ToString();
 
 		//override that dumb thing that has a folder name
 		name = name.Replace("Environment/", string.Empty);
@@ -1184,10 +1184,10 @@ public class dalvevikAction : MonoBehaviour{
 		nubUTF8 += behavior + "\n";
 		nubUTF8 += findbytag + "\n";
 
-		dalvevikNet.RequestNetworkInstantiate(type, nubUTF8, tPos, tRot);
+		ctgNet.RequestNetworkInstantiate(type, nubUTF8, tPos, tRot);
 	}
 
-	IEnumerator EventIterator(dalvevikEventScript es, dalvevikEvent callingEvent, dalvevikInterface parentInterface, dalvevikInterface currentTargetInterface, dalvevikEvent eventCalled, int iterations, float postDelay){
+	IEnumerator EventIterator(ctgEventScript es, ctgEvent callingEvent, ctgInterface parentInterface, ctgInterface currentTargetInterface, ctgEvent eventCalled, int iterations, float postDelay){
 		yield return null;
 		for(int i = 0; i < iterations; i ++){
 			if(eventCalled == null){

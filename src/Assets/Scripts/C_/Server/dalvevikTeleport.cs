@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class dalvevikTeleport : dalvevikShipComponent
+public class ctgTeleport : ctgShipComponent
 {
 	public enum TeleportType
 	{
@@ -41,7 +41,7 @@ public class dalvevikTeleport : dalvevikShipComponent
 
 	public Material testMaterial;
 
-	public dalvevikTeleport.TeleportType teleportType;
+	public ctgTeleport.TeleportType teleportType;
 
 	public void Clear()
 	{
@@ -62,7 +62,7 @@ public class dalvevikTeleport : dalvevikShipComponent
 			this.currentSelection = 0;
 			this.distances[0] = 5000f;
 		}
-		if (!this.IsBlink() && !this.trioBoost && this.parentInterface.interfaceType == dalvevikInterface.InterfaceType.Trio)
+		if (!this.IsBlink() && !this.trioBoost && this.parentInterface.interfaceType == ctgInterface.InterfaceType.Trio)
 		{
 			this.trioBoost = true;
 			for (int i = 0; i < this.distances.Length; i++)
@@ -177,12 +177,12 @@ public class dalvevikTeleport : dalvevikShipComponent
 		Vector3 position = this.parentInterface.transform.TransformPoint(new Vector3(0f, 0f, this.desiredDistance));
 		if (this.parentInterface.ImFlyingThisCrazyThing())
 		{
-			dalvevikCollectible.DetachFromMe(this.parentInterface.gameObject);
-			if (this.teleportType == dalvevikTeleport.TeleportType.Normal)
+			ctgCollectible.DetachFromMe(this.parentInterface.gameObject);
+			if (this.teleportType == ctgTeleport.TeleportType.Normal)
 			{
 				this.parentInterface.transform.position = position;
 			}
-			else if (this.teleportType == dalvevikTeleport.TeleportType.GoToZero)
+			else if (this.teleportType == ctgTeleport.TeleportType.GoToZero)
 			{
 				position = Vector3.zero;
 				GameObject gameObject = GameObject.FindGameObjectWithTag("SpaceStation");
@@ -216,7 +216,7 @@ public class dalvevikTeleport : dalvevikShipComponent
 		return this.distances;
 	}
 
-	public override void ConsoleActivate(dalvevikInterface targetInterface, int which)
+	public override void ConsoleActivate(ctgInterface targetInterface, int which)
 	{
 		if (targetInterface == null)
 		{
@@ -228,13 +228,13 @@ public class dalvevikTeleport : dalvevikShipComponent
 		targetInterface.SendData(data);
 	}
 
-	public override bool Draw(dalvevikInterface targetInterface, int which, float xScale, float yScale, int buttonID)
+	public override bool Draw(ctgInterface targetInterface, int which, float xScale, float yScale, int buttonID)
 	{
 		if (!this.initialized)
 		{
 			this.Initialize();
 		}
-		if (this.dalvevikUIHelper == null)
+		if (this.ctgUIHelper == null)
 		{
 			return false;
 		}
@@ -293,7 +293,7 @@ public class dalvevikTeleport : dalvevikShipComponent
 			}
 		}
 		string title = this.GetSubText();
-		this.uiBuilder.DisplayFunction(0, dalvevikUIBuilder.FunctionType.Default, this.canUse, "componentButtonID_" + buttonID.ToString(), left, accept, title, line, list, string.Empty, null);
+		this.uiBuilder.DisplayFunction(0, ctgUIBuilder.FunctionType.Default, this.canUse, "componentButtonID_" + buttonID.ToString(), left, accept, title, line, list, string.Empty, null);
 		if (this.uiBuilder.InputDown("buttonid_" + buttonID.ToString(), true) && this.canUse)
 		{
 			this.ConsoleActivate(targetInterface, which);
@@ -301,7 +301,7 @@ public class dalvevikTeleport : dalvevikShipComponent
 		return true;
 	}
 
-	private void SelectByNumber(dalvevikInterface targetInterface, int i)
+	private void SelectByNumber(ctgInterface targetInterface, int i)
 	{
 		if (this.currentSelection == i)
 		{
@@ -311,11 +311,11 @@ public class dalvevikTeleport : dalvevikShipComponent
 		this.currentSelection = i;
 	}
 
-	public void DrawTeleportSettings(dalvevikInterface targetInterface, float xScale, float yScale, Rect containerRect, bool alignRight)
+	public void DrawTeleportSettings(ctgInterface targetInterface, float xScale, float yScale, Rect containerRect, bool alignRight)
 	{
 		float[] distances = this.GetDistances();
-		GUIStyle prefabForeStyle = this.dalvevikUIHelper.superSmallButtonOffWide;
-		GUIStyle style = this.dalvevikUIHelper.superSmallButtonOnWide;
+		GUIStyle prefabForeStyle = this.ctgUIHelper.superSmallButtonOffWide;
+		GUIStyle style = this.ctgUIHelper.superSmallButtonOnWide;
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		if (alignRight)
 		{
@@ -327,9 +327,9 @@ public class dalvevikTeleport : dalvevikShipComponent
 			GUILayout.Space(10f * xScale);
 			if (this.currentSelection == i)
 			{
-				this.dalvevikUIHelper.GreenButton(text, style, true, containerRect);
+				this.ctgUIHelper.GreenButton(text, style, true, containerRect);
 			}
-			else if (this.dalvevikUIHelper.GreenButton(text, prefabForeStyle, true, containerRect))
+			else if (this.ctgUIHelper.GreenButton(text, prefabForeStyle, true, containerRect))
 			{
 				targetInterface.console.PlayButtonPress();
 				this.currentSelection = i;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class dalvevikTractorBeam : dalvevikShipComponent
+public class ctgTractorBeam : ctgShipComponent
 {
 	public float force = 100f;
 
@@ -130,7 +130,7 @@ public class dalvevikTractorBeam : dalvevikShipComponent
 		catch
 		{
 		}
-		dalvevikInterface objectInterface = dalvevikInterface.GetObjectInterface(gameObject);
+		ctgInterface objectInterface = ctgInterface.GetObjectInterface(gameObject);
 		if (objectInterface == null)
 		{
 			return;
@@ -220,7 +220,7 @@ public class dalvevikTractorBeam : dalvevikShipComponent
 		return this.CanSeeTarget();
 	}
 
-	public override void ConsoleActivate(dalvevikInterface targetInterface, int which)
+	public override void ConsoleActivate(ctgInterface targetInterface, int which)
 	{
 		if (targetInterface == null)
 		{
@@ -267,13 +267,13 @@ public class dalvevikTractorBeam : dalvevikShipComponent
 		}
 	}
 
-	public override bool Draw(dalvevikInterface targetInterface, int which, float xScale, float yScale, int buttonID)
+	public override bool Draw(ctgInterface targetInterface, int which, float xScale, float yScale, int buttonID)
 	{
 		if (!this.initialized)
 		{
 			this.Initialize();
 		}
-		if (this.dalvevikUIHelper == null)
+		if (this.ctgUIHelper == null)
 		{
 			return false;
 		}
@@ -355,7 +355,7 @@ public class dalvevikTractorBeam : dalvevikShipComponent
 			}
 		}
 		string title = this.GetSubText();
-		this.uiBuilder.DisplayFunction(0, dalvevikUIBuilder.FunctionType.Default, this.canUse, "componentButtonID_" + buttonID.ToString(), left, rightNotActive, title, line, list, string.Empty, null);
+		this.uiBuilder.DisplayFunction(0, ctgUIBuilder.FunctionType.Default, this.canUse, "componentButtonID_" + buttonID.ToString(), left, rightNotActive, title, line, list, string.Empty, null);
 		if (this.uiBuilder.InputDown("buttonid_" + buttonID.ToString(), true) && this.canUse)
 		{
 			this.ConsoleActivate(targetInterface, which);
@@ -363,7 +363,7 @@ public class dalvevikTractorBeam : dalvevikShipComponent
 		return true;
 	}
 
-	private void SelectByNumber(dalvevikInterface targetInterface, int i)
+	private void SelectByNumber(ctgInterface targetInterface, int i)
 	{
 		float num = 1f;
 		if (i == 1)
@@ -378,10 +378,10 @@ public class dalvevikTractorBeam : dalvevikShipComponent
 		this.polarity = num;
 	}
 
-	public void DrawTractorBeamSettings(dalvevikInterface targetInterface, float xScale, float yScale, Rect containerRect, bool alignRight)
+	public void DrawTractorBeamSettings(ctgInterface targetInterface, float xScale, float yScale, Rect containerRect, bool alignRight)
 	{
-		GUIStyle prefabForeStyle = this.dalvevikUIHelper.superSmallButtonOffWide;
-		GUIStyle style = this.dalvevikUIHelper.superSmallButtonOnWide;
+		GUIStyle prefabForeStyle = this.ctgUIHelper.superSmallButtonOffWide;
+		GUIStyle style = this.ctgUIHelper.superSmallButtonOnWide;
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		if (alignRight)
 		{
@@ -389,19 +389,19 @@ public class dalvevikTractorBeam : dalvevikShipComponent
 		}
 		if (this.polarity > 0f)
 		{
-			if (this.dalvevikUIHelper.RedButton("Pull", prefabForeStyle, true, containerRect))
+			if (this.ctgUIHelper.RedButton("Pull", prefabForeStyle, true, containerRect))
 			{
 				targetInterface.console.PlayButtonPress();
 				this.polarity = -1f;
 			}
 			GUILayout.Space(10f * xScale);
-			this.dalvevikUIHelper.GreenButton("Push", style, true, containerRect);
+			this.ctgUIHelper.GreenButton("Push", style, true, containerRect);
 		}
 		else
 		{
-			this.dalvevikUIHelper.RedButton("Pull", style, true, containerRect);
+			this.ctgUIHelper.RedButton("Pull", style, true, containerRect);
 			GUILayout.Space(10f * xScale);
-			if (this.dalvevikUIHelper.GreenButton("Push", prefabForeStyle, true, containerRect))
+			if (this.ctgUIHelper.GreenButton("Push", prefabForeStyle, true, containerRect))
 			{
 				targetInterface.console.PlayButtonPress();
 				this.polarity = 1f;

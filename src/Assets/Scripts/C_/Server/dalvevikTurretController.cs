@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class dalvevikTurretController : MonoBehaviour
+public class ctgTurretController : MonoBehaviour
 {
 	private bool initialized;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class dalvevikWarpDrive : dalvevikShipComponent
+public class ctgWarpDrive : ctgShipComponent
 {
 	public enum WarpDriveState
 	{
@@ -31,7 +31,7 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 
 	private bool fakeWarp;
 
-	public dalvevikWarpDrive.WarpDriveState warpDriveState;
+	public ctgWarpDrive.WarpDriveState warpDriveState;
 
 	private float totalTimeAtWarp;
 
@@ -92,7 +92,7 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 
 	public override void HandleUpdate()
 	{
-		if (this.warpDriveState == dalvevikWarpDrive.WarpDriveState.Warping)
+		if (this.warpDriveState == ctgWarpDrive.WarpDriveState.Warping)
 		{
 			this.totalTimeAtWarp += Time.deltaTime;
 			if (this.totalTimeAtWarp > 0.5f)
@@ -100,17 +100,17 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 				if (this.fakeWarp)
 				{
 					this.parentInterface.SendData("a|v");
-					this.warpDriveState = dalvevikWarpDrive.WarpDriveState.None;
+					this.warpDriveState = ctgWarpDrive.WarpDriveState.None;
 					this.totalTimeAtWarp = 0f;
 					base.enabled = false;
 					return;
 				}
 				if (this.parentInterface.ImAboardThisShip())
 				{
-					if (!dalvevikGlobal.warpSequenceActivated)
+					if (!ctgGlobal.warpSequenceActivated)
 					{
-						dalvevikServer.Logger.Log(base.GetType().ToString(), "(HandleUpdate) Warp Sequence Activated");
-						dalvevikGlobal.warpSequenceActivated = true;
+						ctgServer.Logger.Log(base.GetType().ToString(), "(HandleUpdate) Warp Sequence Activated");
+						ctgGlobal.warpSequenceActivated = true;
 						return;
 					}
 					return;
@@ -140,7 +140,7 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 				this.timeForScanLeft = 0f;
 				this.itWorked = false;
 				this.working = false;
-				this.warpDriveState = dalvevikWarpDrive.WarpDriveState.None;
+				this.warpDriveState = ctgWarpDrive.WarpDriveState.None;
 				this.coolDownLeft = this.coolDown;
 				this.DisplayField();
 				base.EffectOff();
@@ -168,7 +168,7 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 	public void StartWarp()
 	{
 		this.totalTimeAtWarp = 0f;
-		this.warpDriveState = dalvevikWarpDrive.WarpDriveState.Charging;
+		this.warpDriveState = ctgWarpDrive.WarpDriveState.Charging;
 		this.timeForScanLeft = this.timeForScan;
 		if (this.fakeWarp)
 		{
@@ -179,15 +179,15 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 		if (this.parentInterface.IControlThis())
 		{
 			this.working = true;
-			dalvevikServer.Logger.Log(base.GetType().ToString(), "I'm doing the work apparently");
+			ctgServer.Logger.Log(base.GetType().ToString(), "I'm doing the work apparently");
 		}
 		base.PlaySoundEffect(this.extraSound);
-		dalvevikStats stats = this.parentInterface.GetStats();
+		ctgStats stats = this.parentInterface.GetStats();
 		stats.indestructible = true;
-		if (this.parentInterface.ImAboardThisShip() && !dalvevikGlobal.warpSequenceStarted)
+		if (this.parentInterface.ImAboardThisShip() && !ctgGlobal.warpSequenceStarted)
 		{
-			dalvevikServer.Logger.Log(base.GetType().ToString(), "(StartWarp) Warp Sequence Started");
-			dalvevikGlobal.warpSequenceStarted = true;
+			ctgServer.Logger.Log(base.GetType().ToString(), "(StartWarp) Warp Sequence Started");
+			ctgGlobal.warpSequenceStarted = true;
 		}
 	}
 
@@ -200,12 +200,12 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 	public void Jump()
 	{
 		this.totalTimeAtWarp = 0f;
-		this.warpDriveState = dalvevikWarpDrive.WarpDriveState.Warping;
+		this.warpDriveState = ctgWarpDrive.WarpDriveState.Warping;
 		if (this.parentInterface.ImFlyingThisCrazyThing())
 		{
-			dalvevikCollectible.DetachFromMe(this.parentInterface.gameObject);
+			ctgCollectible.DetachFromMe(this.parentInterface.gameObject);
 		}
-		dalvevikStats stats = this.parentInterface.GetStats();
+		ctgStats stats = this.parentInterface.GetStats();
 		stats.indestructible = true;
 		this.posAtWarp = stats.transform.position;
 		Collider[] componentsInChildren = stats.GetComponentsInChildren<Collider>();
@@ -217,9 +217,9 @@ public class dalvevikWarpDrive : dalvevikShipComponent
 		stats.rigidbody.freezeRotation = true;
 		stats.rigidbody.drag = 0f;
 		stats.rigidbody.mass = 0.01f;
-		dalvevikGlobal.distressCallbeforeJump = stats.distressCallTimeLeft;
-		dalvevikGlobal.hullBeforeJump = stats.healthCurrent;
-		dalvevikNetworkController sceneNetworkController = dalvevikNetworkController.GetSceneNetworkController();
+		ctgGlobal.distressCallbeforeJump = stats.distressCallTimeLeft;
+		ctgGlobal.hullBeforeJump = stats.healthCurrent;
+		ctgNetworkController sceneNetworkController = ctgNetworkController.GetSceneNetworkController();
 		sceneNetworkController.SaveScoreBeforeWarp();
 		stats.rigidbody.AddForce(stats.transform.forward * 10000f);
 		base.EffectOn();

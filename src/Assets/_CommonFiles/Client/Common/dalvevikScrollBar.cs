@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-public class dalvevikScrollBar {
+public class ctgScrollBar {
 	public float scrollBarMouseY;
 	private Color scrollBarColor = new Color(0.0f,0.30f,0.40f,1.0f);
 	private Color scrollBarColorOff = new Color(0.0f,0.23f,0.30f,0.50f);
@@ -17,7 +17,7 @@ public class dalvevikScrollBar {
 	private float yScale = 1;
 	private int jumpTo = -1;
 
-	public dalvevikScrollBar(bool moveDown) {
+	public ctgScrollBar(bool moveDown) {
 		this.moveDown = moveDown;
 		whiteTex = new Texture2D(1,1, TextureFormat.ARGB32,false);
 		Color clrFade = Color.white;

@@ -1,8 +1,8 @@
 using UnityEngine;
 
-public class dalvevikSlowMo : MonoBehaviour {
+public class ctgSlowMo : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
-		dalvevikGlobalVariables.SloMoObject(this.gameObject);
+		ctgGlobalVariables.SloMoObject(this.gameObject);
 	}
 }

@@ -9,19 +9,19 @@ using PowerUI;
 using PowerUI.Css;
 
 //UIBuilder handles all html and UI interactions for the ShipConsole class.
-public class dalvevikUIBuilder : MonoBehaviour
+public class ctgUIBuilder : MonoBehaviour
 {
   //set the UI Update Rate
   private const int UPDATE_RATE = 30;
 
   //game objects that control this script
-  private dalvevikGlobalVariables dalvevikGlobal;
-  private dalvevikOptions options;
-  private dalvevikChat chat;
-  private UIHelper dalvevikUIHelper;
-  private dalvevikClientController clientController;
-  private dalvevikNetworkController dalvevikNet;
-  private dalvevikSceneController sceneController;
+  private ctgGlobalVariables ctgGlobal;
+  private ctgOptions options;
+  private ctgChat chat;
+  private UIHelper ctgUIHelper;
+  private ctgClientController clientController;
+  private ctgNetworkController ctgNet;
+  private ctgSceneController sceneController;
 
   //overhead vars
   private string UIStyle = string.Empty;
@@ -171,25 +171,25 @@ public class dalvevikUIBuilder : MonoBehaviour
   private Dictionary<string, PowerUI.Element> primaryFunctionList;
   private Dictionary<string, PowerUI.Element> secondaryFunctionList;
   private Dictionary<string, string> inputState;
-  private Dictionary<string, dalvevikStats> statsList;
+  private Dictionary<string, ctgStats> statsList;
   private Dictionary<string, PowerUI.Element> labelList;
   public string currentHTML = string.Empty;
 
-  // GetSceneUIBuilder returns the UIBuilder class (dalvevikUIBuilder) 
+  // GetSceneUIBuilder returns the UIBuilder class (ctgUIBuilder) 
   // in the current scene.
-  public static dalvevikUIBuilder GetSceneUIBuilder()
+  public static ctgUIBuilder GetSceneUIBuilder()
   {
     // Get the clientScene object.
     GameObject clientScene =
-                dalvevikSceneController.GetSceneControllerGameObject();
+                ctgSceneController.GetSceneControllerGameObject();
     // check that is not null...
     if (clientScene == null)
     {
       return null;
     }
-    // get the dalvevikUIBuilder script...
-    dalvevikUIBuilder uiBuilder = clientScene.GetComponent<dalvevikUIBuilder>();
-    // return the dalvevikUIBuilder script
+    // get the ctgUIBuilder script...
+    ctgUIBuilder uiBuilder = clientScene.GetComponent<ctgUIBuilder>();
+    // return the ctgUIBuilder script
     return uiBuilder;
   }
 
@@ -237,15 +237,15 @@ public class dalvevikUIBuilder : MonoBehaviour
   // Initialize sets up the UI
   public void Initialize()
   { 
-    dalvevikServer.Logger.Log(GetType().ToString(),"Initializing UIBuilder");
+    ctgServer.Logger.Log(GetType().ToString(),"Initializing UIBuilder");
     uiSkinningEnabled = PlayerPrefs.GetInt("uiSkinningEnabled",0);
-    sceneController = dalvevikSceneController.GetSceneController();
-    dalvevikGlobal = dalvevikGlobalVariables.GetSceneGlobalVariables();
-    dalvevikUIHelper = UIHelper.GetSceneUIHelper();
-    chat = dalvevikChat.GetSceneChat();
-    options = dalvevikOptions.GetSceneOptions();
-    dalvevikNet = dalvevikNetworkController.GetSceneNetworkController();
-    clientController = dalvevikClientController.GetSceneClientController();
+    sceneController = ctgSceneController.GetSceneController();
+    ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+    ctgUIHelper = UIHelper.GetSceneUIHelper();
+    chat = ctgChat.GetSceneChat();
+    options = ctgOptions.GetSceneOptions();
+    ctgNet = ctgNetworkController.GetSceneNetworkController();
+    clientController = ctgClientController.GetSceneClientController();
 
     // grab the resources from the script...
     TextAsset UIStyleTextAsset = 
@@ -258,7 +258,7 @@ public class dalvevikUIBuilder : MonoBehaviour
     defaultHTML = UIHtmlTextAsset.text;
 
     // Pause initialization until we are in a room.
-    if (dalvevikNet.InRoom() == false)
+    if (ctgNet.InRoom() == false)
     {
       return;
     }
@@ -269,12 +269,12 @@ public class dalvevikUIBuilder : MonoBehaviour
     // start the UI...
     UI.Start();
 
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI Started");
+    ctgServer.Logger.Log(GetType().ToString(),"UI Started");
     // set the UI style.. adjust based on the user scale...
     PowerUI.Css.RoundCorner.Resolution = roundCorderResolution;
     UI.Resolution = new ResolutionInfo(1f);
     SetMargins();
-    resolution = dalvevikUIHelper.GetScale()*2f;
+    resolution = ctgUIHelper.GetScale()*2f;
     UI.Resolution = new ResolutionInfo(resolution);
     UI.TextFilterMode = FilterMode.Point;
     UI.SetRate(UPDATE_RATE);
@@ -283,12 +283,12 @@ public class dalvevikUIBuilder : MonoBehaviour
     renderer = UI.GetRenderer();
 
     // set the document..
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI SetDocument");
+    ctgServer.Logger.Log(GetType().ToString(),"UI SetDocument");
     SetDocument(UIHtml, UIStyle);
     LoadFromPrefs();
 
     // get all the elements...
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI getElements");
+    ctgServer.Logger.Log(GetType().ToString(),"UI getElements");
     divLabels = UI.document.getElementById("labels");
     divConsole = UI.document.getElementById("console");
 
@@ -397,32 +397,32 @@ public class dalvevikUIBuilder : MonoBehaviour
     functionTemplate = UI.document.getElementById("functionTemplate");
 
     //Call refresh function lists...
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI ClearLists");
+    ctgServer.Logger.Log(GetType().ToString(),"UI ClearLists");
     ClearFunctionLists();
     ClearInputState();
 
     //clear cache...
-    dalvevikGlobal.ClearCache();
+    ctgGlobal.ClearCache();
 
     //initialize lists...
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI statsList");
-    statsList = new Dictionary<string, dalvevikStats>();
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI labelList");
+    ctgServer.Logger.Log(GetType().ToString(),"UI statsList");
+    statsList = new Dictionary<string, ctgStats>();
+    ctgServer.Logger.Log(GetType().ToString(),"UI labelList");
     labelList = new Dictionary<string, Element>();
     useObjectLabelThreshold = 10;
-    if (dalvevikGlobalVariables.IsIOS() == true ||
-        dalvevikGlobalVariables.IsAndroid() == true)
+    if (ctgGlobalVariables.IsIOS() == true ||
+        ctgGlobalVariables.IsAndroid() == true)
     {
       useObjectLabelThreshold = 5;
     }
 
     //Make the elements that need to be accessed more complicated locations
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI InitScrollers");
+    ctgServer.Logger.Log(GetType().ToString(),"UI InitScrollers");
     InitScrollers(); // must be done after the scroller names parts have been added.
 
     // And we're done init'ing.
     UI.RedrawNow();
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI Init Complete");
+    ctgServer.Logger.Log(GetType().ToString(),"UI Init Complete");
   }
 
   // SwitchConsole get run after a console is switched after kill... 
@@ -430,7 +430,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   {
     ClearFunctionLists();
     ClearInputState();
-    dalvevikGlobal.ClearCache();
+    ctgGlobal.ClearCache();
   }
 
   //set Documents simple forces a reset of everything that's dynamic...
@@ -439,8 +439,8 @@ public class dalvevikUIBuilder : MonoBehaviour
     SetDocument(html, css);
     
     ClearFunctionLists();
-    dalvevikGlobal.ClearCache();
-    statsList = new Dictionary<string, dalvevikStats>();
+    ctgGlobal.ClearCache();
+    statsList = new Dictionary<string, ctgStats>();
     labelList = new Dictionary<string, Element>();
   }
   public void UpdateChatScroller(bool forceUpdate)
@@ -475,10 +475,10 @@ public class dalvevikUIBuilder : MonoBehaviour
     bool NewDataPresent = false;
 
     //get scrollbar info... 
-    int s0Height = dalvevikGlobalVariables.CheckInt(s0.style.height.Replace("px", string.Empty));
+    int s0Height = ctgGlobalVariables.CheckInt(s0.style.height.Replace("px", string.Empty));
     int s0H = s0.scrollHeight;
     //get scroller info...
-    int s1Height = dalvevikGlobalVariables.CheckInt(scroller.style.height.Replace("px", string.Empty));
+    int s1Height = ctgGlobalVariables.CheckInt(scroller.style.height.Replace("px", string.Empty));
     int s1scrollheight = scroller.scrollHeight;
     int s1innerHeight = scroller.contentHeight;
 
@@ -583,7 +583,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   }
   public void LoadFromPrefs()
   {
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI LoadFromPrefs");
+    ctgServer.Logger.Log(GetType().ToString(),"UI LoadFromPrefs");
     uiSkinningEnabled = PlayerPrefs.GetInt("uiSkinningEnabled",0);
     if (uiSkinningEnabled == 0)
     {
@@ -618,14 +618,14 @@ public class dalvevikUIBuilder : MonoBehaviour
     Element html = UI.document.html;
     if (html != null)
     {
-      html.style.left = dalvevikUIHelper.masterMarginLeft.ToString() + "fpx";
-      html.style.top = dalvevikUIHelper.masterMarginTop.ToString() + "fpx";
+      html.style.left = ctgUIHelper.masterMarginLeft.ToString() + "fpx";
+      html.style.top = ctgUIHelper.masterMarginTop.ToString() + "fpx";
       int width = Screen.width;
-      width = width - dalvevikUIHelper.masterMarginLeft;
-      width = width - dalvevikUIHelper.masterMarginRight;
+      width = width - ctgUIHelper.masterMarginLeft;
+      width = width - ctgUIHelper.masterMarginRight;
       int height = Screen.height;
-      height = height - dalvevikUIHelper.masterMarginTop;
-      height = height - dalvevikUIHelper.masterMarginBottom;
+      height = height - ctgUIHelper.masterMarginTop;
+      height = height - ctgUIHelper.masterMarginBottom;
       html.style.width = width.ToString() + "fpx";
       html.style.height = height.ToString() + "fpx";
     }
@@ -645,7 +645,7 @@ public class dalvevikUIBuilder : MonoBehaviour
       return false;
     }
     // if we don't allow object labels return true
-    if (dalvevikUIHelper.useBuilderLabels == false)
+    if (ctgUIHelper.useBuilderLabels == false)
     {
       return true;
     }
@@ -691,12 +691,12 @@ public class dalvevikUIBuilder : MonoBehaviour
       }
       catch (Exception e)
       {
-        dalvevikServer.Logger.Log(GetType().ToString(),"Cleanup had an error: " + e.Message);
+        ctgServer.Logger.Log(GetType().ToString(),"Cleanup had an error: " + e.Message);
       }
     }
 
     // immedately return if we are not using the builder...
-    if (dalvevikUIHelper.useBuilder == false)
+    if (ctgUIHelper.useBuilder == false)
     {
       return;
     }
@@ -730,7 +730,7 @@ public class dalvevikUIBuilder : MonoBehaviour
 
     foreach (string key in statsList.Keys)
     {
-      dalvevikStats stats = statsList[key];
+      ctgStats stats = statsList[key];
       if (stats == null)
       {
         continue;
@@ -746,7 +746,7 @@ public class dalvevikUIBuilder : MonoBehaviour
     {
       foreach (string key in statsList.Keys)
       {
-        dalvevikStats stats = statsList[key];
+        ctgStats stats = statsList[key];
         if (stats == null)
         {
           toRemove.Add(key);
@@ -799,7 +799,7 @@ public class dalvevikUIBuilder : MonoBehaviour
         {
           if (p != null)
           {
-            dalvevikGlobal.RemoveCache(p.value);
+            ctgGlobal.RemoveCache(p.value);
             divLabels.removeChild(p);
           }
         }
@@ -964,7 +964,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   // UIHandlerProcessor, if the UIBuilder class is found in the scene.
   public static void UIHandlerUP(UIEvent mouseEvent)
   {
-    dalvevikUIBuilder b = GetSceneUIBuilder();
+    ctgUIBuilder b = GetSceneUIBuilder();
     if (b != null)
     {
       b.UIHandlerProcessor(mouseEvent,"up");
@@ -972,7 +972,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   }
   public static void HandleChatFormSubmit(FormData formData)
   {
-    dalvevikChat c = dalvevikChat.GetSceneChat();
+    ctgChat c = ctgChat.GetSceneChat();
     if (c == null)
     {
       return;
@@ -984,7 +984,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   // UIHandlerProcessor, if the UIBuilder class is found in the scene.
   public static void UIHandler(UIEvent mouseEvent)
   {
-    dalvevikUIBuilder b = GetSceneUIBuilder();
+    ctgUIBuilder b = GetSceneUIBuilder();
     if (b != null)
     {
       b.UIHandlerProcessor(mouseEvent,"down");
@@ -1235,10 +1235,10 @@ public class dalvevikUIBuilder : MonoBehaviour
       }
       quickTickLeft = quickTick;
       string s = v.Replace("chatchannel_",string.Empty);
-      dalvevikChat c = dalvevikChat.GetSceneChat();
+      ctgChat c = ctgChat.GetSceneChat();
       if (c != null)
       {
-        c.SetCurrentChannel(dalvevikGlobalVariables.CheckInt(s));
+        c.SetCurrentChannel(ctgGlobalVariables.CheckInt(s));
       }
     }
     else if (v == "chatquickchat")
@@ -1248,7 +1248,7 @@ public class dalvevikUIBuilder : MonoBehaviour
         return;
       }
       quickTickLeft = quickTick;
-      dalvevikChat c = dalvevikChat.GetSceneChat();
+      ctgChat c = ctgChat.GetSceneChat();
       if (c != null)
       {
         c.HandleQuickChat();
@@ -1261,7 +1261,7 @@ public class dalvevikUIBuilder : MonoBehaviour
         return;
       }
       quickTickLeft = quickTick;
-      dalvevikChat c = dalvevikChat.GetSceneChat();
+      ctgChat c = ctgChat.GetSceneChat();
       if (c != null)
       {
         c.HandleVoiceComm();
@@ -1274,7 +1274,7 @@ public class dalvevikUIBuilder : MonoBehaviour
         return;
       }
       quickTickLeft = quickTick;
-      dalvevikChat c = dalvevikChat.GetSceneChat();
+      ctgChat c = ctgChat.GetSceneChat();
       if (c != null)
       {
         c.HandleChatSend();
@@ -1304,7 +1304,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   {
     foreach (string key in statsList.Keys)
     {
-      dalvevikStats stats = statsList[key];
+      ctgStats stats = statsList[key];
       if (stats == null)
       {
         continue;
@@ -1377,7 +1377,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   }
   private void ClearInputState()
   {
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI ClearInputState");
+    ctgServer.Logger.Log(GetType().ToString(),"UI ClearInputState");
     inputState = new Dictionary<string, string>();
   }
 
@@ -1385,7 +1385,7 @@ public class dalvevikUIBuilder : MonoBehaviour
   // function groups list.
   private void ClearFunctionLists()
   {
-    dalvevikServer.Logger.Log(GetType().ToString(),"UI ClearFunctionLists");
+    ctgServer.Logger.Log(GetType().ToString(),"UI ClearFunctionLists");
     primaryFunctionList = new Dictionary<string, Element>();
     secondaryFunctionList = new Dictionary<string, Element>();
     if (primaryFunctions != null)
@@ -1463,15 +1463,15 @@ public class dalvevikUIBuilder : MonoBehaviour
     SetDisplay(f, "block");
 
     string cacheKey = fkey + "_infoText";
-    string input = dalvevikUIHelper.LanguageFilter(infoText);
-    if (dalvevikGlobal.NeedsUpdate(cacheKey, input) == true)
+    string input = ctgUIHelper.LanguageFilter(infoText);
+    if (ctgGlobal.NeedsUpdate(cacheKey, input) == true)
     { 
       SetElement(FindFunctionTitle(f),input); 
     }
 
     cacheKey = fkey + "_buttonText";
-    input = dalvevikUIHelper.LanguageFilter(buttonText);
-    if (dalvevikGlobal.NeedsUpdate(cacheKey, input) == true)
+    input = ctgUIHelper.LanguageFilter(buttonText);
+    if (ctgGlobal.NeedsUpdate(cacheKey, input) == true)
     { 
       SetElement(FindFunctionButtonText(f),input); 
     }
@@ -1490,7 +1490,7 @@ public class dalvevikUIBuilder : MonoBehaviour
         SetDisplay(e0,"block");
         cacheKey = fkey + "_titleSubText";
         input = titleSubText;
-        if (dalvevikGlobal.NeedsUpdate(cacheKey, input) == true)
+        if (ctgGlobal.NeedsUpdate(cacheKey, input) == true)
         {
           e0.innerHTML = input;
         }
@@ -1522,8 +1522,8 @@ public class dalvevikUIBuilder : MonoBehaviour
       {
         SetDisplay(e1,"block");
         cacheKey = fkey + "_subText";
-        input = dalvevikUIHelper.LanguageFilter(subText);
-        if (dalvevikGlobal.NeedsUpdate(cacheKey, input) == true)
+        input = ctgUIHelper.LanguageFilter(subText);
+        if (ctgGlobal.NeedsUpdate(cacheKey, input) == true)
         {
           e1.innerHTML = input;
         }
@@ -1555,8 +1555,8 @@ public class dalvevikUIBuilder : MonoBehaviour
       {
         SetDisplay(e2,"block");
         cacheKey = fkey + "_subTextSecondary";
-        input = dalvevikUIHelper.LanguageFilter(subTextSecondary);
-        if (dalvevikGlobal.NeedsUpdate(cacheKey, input) == true)
+        input = ctgUIHelper.LanguageFilter(subTextSecondary);
+        if (ctgGlobal.NeedsUpdate(cacheKey, input) == true)
         {
           e2.innerHTML = input;
         }
@@ -1578,25 +1578,25 @@ public class dalvevikUIBuilder : MonoBehaviour
       else if (functionType == FunctionType.Default) // blue
       {
         SetClassName(e,"function functionDefault");
-        e["onmousedown"] = "dalvevikUIBuilder.UIHandler";
+        e["onmousedown"] = "ctgUIBuilder.UIHandler";
         e.value = fkey;
       }
       else if (functionType == FunctionType.Weapon) // preset checks
       {
         SetClassName(e,"function functionWeapon");
-        e["onmousedown"] = "dalvevikUIBuilder.UIHandler";
+        e["onmousedown"] = "ctgUIBuilder.UIHandler";
         e.value = fkey;
       }
       else if (functionType == FunctionType.Yellow) // preset checks
       {
         SetClassName(e,"function functionYellow");
-        e["onmousedown"] = "dalvevikUIBuilder.UIHandler";
+        e["onmousedown"] = "ctgUIBuilder.UIHandler";
         e.value = fkey;
       }
       else if (functionType == FunctionType.Red) // preset checks
       {
         SetClassName(e,"function functionRed");
-        e["onmousedown"] = "dalvevikUIBuilder.UIHandler";
+        e["onmousedown"] = "ctgUIBuilder.UIHandler";
         e.value = fkey;
       }
       else if (functionType == FunctionType.NotUsed) // orange
@@ -1654,12 +1654,12 @@ public class dalvevikUIBuilder : MonoBehaviour
       s = s + "\"";
 
       // if we have method...
-      s = s + " onmousedown" + "=\"dalvevikUIBuilder.UIHandler\"";
+      s = s + " onmousedown" + "=\"ctgUIBuilder.UIHandler\"";
         s = s + " value=\"" + key + "_sub" + row + "_" + j + "\"";
 
       s = s + ">";
 
-      s = s + dalvevikUIHelper.LanguageFilter(sb.text);
+      s = s + ctgUIHelper.LanguageFilter(sb.text);
       s = s + "</div>";
       subText = subText + s;
     }
@@ -1791,7 +1791,7 @@ public class dalvevikUIBuilder : MonoBehaviour
       e.style.display = display;
     }
   }
-  public void RemoveObejctLabel(dalvevikStats stats)
+  public void RemoveObejctLabel(ctgStats stats)
   {
     if (stats == null)
     {
@@ -1810,7 +1810,7 @@ public class dalvevikUIBuilder : MonoBehaviour
     }
     divLabels.removeChild(e);
   }
-  public void RegisterObjectLabel(dalvevikStats stats)
+  public void RegisterObjectLabel(ctgStats stats)
   {
     if (stats == null)
     {
@@ -1838,7 +1838,7 @@ public class dalvevikUIBuilder : MonoBehaviour
       string s = "objectLabel_" + key;
       PowerUI.Element e = new PowerUI.Element("<div id=\"" + s + "\" />");
       e.className = "objectLabel";
-      e["onmousedown"] = "dalvevikUIBuilder.UIHandler";
+      e["onmousedown"] = "ctgUIBuilder.UIHandler";
       e["style"] = "translate:0;";
       e.value = s;
       divLabels.AppendNewChild(e);
@@ -1848,7 +1848,7 @@ public class dalvevikUIBuilder : MonoBehaviour
     {
     }
   }
-  private void UpdateObjectLabel(dalvevikStats stats, bool forcehide)
+  private void UpdateObjectLabel(ctgStats stats, bool forcehide)
   {
     if (stats == null)
     {
@@ -1859,10 +1859,10 @@ public class dalvevikUIBuilder : MonoBehaviour
     string key = stats.localGUID.ToString();
     Element v = labelList[key];
 
-    //if it doesn't exist, display an error... likely dalvevikNetwork error...
+    //if it doesn't exist, display an error... likely ctgNetwork error...
     if (v == null)
     {
-      dalvevikServer.Logger.Log(GetType().ToString(),"Label not found!");
+      ctgServer.Logger.Log(GetType().ToString(),"Label not found!");
       return;
     }
 
@@ -1885,14 +1885,14 @@ public class dalvevikUIBuilder : MonoBehaviour
 
     string cacheKey = v.value;
     string input = stats.objectName;
-    if (dalvevikGlobal.NeedsUpdate(cacheKey, input) == true)
+    if (ctgGlobal.NeedsUpdate(cacheKey, input) == true)
     {
       v.innerHTML = input;
     }
     int x = (int)stats.labelRect.x;
     int y = (int)stats.labelRect.y;
     Vector3 uv = renderer.PixelToWorldUnit(x, y, 0f);
-    dalvevikServer.Logger.Log(GetType().ToString(),"x: " + x + " y: " + y + " renderer.PixelToWorldUnit(x,y,0) = " + uv);
+    ctgServer.Logger.Log(GetType().ToString(),"x: " + x + " y: " + y + " renderer.PixelToWorldUnit(x,y,0) = " + uv);
     PowerUI.Css.ComputedStyle cs = v.style.Computed;
     // Perform a translate... Element#1
     cs.Transform.Translate = uv;

@@ -1,18 +1,18 @@
 using UnityEngine;
 
-public class dalvevikScene
+public class ctgScene
 {
     // screen
-    public UIHelper dalvevikUIHelper;
-    public dalvevikAudioController dalvevikAudio;
-    public dalvevikNetworkController dalvevikNet;
-    public dalvevikNetworkProperties dalvevikNetProp;
-    public dalvevikGlobalVariables dalvevikGlobal;
-    public dalvevikOptions options;
-    public dalvevikVersion version;
-    public dalvevikGameService gs;
-    public dalvevikUIBuilder uiBuilder;  // main ui builder
-    public dalvevikJoystick joystick;
+    public UIHelper ctgUIHelper;
+    public ctgAudioController ctgAudio;
+    public ctgNetworkController ctgNet;
+    public ctgNetworkProperties ctgNetProp;
+    public ctgGlobalVariables ctgGlobal;
+    public ctgOptions options;
+    public ctgVersion version;
+    public ctgGameService gs;
+    public ctgUIBuilder uiBuilder;  // main ui builder
+    public ctgJoystick joystick;
 
     public bool initialized = false;
     public bool isExiting = false;
@@ -20,8 +20,8 @@ public class dalvevikScene
     public bool gameOver = false;
 
     public string nextScene = string.Empty;
-    public dalvevikTween fadeIn = new dalvevikTween();
-    public dalvevikTween fadeOut = new dalvevikTween();
+    public ctgTween fadeIn = new ctgTween();
+    public ctgTween fadeOut = new ctgTween();
 
     public float overlayAlpha = 1.0f;
     private float fadeTime = 2.0f;
@@ -36,18 +36,18 @@ public class dalvevikScene
     {
         // basics
         isExiting = false;
-        version = dalvevikVersion.GetSceneVersion();
-        dalvevikGlobal = dalvevikGlobalVariables.GetSceneGlobalVariables();
-        dalvevikGlobal.BackGroundLoad();
-        options = dalvevikOptions.GetSceneOptions();
+        version = ctgVersion.GetSceneVersion();
+        ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+        ctgGlobal.BackGroundLoad();
+        options = ctgOptions.GetSceneOptions();
         options.leaveRoom = false;
-        dalvevikAudio = dalvevikAudioController.GetSceneAudioController();
-        dalvevikUIHelper = UIHelper.GetSceneUIHelper();
-        dalvevikNet = dalvevikNetworkController.GetSceneNetworkController();
-        dalvevikNetProp = dalvevikNetworkProperties.GetSceneNetworkProperties();
-        gs = dalvevikGameService.GetSceneGameService();
-        uiBuilder = dalvevikUIBuilder.GetSceneUIBuilder();
-        joystick = dalvevikJoystick.GetSceneJoyStick();
+        ctgAudio = ctgAudioController.GetSceneAudioController();
+        ctgUIHelper = UIHelper.GetSceneUIHelper();
+        ctgNet = ctgNetworkController.GetSceneNetworkController();
+        ctgNetProp = ctgNetworkProperties.GetSceneNetworkProperties();
+        gs = ctgGameService.GetSceneGameService();
+        uiBuilder = ctgUIBuilder.GetSceneUIBuilder();
+        joystick = ctgJoystick.GetSceneJoyStick();
 
         // remove debris lying around from last game
         RemoveStaleObject();
@@ -99,7 +99,7 @@ public class dalvevikScene
         if (!(overlayAlpha == 0)) {
             int oldGUIDepth = GUI.depth;
             GUI.depth = -2;
-            dalvevikUIHelper.BlackOut(overlayAlpha);
+            ctgUIHelper.BlackOut(overlayAlpha);
             GUI.depth = oldGUIDepth;
         }
     }

@@ -1,20 +1,20 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public class dalvevikSceneController : MonoBehaviour {
+public class ctgSceneController : MonoBehaviour {
 
     public static bool bannerOnBotton = false;
 
     private string currentSceneName = string.Empty;
-    private dalvevikScene currentScene = null;
-    private dalvevikGlobalVariables dalvevikGlobal = null;
-    private dalvevikGameService gs = null;
-    private dalvevikUniverse universe = null;
-    private UIHelper dalvevikUIHelper = null;
+    private ctgScene currentScene = null;
+    private ctgGlobalVariables ctgGlobal = null;
+    private ctgGameService gs = null;
+    private ctgUniverse universe = null;
+    private UIHelper ctgUIHelper = null;
     private bool showMobileAds = false;
 
     public string firstScene = "startup";
-    private dalvevikScene lastScene = null;
+    private ctgScene lastScene = null;
 
     private bool loadingScene = false;
     private bool loadedAssets = false;
@@ -47,7 +47,7 @@ public class dalvevikSceneController : MonoBehaviour {
     {
         return GetSceneController().gameObject;
     }
-    public static dalvevikSceneController GetSceneController()
+    public static ctgSceneController GetSceneController()
     {
         GameObject sceneController = GameObject.Find("SceneController");
         
@@ -55,9 +55,9 @@ public class dalvevikSceneController : MonoBehaviour {
             sceneController = GameObject.Find("SceneController(Clone)");
         
         if (sceneController == null)
-            sceneController = (GameObject)Instantiate(Resources.Load(dalvevikGlobalVariables.resourceSceneController));
+            sceneController = (GameObject)Instantiate(Resources.Load(ctgGlobalVariables.resourceSceneController));
         
-        return sceneController.GetComponent<dalvevikSceneController>();
+        return sceneController.GetComponent<ctgSceneController>();
     }
 
     void Awake()
@@ -66,25 +66,25 @@ public class dalvevikSceneController : MonoBehaviour {
     }
     void Start()
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), "Start()");
+        ctgServer.Logger.Log(GetType().ToString(), "Start()");
 
-        universe = GetComponent<dalvevikUniverse>();
+        universe = GetComponent<ctgUniverse>();
 
-        dalvevikUIHelper = UIHelper.GetSceneUIHelper();
-        dalvevikGlobal = dalvevikGlobalVariables.GetSceneGlobalVariables();
-        gs = dalvevikGameService.GetSceneGameService();
+        ctgUIHelper = UIHelper.GetSceneUIHelper();
+        ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+        gs = ctgGameService.GetSceneGameService();
         gs.AutoLogin();
         
         bool mainScreenMode = true;
-        if(dalvevikGlobalVariables.IsMobileDevice() && mainScreenMode)
+        if(ctgGlobalVariables.IsMobileDevice() && mainScreenMode)
             firstScene = "mainMenu";
 
-        dalvevikServer.Logger.Log(GetType().ToString(), "Start() Complete");
+        ctgServer.Logger.Log(GetType().ToString(), "Start() Complete");
     }
     #endregion Creation
     public void LoadFirstScene()
     {
-        dalvevikServer.Logger.Log(GetType().ToString(), "LoadFirstScene: " + firstScene);
+        ctgServer.Logger.Log(GetType().ToString(), "LoadFirstScene: " + firstScene);
         LoadScene(firstScene);
     }
     private void LoadScene(string sceneName)
@@ -94,18 +94,18 @@ public class dalvevikSceneController : MonoBehaviour {
         if(currentScene != null)
             currentScene.ShutDown();
 
-        dalvevikServer.Logger.Log(GetType().ToString(), "LoadScene: " + sceneName);
+        ctgServer.Logger.Log(GetType().ToString(), "LoadScene: " + sceneName);
         
         // load new scene
         if (sceneName == "mainMenu")
         {
-            currentScene = new dalvevikMainMenu();
+            currentScene = new ctgMainMenu();
             ClearLeftOvers();
         }
         else if (sceneName == "gamePlay")
-            currentScene = new dalvevikGamePlay();
+            currentScene = new ctgGamePlay();
         else if (sceneName == "score")
-            currentScene = new dalvevikScore();
+            currentScene = new ctgScore();
         else {
             currentScene = null;
             loadingScene = false;
@@ -124,7 +124,7 @@ public class dalvevikSceneController : MonoBehaviour {
     }
     public void SetGameOver(string finalGameStatus)
     {
-        dalvevikGlobal.Set("finalGameStatus", finalGameStatus);
+        ctgGlobal.Set("finalGameStatus", finalGameStatus);
         if (currentScene == null)
             return;
         currentScene.gameOver = true;
@@ -150,9 +150,9 @@ public class dalvevikSceneController : MonoBehaviour {
             if (Application.CanStreamedLevelBeLoaded("Assets"))
             {
                 loadedAssets = true;
-                dalvevikServer.Logger.Log(GetType().ToString(), "LoadLevelAdditiveAsync Assets Calling...");
+                ctgServer.Logger.Log(GetType().ToString(), "LoadLevelAdditiveAsync Assets Calling...");
                 Application.LoadLevelAdditiveAsync("Assets");
-                dalvevikServer.Logger.Log(GetType().ToString(), "LoadLevelAdditiveAsync Assets Called");
+                ctgServer.Logger.Log(GetType().ToString(), "LoadLevelAdditiveAsync Assets Called");
             }
         }
 
@@ -175,7 +175,7 @@ public class dalvevikSceneController : MonoBehaviour {
     public void ResetShipType(string s)
     {
         if (currentSceneName == "gamePlay")
-            ((dalvevikGamePlay)currentScene).ResetShipType(s);
+            ((ctgGamePlay)currentScene).ResetShipType(s);
     }
     void OnApplicationPause(bool pause)
     {
@@ -184,19 +184,19 @@ public class dalvevikSceneController : MonoBehaviour {
     {
         if (loadingScene)
         {
-            dalvevikUIHelper.BlackOut(1f);
+            ctgUIHelper.BlackOut(1f);
             return;
         }
 
         if (currentScene == null)
         {
-            dalvevikUIHelper.BlackOut(1f);
+            ctgUIHelper.BlackOut(1f);
             return;
         }
 
         if (!currentScene.isReady)
         {
-            dalvevikUIHelper.BlackOut(1f);
+            ctgUIHelper.BlackOut(1f);
             return;
         }
 
@@ -310,7 +310,7 @@ public class dalvevikSceneController : MonoBehaviour {
 
             if (hasObject && !allObjectsInScene.ContainsKey(go.name))
             {
-                dalvevikServer.Logger.Log(GetType().ToString(), "Adding: " + go.name);
+                ctgServer.Logger.Log(GetType().ToString(), "Adding: " + go.name);
                 allObjectsInScene.Add(go.name, go);
             }
         }

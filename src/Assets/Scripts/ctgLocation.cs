@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.XPath;
 using System.Collections.Generic;
-using SampleClassLibrary;
 
 public class ctgLocation
 {

@@ -38,6 +38,7 @@ public class ctgEngine : ctgShipComponent {
     float updateEffectsTime = 2.0f;
 
     public bool engineTest;
+    public float networkActualThrustPercentage;
 
     void ToggleEffects(bool active) {
         if (leftEngineEffectEmitter != null) {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
-using SimpleJSON;
 using System;
 
 public partial class ctgMainMenu : ctgScene

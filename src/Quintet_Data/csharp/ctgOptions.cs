@@ -1,9 +1,5 @@
 using UnityEngine;
-using UnityEngine.UI;
-using UnityExtension;
-using SampleClassLibraryMST;
 
-using CTG_HardwareMessageLogic_Quintet;
 
 public partial class ctgOptions : MonoBehaviour {
 

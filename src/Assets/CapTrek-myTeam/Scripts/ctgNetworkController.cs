@@ -8,7 +8,7 @@ public class ctgNetworkController : MonoBehaviour
     string[] propertyList = new string[]{"gameType","playerList","teamList","roomState","customJSON","customJSONSize"};
 
     public static int defaultNetworkSystem = 1;
-    public enum NetworkSystem { Offline = 0, Internet = 1, LAN = 2 };
+    public enum NetworkSystem { Offline = 0, Internet = 1, LAN = 2, NotInitialized, Practice, Manual, Room, None };
     public NetworkSystem networkSystem = NetworkSystem.Internet;
 
     public enum StatusCode { Error = -1, NotConnected = 0, Connected = 1, ReadyToGo = 2 }

@@ -2,12 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 public partial class ctgOptions : MonoBehaviour 
 {
     public enum ConsoleListType
     {
+        ALL,
         Missions,
         BuiltIn,
         Yours,

@@ -35,7 +35,7 @@ public partial class ctgMainMenu : ctgScene {
 
 				GUILayout.FlexibleSpace();
 
-				if (ctgNet.networkSystem == NetworkSystem.Offline) {
+				if (ctgNet.networkSystem == ctgNetworkController.NetworkSystem.Offline) {
 
 					ctgUIHelper.GUILayoutLabel("<color=#666666>Network Status:</color> <color=#ff0000>Offline Mode!</color>", ctgUIHelper.smallText);
 
@@ -1409,6 +1409,7 @@ public partial class ctgMainMenu : ctgScene {
 
 
 
+		int thisBtn;
 		GUILayout.BeginVertical();
 		{
 
@@ -1416,7 +1417,7 @@ public partial class ctgMainMenu : ctgScene {
 			gameTotalRowsDisplayed = 0;
 
 
-			int thisBtn = -1;
+			thisBtn = -1;
 
 
 			GUIStyle btn = ctgUIHelper.textButton;

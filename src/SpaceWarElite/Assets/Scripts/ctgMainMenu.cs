@@ -1,11 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using SWXmlParser;
-using ctg;
-using ctgClient;
-using ctgCommon;
-using ctgClientCommon;
 
 public partial class ctgMainMenu : ctgScene
 {

@@ -1,9 +1,5 @@
 using System;
 using UnityEngine;
-using AssemblyCSharp;
-using UnityExtender;
-using SampleClassLibrary;
-using UnityEngine.UI;
 
 public partial class ctgMainMenu : ctgScene {
 

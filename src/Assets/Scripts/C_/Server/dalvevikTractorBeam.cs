@@ -152,12 +152,7 @@ public class ctgTractorBeam : ctgShipComponent
 		Vector3 position2 = objectInterface.transform.position;
 		Vector3 a = position2 - position;
 		Vector3 vector = this.force * this.Effeciency() * this.engBoostStrength * this.exBoostStrength * this.configStrength * a.normalized * this.polarity / num;
-		objectInterface.SendData("r", "v", new object[]
-		{
-			vector.x,
-			vector.y,
-			vector.z
-		});
+		objectInterface.SendData("r", "v", vector.x, vector.y, vector.z);
 	}
 
 	public override void EffectOn()

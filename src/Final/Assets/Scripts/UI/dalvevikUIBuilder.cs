@@ -3,8 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using PowerUI;
 using PowerUI.Css;
 
@@ -1335,7 +1333,7 @@ public class ctgUIBuilder : MonoBehaviour
   {
     inputState[key] = string.Empty;
   }
-  public bool InputDown(string key, bool flushIfTrue)
+  public bool InputDown(string key, bool flushIfTrue = true)
   {
     if (inputState == null)
     {
@@ -1431,8 +1429,8 @@ public class ctgUIBuilder : MonoBehaviour
                               string buttonText,
                               string titleSubText,
                               string subText, List<SubButton> subButtonList,
-                              string subTextSecondary,
-                              List<SubButton> subButtonListSecondary)
+                              string subTextSecondary = "",
+                              List<SubButton> subButtonListSecondary = null)
   {
     string fkey = "functionID_" + functionID;
 

@@ -903,5 +903,219 @@ public partial class ctgMainMenu : ctgScene {
 
 		GUILayout.EndArea();
 	}
+
+	// the stations a ship in the room list can be joined at
+	private string[] roomConsoles = new string[] {
+		"helm",
+		"tactical",
+		"engineering",
+		"science",
+		"viewscreen"
+	};
+
+	// clickedJoin: asks the ship's password if it has one, then joins its room
+	void HandleClickedJoin(Rect containerRect) {
+		if (ctgGlobal.Get("hashedPassword") == String.Empty || tempPasswordStatus == 1) {
+			JoinRoom(ctgGlobal.Get("roomName"));
+			return;
+		}
+
+		ctgTeam team = FindTeamSomewhere(ctgGlobal.Get("teamName"));
+		if (team == null) {
+			clickedJoin = false;
+			return;
+		}
+
+		GUILayout.Space(60*yScale);
+		ctgUIHelper.GUILayoutLabel("Password to join " + team.teamName + "?", ctgUIHelper.normalTextCentered);
+		if (tempPasswordStatus == 2) {
+			ctgUIHelper.GUILayoutLabel("<color=#ff0000>Wrong password</color>", ctgUIHelper.smallTextCentered);
+		}
+		GUILayout.Space(20*yScale);
+
+		GUILayout.BeginHorizontal();
+		GUILayout.FlexibleSpace();
+		if (ctgGlobal.isOuya) {
+			tempPassword = ButtonTextField(tempPassword, "btnTxtTempPassword", btnTempPasswordList[btnTempPasswordListIndex], true, containerRect);
+		} else {
+			tempPassword = TextField(tempPassword, ctgUIHelper.largeTextField, 500*xScale, containerRect, "txtTempPassword", true);
+		}
+		GUILayout.FlexibleSpace();
+		GUILayout.EndHorizontal();
+
+		GUILayout.Space(40*yScale);
+
+		GUILayout.BeginHorizontal();
+		GUILayout.FlexibleSpace();
+		bool padClick = btnTempPasswordList[btnTempPasswordListIndex] == "btnTxtTempPasswordCancel" && joystick.AButtonPressed();
+		GUI.SetNextControlName("btnTxtTempPasswordCancel");
+		if (ctgUIHelper.RedButton("Cancel", ctgUIHelper.smallButtonOff, true, containerRect) || padClick || joystick.BButtonPressed()) {
+			PlayButtonSelect();
+			clickedJoin = false;
+			tempPasswordStatus = 0;
+			tempPassword = String.Empty;
+		}
+		GUILayout.Space(40*xScale);
+		padClick = btnTempPasswordList[btnTempPasswordListIndex] == "btnTxtTempPasswordOK" && joystick.AButtonPressed();
+		GUI.SetNextControlName("btnTxtTempPasswordOK");
+		if (ctgUIHelper.GreenButton("Join", ctgUIHelper.smallButtonOff, true, containerRect) || padClick) {
+			PlayButtonSelect();
+			if (team.CheckPassword(tempPassword)) {
+				tempPasswordStatus = 1;
+			} else {
+				tempPasswordStatus = 2;
+			}
+			tempPassword = String.Empty;
+		}
+		GUILayout.FlexibleSpace();
+		GUILayout.EndHorizontal();
+
+		btnTempPasswordListIndex = ctgUIHelper.HandleJoystick(btnTempPasswordListIndex, btnTempPasswordList);
+	}
+
+	// the ships of this version's rooms that pass the filters and have a station open, with a button for each open station
+	void DrawRoomList(Rect containerRect, bool fitsWide) {
+		totalRowsDisplayed = 0;
+		scrollViewHeight = containerRect.height - 560*yScale;
+		roomScrollRowsThatFit = (int)(scrollViewHeight / (roomScrollItemHeight*yScale));
+
+		if (clickedJoin) {
+			if (webAPIOverTimeLeft <= 0f && gs.errorPending == String.Empty) {
+				HandleClickedJoin(containerRect);
+			}
+			return;
+		}
+
+		GUILayout.Space(18*yScale);
+
+		roomListScrollBar.listScroll = GUILayout.BeginScrollView(roomListScrollBar.listScroll, false, false, GUIStyle.none, GUIStyle.none, GUILayout.Width(containerRect.width - 60*xScale), GUILayout.Height(scrollViewHeight));
+
+		if (roomList != null) {
+			foreach (RoomInfo room in roomList) {
+				if (room == null) continue;
+				if (!room.name.StartsWith(version.RoomPrefix())) continue;
+
+				ctgTeam[] teams = ctgTeam.FromTeamList(ctgNetProp.GetRoomProperty(room, "teamList"));
+				if (teams == null) continue;
+
+				ctgGameType gametype = ctgGlobal.GetGameType(ctgNetProp.GetRoomProperty(room, "gameType"));
+
+				foreach (ctgTeam team in teams) {
+					if (team.captain == String.Empty) continue;
+					if (team.shipStatus == "warpin" || team.shipStatus == "warpout") continue;
+					if (ctgGlobal.passwordFilter == "P" && team.hashedPassword == String.Empty) continue;
+					if (ctgGlobal.passwordFilter == "NOP" && team.hashedPassword != String.Empty) continue;
+					if (ctgGlobal.friendFilter == "F" && !TeamHasFriend(team)) continue;
+					if (ctgGlobal.friendFilter == "NOF" && TeamHasFriend(team)) continue;
+
+					bool consoleFound = false;
+					foreach (string console in roomConsoles) {
+						if (console.StartsWith(ctgGlobal.consoleFilter.ToLower()) && ConsoleOpen(team, console)) consoleFound = true;
+					}
+					if (!consoleFound) continue;
+
+					totalRowsDisplayed++;
+
+					string shipLabel = team.teamName;
+					if (team.hashedPassword != String.Empty) shipLabel += " <color=#666666>(password)</color>";
+
+					GUILayout.BeginHorizontal(GUILayout.Height(roomScrollItemHeight*yScale));
+					ctgUIHelper.GUILayoutLabel(shipLabel, ctgUIHelper.normalText, GUILayout.Width(480*xScale));
+					ctgUIHelper.GUILayoutLabel("<color=" + UIHelper.GetWordColor(team.shipType) + ">" + team.shipType + "</color>", ctgUIHelper.smallText, GUILayout.Width(240*xScale));
+					if (fitsWide && gametype != null) {
+						ctgUIHelper.GUILayoutLabel("<color=#666666>" + ctgUIHelper.LanguageFilter(gametype.gameName) + "</color>", ctgUIHelper.smallText, GUILayout.Width(360*xScale));
+					}
+					GUILayout.FlexibleSpace();
+					foreach (string console in roomConsoles) {
+						if (!ConsoleOpen(team, console)) continue;
+						if (ctgUIHelper.Button(ctgGlobalVariables.UpperCaseFirstLetter(console), ctgUIHelper.superSmallButtonOff, UIHelper.HexToColor(UIHelper.GetConsoleColor(console)), false, containerRect)) {
+							JoinShip(room, team, console);
+						}
+						GUILayout.Space(10*xScale);
+					}
+					GUILayout.EndHorizontal();
+				}
+			}
+		}
+
+		if (totalRowsDisplayed == 0) {
+			ctgUIHelper.GUILayoutLabel("<color=#666666>There are no ships to join right now.</color>", ctgUIHelper.normalText);
+		}
+
+		GUILayout.EndScrollView();
+	}
+
+	// whether a ship type has a console: its config's console list, which the ship's ctgInterface gets, else the ship itself
+	bool HasConsole(string shipType, string console) {
+		ctgConfig config = GetConfig(shipType);
+		if (config != null && config.consoleList != String.Empty) {
+			return config.consoleList.Contains(console.ToLower());
+		}
+
+		GameObject ship = (GameObject)Resources.Load(ctgGlobalVariables.ResourceFolder(shipType) + shipType);
+		if (ship == null) return false;
+		return ShipConsole.HasConsole(ship.GetComponent<ctgInterface>(), console);
+	}
+
+	// "/join <ship name> [console]" from the chat: joins that ship from the menu, at the viewscreen unless a console is named
+	public void ProcessCommand(string s) {
+		string[] parts = s.Split(new char[] {' '}, StringSplitOptions.RemoveEmptyEntries);
+		if (parts.Length < 2 || parts[0].ToLower() != "/join" || roomList == null) return;
+
+		string console = "viewscreen";
+		int nameParts = parts.Length - 1;
+		if (parts.Length > 2 && Array.IndexOf(roomConsoles, parts[parts.Length - 1].ToLower()) >= 0) {
+			console = parts[parts.Length - 1].ToLower();
+			nameParts--;
+		}
+		string shipName = String.Join(" ", parts, 1, nameParts);
+
+		foreach (RoomInfo room in roomList) {
+			if (room == null) continue;
+			if (!room.name.StartsWith(version.RoomPrefix())) continue;
+
+			ctgTeam team = ctgTeam.FindTeam(ctgNetProp.GetRoomProperty(room, "teamList"), shipName);
+			if (team != null && ConsoleOpen(team, console)) {
+				JoinShip(room, team, console);
+				return;
+			}
+		}
+		chat.AddLogMessage("No open " + console + " on a ship named " + shipName);
+	}
+
+	// a station one can join: free, not locked, and on the ship (every ship but a Solo or an escape pod has viewscreens), as in FindDeviceID
+	bool ConsoleOpen(ctgTeam team, string console) {
+		if (team.AtConsole(console) != String.Empty || team.IsConsoleLocked(console)) return false;
+		if (team.shipType.EndsWith("-Solo") || team.shipType.EndsWith("-EscapePod")) return false;
+		if (console == "viewscreen" || console == "backviewscreen") return true;
+		return HasConsole(team.shipType, console);
+	}
+
+	// the room list's and "/join"'s join: the checks FindDeviceID makes, then DoJoining
+	void JoinShip(RoomInfo room, ctgTeam team, string console) {
+		if (team.HasPlayer(ctgNetworkController.GetPlayerName())) {
+			showNameInUse = true;
+			return;
+		}
+
+		string gameTypeName = ctgNetProp.GetRoomProperty(room, "gameType");
+		int jsonSize = ctgNetProp.GetRoomPropertyAsInt(room, "customJSONSize");
+		ctgGameType gametype = ctgGlobal.GetGameType(gameTypeName);
+		if (jsonSize != 0) {
+			gametype = GetDecompressedCustomGameType(room, gameTypeName, jsonSize);
+		}
+		if (gametype == null) return;
+
+		PlayButtonPress();
+		if (gametype.requiresUpgrade && !IsUpgraded()) {
+			showNeedsUpgrade = true;
+		} else if (!ctgGlobal.HasScenario(gametype.id)) {
+			showNoScenario = true;
+		} else if (gametype.requiresAccount && gs.isGuest) {
+			showNeedsAccount = true;
+		} else {
+			DoJoining(console, team.teamName, gametype, room.name, team.shipType, team.hashedPassword);
+		}
+	}
 	#endregion
 }

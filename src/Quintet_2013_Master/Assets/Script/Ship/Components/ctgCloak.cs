@@ -4,7 +4,8 @@ public class ctgCloak : ctgShipComponent {
 	
 	public enum CloakType {
 		Cloak,
-		Phase
+		Phase,
+		Invisible
 	}
 	
 	public CloakType cloakType;

@@ -14,7 +14,8 @@ public class ctgChat : MonoBehaviour
 		Fleet=2,
 		Team=3,
 		Local=4,
-		Ship=5		
+		Ship=5,
+		Game=6
 	}
 
 	private ctgAudioController ctgAudio;
@@ -1794,18 +1795,18 @@ public class ctgChat : MonoBehaviour
 
 			if (c != null)
 			{
-				ctgCamera s=c.GetComponent<ctgCamera>();
+				ctgCamera cam=c.GetComponent<ctgCamera>();
 
-				if (s != null)
+				if (cam != null)
 				{
 					if (parts.Length > 1)
 					{
-						s.posSpeed=ctgGlobalVariables.CheckFloat(parts[1]);
+						cam.posSpeed=ctgGlobalVariables.CheckFloat(parts[1]);
 					}
 
 					if (parts.Length > 2)
 					{
-						s.rotSpeed=ctgGlobalVariables.CheckFloat(parts[2]);
+						cam.rotSpeed=ctgGlobalVariables.CheckFloat(parts[2]);
 					}
 				}
 			}

@@ -62,7 +62,8 @@ public class ctgWeapon : ctgShipComponent {
   public enum LockStatus {
     None,
     AttemptingLock,
-    Locked
+    Locked,
+    NoLock
   }
 
   public enum WeaponType {

@@ -1,0 +1,119 @@
+// The host's part of Quintet: builds the levels the Unity player would load, then runs the steps given on the command line.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Play {
+
+	public const string startupLevel = "Startup";
+
+	// Registers the game's three levels and loads the first one, as the player does at launch.
+	public static void BuildScenes () {
+		EngineHost.AddLevel(startupLevel, BuildStartup);
+		EngineHost.AddLevel("Menu", BuildMenu);
+		EngineHost.AddLevel("Assets", BuildAssets);
+		EngineHost.LoadLevel(startupLevel);
+	}
+
+	// Level 0: what ctgStartup and the classes it calls find by name.
+	static void BuildStartup () {
+		Place(ctgGlobalVariables.resourceUIController, "UIController");
+		new GameObject("Camera").AddComponent<Camera>();
+		new GameObject("Startup").AddComponent<ctgStartup>();
+	}
+
+	// Streamed by ctgStartup: the main camera, and the kickstart that opens the first scene of ctgSceneController.
+	static void BuildMenu () {
+		GameObject mainCamera = new GameObject("Main Camera");
+		mainCamera.tag = "MainCamera";
+		mainCamera.AddComponent<Camera>();
+		new GameObject("SceneKickstart").AddComponent<ctgSceneKickstart>();
+	}
+
+	// Streamed by ctgSceneController: the scene objects that the scenes find by name.
+	static void BuildAssets () {
+		Place(ctgGlobalVariables.resourceRadar, "_radar");
+		new GameObject("_Sampler").AddComponent<ctgSampler>();
+		new GameObject("DirectionalLight").AddComponent<Light>().type = LightType.Directional;
+		new GameObject("DefaultSpawningPointContainer");
+		new GameObject("_spaceScene");
+		ctgAssets music = new GameObject("Music").AddComponent<ctgAssets>();
+		music.musicTheme = Clip("Music/Theme");
+		music.musicGamePlay = Clip("Music/GamePlay");
+		music.musicWin = Clip("Music/Win");
+		music.musicLose = Clip("Music/Lose");
+		music.musicWinShort = Clip("Music/WinShort");
+		music.musicLoseShort = Clip("Music/LoseShort");
+		GameObject spaceCamera = new GameObject("_spaceCamera");
+		spaceCamera.AddComponent<Camera>();
+		spaceCamera.AddComponent<ctgSpaceCamera>();
+	}
+
+	// A prefab placed in a level keeps the name it has there.
+	static GameObject Place (string resource, string name) {
+		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(resource));
+		go.name = name;
+		return go;
+	}
+
+	static AudioClip Clip (string path) {
+		return (AudioClip)Resources.Load(path, typeof(AudioClip));
+	}
+
+	public static int Main (string[] args) {
+		if (args.Length == 0) {
+			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE)");
+			return 1;
+		}
+		TextWriter stdout = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		int frame = 0;
+		try {
+			BuildScenes();
+			for (int i = 0; i < args.Length; i++) {
+				string step = args[i];
+				if (step == "frames" && i + 1 < args.Length) {
+					int n = int.Parse(args[++i]);
+					EngineHost.Frame(n);
+					frame += n;
+					stdout.WriteLine("--- frame " + frame + " ---");
+					foreach (string line in EngineHost.Drawn) {
+						stdout.WriteLine(line);
+					}
+					Flush(log, stdout);
+				}
+				else if (step == "click" && i + 1 < args.Length) {
+					EngineHost.Click(args[++i]);
+				}
+				else if (step == "type" && i + 2 < args.Length) {
+					EngineHost.Type(args[i + 1], args[i + 2]);
+					i += 2;
+				}
+				else if (step == "key" && i + 1 < args.Length) {
+					EngineHost.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[++i], true));
+				}
+				else {
+					Console.Error.WriteLine("unknown step: " + step);
+					return 1;
+				}
+			}
+		}
+		finally {
+			Flush(log, stdout);
+			Console.SetOut(stdout);
+		}
+		return 0;
+	}
+
+	// Prints what the game logged since the last print.
+	static void Flush (StringWriter log, TextWriter stdout) {
+		string text = log.ToString();
+		if (text == string.Empty) {
+			return;
+		}
+		stdout.WriteLine("--- log ---");
+		stdout.Write(text);
+		log.GetStringBuilder().Clear();
+	}
+}

@@ -1,0 +1,40 @@
+using UnityEngine;
+
+// A mine: holds its place and detonates ("a|a|a": splash damage and death) when an enemy
+// comes into the range of its ctgProximityDetector.
+public class ctgAIMine : ctgAI {
+	private bool detonated;
+
+	protected override void Act() {
+		Steer(Vector3.zero, 0f);
+	}
+
+	public void EnteredProximity(GameObject go, ctgStats theirStats, ctgInterface theirInterface) {
+		Detonate(go, theirInterface);
+	}
+
+	public void StayedInProximity(GameObject go, ctgStats theirStats, ctgInterface theirInterface) {
+		Detonate(go, theirInterface);
+	}
+
+	void Detonate(GameObject go, ctgInterface theirInterface) {
+		if (detonated) {
+			return;
+		}
+		if (!initialized) {
+			Initialize();
+		}
+		if (state == State.Ignore) {
+			return;
+		}
+		if (IgnoreTarget(ctgNetProp, null, gameObject, stats, targetInterface, ignorePrefix, go)) {
+			return;
+		}
+		if (!ctgGlobalVariables.EffectEnemy(targetInterface, theirInterface)) {
+			return;
+		}
+		detonated = true;
+		targetObject = go;
+		targetInterface.SendData("a|a|a");
+	}
+}

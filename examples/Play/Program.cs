@@ -62,7 +62,7 @@ public static class Play {
 
 	public static int Main (string[] args) {
 		if (args.Length == 0) {
-			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE)");
+			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | screen W H)");
 			return 1;
 		}
 		TextWriter stdout = Console.Out;
@@ -88,6 +88,10 @@ public static class Play {
 				}
 				else if (step == "type" && i + 2 < args.Length) {
 					EngineHost.Type(args[i + 1], args[i + 2]);
+					i += 2;
+				}
+				else if (step == "screen" && i + 2 < args.Length) {
+					Screen.SetResolution(int.Parse(args[i + 1]), int.Parse(args[i + 2]), false);
 					i += 2;
 				}
 				else if (step == "key" && i + 1 < args.Length) {

@@ -356,7 +356,7 @@ public class ctgAI : MonoBehaviour {
 		return ShipConsole.DoubleCheckCloak(targetInterface.GetObjectName(), iface.IsCloaked(), iface);
 	}
 
-	// the tags this AI hunts: its own list, or when it has none the other side (an ally the enemy AI)
+	// the tags this AI hunts: its own list, or without one the other side (the players; for an ally the enemy AI)
 	string HuntedTags() {
 		if (findByTag != string.Empty) {
 			return findByTag;
@@ -368,13 +368,32 @@ public class ctgAI : MonoBehaviour {
 	}
 
 	// fire from one of its own kind (a stray beam) is not returned
-	bool IsHunted(string tag) {
+	protected bool IsHunted(string tag) {
 		foreach (string t in HuntedTags().Split('|')) {
 			if (t.Trim() == tag) {
 				return true;
 			}
 		}
 		return false;
+	}
+
+	// for what a ship lays (a mine, a jammer): something it hunts that its maker may fight
+	protected bool IsEnemy(GameObject go) {
+		if (go == null || go == gameObject || !IsHunted(go.tag)) {
+			return false;
+		}
+		GameObject judge = gameObject;
+		ctgStats judgeStats = stats;
+		ctgInterface judgeInterface = targetInterface;
+		if (targetInterface.createdByTeam != string.Empty) {
+			GameObject creator = ctgInterface.FindByObjectID(targetInterface.createdByTeam);
+			if (creator != null) {
+				judge = creator;
+				judgeStats = creator.GetComponent<ctgStats>();
+				judgeInterface = creator.GetComponent<ctgInterface>();
+			}
+		}
+		return !IgnoreTarget(ctgNetProp, null, judge, judgeStats, judgeInterface, ignorePrefix, go);
 	}
 
 	// the named target if it can be had, otherwise the closest of the tagged objects

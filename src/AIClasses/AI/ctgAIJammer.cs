@@ -24,10 +24,7 @@ public class ctgAIJammer : ctgAI {
 		if (state == State.Ignore) {
 			return;
 		}
-		if (IgnoreTarget(ctgNetProp, null, gameObject, stats, targetInterface, ignorePrefix, go)) {
-			return;
-		}
-		if (!ctgGlobalVariables.EffectEnemy(targetInterface, theirInterface)) {
+		if (!IsEnemy(go)) {
 			return;
 		}
 		ctgWeapon[] weapons = theirInterface.GetWeapons();

@@ -27,10 +27,7 @@ public class ctgAIMine : ctgAI {
 		if (state == State.Ignore) {
 			return;
 		}
-		if (IgnoreTarget(ctgNetProp, null, gameObject, stats, targetInterface, ignorePrefix, go)) {
-			return;
-		}
-		if (!ctgGlobalVariables.EffectEnemy(targetInterface, theirInterface)) {
+		if (!IsEnemy(go)) {
 			return;
 		}
 		detonated = true;

@@ -1127,6 +1127,7 @@ public partial class ctgMainMenu : ctgScene
 		}
 
 		DrawTopOfScreen();
+		DrawFooter();
 		
 		if (Overlay() == false)
 		{

@@ -1,0 +1,92 @@
+using UnityEngine;
+using Xunit;
+
+// The program's start, as examples/Play runs it: startup level, then the streamed Menu level and the main menu.
+public class StartTests {
+
+	static void Boot () {
+		EngineHost.Reset();
+		PhotonNetwork.Disconnect();
+		Play.BuildScenes();
+	}
+
+	static void Step (string click, int frames) {
+		EngineHost.Click(click);
+		EngineHost.Frame(frames);
+	}
+
+	[Fact]
+	public void StartupScreenHandsOverToTheMainMenu () {
+		Boot();
+		EngineHost.Frame(1);
+		Assert.Contains("Label: Initializing...", EngineHost.Drawn);
+		Assert.NotNull(Object.FindObjectOfType(typeof(ctgStartup)));
+
+		EngineHost.Frame(200);
+
+		Assert.Null(Object.FindObjectOfType(typeof(ctgStartup)));
+		Assert.NotNull(Camera.main);
+		Assert.DoesNotContain("Label: Initializing...", EngineHost.Drawn);
+		// The main menu's first screen: the maker's web service is not here, and it says so.
+		Assert.Contains(EngineHost.Drawn, line => line.StartsWith("Label: Error connecting to Quintet server."));
+	}
+
+	[Fact]
+	public void MainMenuShowsHeaderFooterAndButtons () {
+		Boot();
+		EngineHost.Frame(200);
+		Step("OK", 30);
+
+		Assert.Contains("Label: Quintet : 16.1 ", EngineHost.Drawn);
+		Assert.Contains("Label: Your Version: 16.1", EngineHost.Drawn);
+		Assert.Contains("Button: Play as Guest", EngineHost.Drawn);
+		Assert.Contains("Button: Credits", EngineHost.Drawn);
+		Assert.Contains("Button: Options", EngineHost.Drawn);
+	}
+
+	[Fact]
+	public void CreditsOpenAndClose () {
+		Boot();
+		EngineHost.Frame(200);
+		Step("OK", 30);
+		int before = EngineHost.Drawn.Count;
+
+		Step("Credits", 30);
+		Assert.True(EngineHost.Drawn.Count > before);
+		Assert.Contains("Button: OK", EngineHost.Drawn);
+
+		Step("OK", 30);
+		Assert.Equal(before, EngineHost.Drawn.Count);
+	}
+
+	[Fact]
+	public void LowResolutionScreenOpensAndCloses () {
+		Boot();
+		Screen.SetResolution(1024, 600, false);
+		EngineHost.Frame(200);
+		Assert.Contains("Label: Your screen is lower than 720p.\nGo to Options->Graphics->UI Scaling if the UI does not fit.", EngineHost.Drawn);
+
+		Step("OK", 30);
+
+		Assert.DoesNotContain("Label: Your screen is lower than 720p.\nGo to Options->Graphics->UI Scaling if the UI does not fit.", EngineHost.Drawn);
+		Assert.Equal(1, PlayerPrefs.GetInt("mainMenu_hasSeenLowRes"));
+	}
+
+	[Fact]
+	public void HelpOpensForAFirstTimeCaptainAndCloses () {
+		Boot();
+		EngineHost.Frame(200);
+		Step("OK", 30);
+		Step("Play as Guest", 30);
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		Step("Next >", 30);
+		Step("Next >", 30);
+		Assert.Contains("Label: First time as Captain?\nChoose a Solo ship to get the hang of the controls.", EngineHost.Drawn);
+
+		Step("OK", 30);
+
+		Assert.DoesNotContain("Label: First time as Captain?\nChoose a Solo ship to get the hang of the controls.", EngineHost.Drawn);
+		Assert.Equal(1, PlayerPrefs.GetInt("mainMenu_hasBeenCaptain"));
+	}
+}

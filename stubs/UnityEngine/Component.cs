@@ -18,11 +18,19 @@ namespace UnityEngine {
 		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
 
 		internal static Component Create (Type t) {
+			Component c;
 			try {
-				return (Component)Activator.CreateInstance(t, true);
+				c = (Component)Activator.CreateInstance(t, true);
 			} catch (MissingMethodException) {
-				return (Component)RuntimeHelpers.GetUninitializedObject(t);
+				c = (Component)RuntimeHelpers.GetUninitializedObject(t);
 			}
+			// Unity's serializer gives a script's public string fields "" rather than null.
+			if (c is MonoBehaviour) {
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)) {
+					if (f.FieldType == typeof(string) && !f.IsInitOnly && f.GetValue(c) == null) f.SetValue(c, string.Empty);
+				}
+			}
+			return c;
 		}
 
 		// the component's GameObject became active (or it was added to an active one)

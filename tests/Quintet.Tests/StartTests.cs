@@ -89,4 +89,22 @@ public class StartTests {
 		Assert.DoesNotContain("Label: First time as Captain?\nChoose a Solo ship to get the hang of the controls.", EngineHost.Drawn);
 		Assert.Equal(1, PlayerPrefs.GetInt("mainMenu_hasBeenCaptain"));
 	}
+
+	[Fact]
+	public void PaidScenarioStaysLockedInTheFreeGame () {
+		Boot();
+		EngineHost.Frame(200);
+		Step("OK", 30);
+		Step("Play as Guest", 30);
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		Step("Next >", 30);
+		Step("Cooperative", 30);
+		Step("Transport Escort", 30);
+		Step("Next >", 30);
+
+		Assert.False(ctgGlobalVariables.GetSceneGlobalVariables().IsUpgraded());
+		Assert.Contains("Label: You need to signup for an account", EngineHost.Drawn);
+		Assert.DoesNotContain("Label: First time as Captain?\nChoose a Solo ship to get the hang of the controls.", EngineHost.Drawn);
+	}
 }

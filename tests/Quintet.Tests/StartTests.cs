@@ -15,6 +15,17 @@ public class StartTests {
 		EngineHost.Frame(frames);
 	}
 
+	// From the start, as a guest, through "Create a Ship" to the scenario types.
+	static void ToScenarioTypes () {
+		Boot();
+		EngineHost.Frame(200);
+		Step("OK", 30);
+		Step("Play as Guest", 30);
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		Step("Next >", 30);
+	}
+
 	[Fact]
 	public void StartupScreenHandsOverToTheMainMenu () {
 		Boot();
@@ -74,13 +85,7 @@ public class StartTests {
 
 	[Fact]
 	public void HelpOpensForAFirstTimeCaptainAndCloses () {
-		Boot();
-		EngineHost.Frame(200);
-		Step("OK", 30);
-		Step("Play as Guest", 30);
-		EngineHost.Type("txtShipName", "USS Test");
-		EngineHost.Frame(30);
-		Step("Next >", 30);
+		ToScenarioTypes();
 		Step("Next >", 30);
 		Assert.Contains("Label: First time as Captain?\nChoose a Solo ship to get the hang of the controls.", EngineHost.Drawn);
 
@@ -92,13 +97,7 @@ public class StartTests {
 
 	[Fact]
 	public void PaidScenarioStaysLockedInTheFreeGame () {
-		Boot();
-		EngineHost.Frame(200);
-		Step("OK", 30);
-		Step("Play as Guest", 30);
-		EngineHost.Type("txtShipName", "USS Test");
-		EngineHost.Frame(30);
-		Step("Next >", 30);
+		ToScenarioTypes();
 		Step("Cooperative", 30);
 		Step("Transport Escort", 30);
 		Step("Next >", 30);

@@ -15,6 +15,11 @@ public static class Play {
 		EngineHost.LoadLevel(startupLevel);
 	}
 
+	// The maker's web services are the stand-in's (stubs/GameService), on a free port of this machine.
+	public static void StartGameService () {
+		ctgGameService.serviceHost = GameService.Start(Path.Combine(AppContext.BaseDirectory, "GameService"), ctgVersion.thisVersion);
+	}
+
 	// Level 0: what ctgStartup and the classes it calls find by name.
 	static void BuildStartup () {
 		Place(ctgGlobalVariables.resourceUIController, "UIController");
@@ -70,6 +75,7 @@ public static class Play {
 		Console.SetOut(log);
 		int frame = 0;
 		try {
+			StartGameService();
 			BuildScenes();
 			for (int i = 0; i < args.Length; i++) {
 				string step = args[i];

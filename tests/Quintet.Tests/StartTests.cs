@@ -4,22 +4,22 @@ using Xunit;
 // The program's start, as examples/Play runs it: startup level, then the streamed Menu level and the main menu.
 public class StartTests {
 
-	static void Boot () {
+	internal static void Boot () {
 		EngineHost.Reset();
 		PhotonNetwork.Disconnect();
+		Play.StartGameService();
 		Play.BuildScenes();
 	}
 
-	static void Step (string click, int frames) {
+	internal static void Step (string click, int frames) {
 		EngineHost.Click(click);
 		EngineHost.Frame(frames);
 	}
 
 	// From the start, as a guest, through "Create a Ship" to the scenario types.
-	static void ToScenarioTypes () {
+	internal static void ToScenarioTypes () {
 		Boot();
 		EngineHost.Frame(200);
-		Step("OK", 30);
 		Step("Play as Guest", 30);
 		EngineHost.Type("txtShipName", "USS Test");
 		EngineHost.Frame(30);
@@ -38,15 +38,16 @@ public class StartTests {
 		Assert.Null(Object.FindObjectOfType(typeof(ctgStartup)));
 		Assert.NotNull(Camera.main);
 		Assert.DoesNotContain("Label: Initializing...", EngineHost.Drawn);
-		// The main menu's first screen: the maker's web service is not here, and it says so.
-		Assert.Contains(EngineHost.Drawn, line => line.StartsWith("Label: Error connecting to Quintet server."));
+		// The main menu's first screen, with the web service's news and no connection error.
+		Assert.Contains("Label: News", EngineHost.Drawn);
+		Assert.Contains(EngineHost.Drawn, line => line.StartsWith("Label: Welcome aboard, Captain."));
+		Assert.DoesNotContain(EngineHost.Drawn, line => line.StartsWith("Label: Error connecting to Quintet server."));
 	}
 
 	[Fact]
 	public void MainMenuShowsHeaderFooterAndButtons () {
 		Boot();
 		EngineHost.Frame(200);
-		Step("OK", 30);
 
 		Assert.Contains("Label: Quintet : 16.1 ", EngineHost.Drawn);
 		Assert.Contains("Label: Your Version: 16.1", EngineHost.Drawn);
@@ -59,7 +60,6 @@ public class StartTests {
 	public void CreditsOpenAndClose () {
 		Boot();
 		EngineHost.Frame(200);
-		Step("OK", 30);
 		int before = EngineHost.Drawn.Count;
 
 		Step("Credits", 30);

@@ -6,7 +6,9 @@ using System.Collections.Generic;
 // script files, and the event system. The services answer JSON objects ("error" says what went wrong), chat lists
 // and files come as plain text. When a service cannot be reached the request takes the error path.
 public class ctgGameService : MonoBehaviour {
-	public static string serviceAddress = "version-server.example/webservices/gameservice.aspx";
+	// where the maker's web services are (host[:port]); ctgVersion asks the same host
+	public static string serviceHost = "version-server.example";
+	public static string serviceAddress { get { return serviceHost + "/webservices/gameservice.aspx"; } }
 
 	public string userName = string.Empty;
 	public bool isGuest = false;

@@ -2173,7 +2173,7 @@ public class ctgNetworkController : MonoBehaviour
         }
 
 
-        if ((channelType == ctgChat.ChannelType.Game) || (channelType == ctgChat.ChannelType.Activity))
+        if ((channelType == ctgChat.ChannelType.Global) || (channelType == ctgChat.ChannelType.Activity))
         {
             ctgChatMessage ctgMsg = new ctgChatMessage(msg);
             ctgMsg.chatMsgID = chatMsgID;

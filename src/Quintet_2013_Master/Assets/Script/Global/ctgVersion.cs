@@ -80,7 +80,7 @@ public class ctgVersion : MonoBehaviour {
 		
 		data = string.Empty;
 		
-		string url = "http://version-server.example/webservices/version.aspx?app=" + appName;
+		string url = "http://" + ctgGameService.serviceHost + "/webservices/version.aspx?app=" + appName;
 		
 		ctgServer.Logger.Log(GetType().ToString(),"Calling www...");
 		WWW www = new WWW(url);

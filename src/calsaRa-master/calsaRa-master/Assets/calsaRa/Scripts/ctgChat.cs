@@ -14,8 +14,7 @@ public class ctgChat : MonoBehaviour
 		Fleet=2,
 		Team=3,
 		Local=4,
-		Ship=5,
-		Game=6
+		Ship=5		
 	}
 
 	private ctgAudioController ctgAudio;

@@ -1,6 +1,7 @@
 // The host's part of Quintet: builds the levels the Unity player would load, then runs the steps given on the command line.
 using System;
 using System.IO;
+using ExitGames.Client.Photon;
 using UnityEngine;
 
 public static class Play {
@@ -18,6 +19,27 @@ public static class Play {
 	// The maker's web services are the stand-in's (stubs/GameService), on a free port of this machine.
 	public static void StartGameService () {
 		ctgGameService.serviceHost = GameService.Start(Path.Combine(AppContext.BaseDirectory, "GameService"), ctgVersion.thisVersion);
+	}
+
+	// Another player's ship in the lobby (the step `ship`): the room its captain's game makes for the scenario, with
+	// the room properties that ctgNetworkController writes there; a password makes it private.
+	public static void AddShipOfAnotherPlayer (string shipName, string shipType, string scenario, string password) {
+		string captain = "Captain of " + shipName;
+		Hashtable properties = new Hashtable();
+		properties["gameType"] = scenario;
+		properties["playerList"] = "|" + captain + "|";
+		properties["teamList"] = new ctgTeam(string.Empty, shipName, captain, shipType, password, false, -1, string.Empty, string.Empty, string.Empty).ToString();
+		properties["roomState"] = ctgNetworkController.ROOMSTATE_READY;
+		properties["customJSONSize"] = 0f;
+		string[] listed = new string[] { "gameType", "playerList", "teamList", "roomState", "customJSON", "customJSONSize" };
+		PhotonNetwork.AddRoomOfAnotherPlayer(ctgVersion.GetSceneVersion().RoomPrefix() + shipName + "_" + scenario, properties, listed);
+	}
+
+	// The player quits and starts the game again (the step `restart`): PlayerPrefs stay.
+	public static void Restart () {
+		EngineHost.Reset(true);
+		PhotonNetwork.Disconnect();
+		BuildScenes();
 	}
 
 	// Level 0: what ctgStartup and the classes it calls find by name.
@@ -67,7 +89,7 @@ public static class Play {
 
 	public static int Main (string[] args) {
 		if (args.Length == 0) {
-			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | screen W H)");
+			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | screen W H | ship NAME TYPE SCENARIO PASSWORD | restart)");
 			return 1;
 		}
 		TextWriter stdout = Console.Out;
@@ -99,6 +121,13 @@ public static class Play {
 				else if (step == "screen" && i + 2 < args.Length) {
 					Screen.SetResolution(int.Parse(args[i + 1]), int.Parse(args[i + 2]), false);
 					i += 2;
+				}
+				else if (step == "ship" && i + 4 < args.Length) {
+					AddShipOfAnotherPlayer(args[i + 1], args[i + 2], args[i + 3], args[i + 4]);
+					i += 4;
+				}
+				else if (step == "restart") {
+					Restart();
 				}
 				else if (step == "key" && i + 1 < args.Length) {
 					EngineHost.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[++i], true));

@@ -284,13 +284,14 @@ public static class GameService {
 		return Json(new JObject { ["scenarios"] = list });
 	}
 
+	// nothing for an id that is not a custom scenario
 	static string Scenario (string id) {
 		foreach (JObject scenario in Scenarios()) {
 			if ((string)scenario["id"] == id) {
 				return Json(scenario);
 			}
 		}
-		return Error("No scenario with the id " + id + ".");
+		return string.Empty;
 	}
 
 	// "SectorInformation" gives the sector at x,y as the ship's start; the other calls (launch, timestart, KeepAlive,

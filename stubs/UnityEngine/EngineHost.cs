@@ -31,7 +31,10 @@ namespace UnityEngine {
 
 		public static List<string> Drawn { get { return GuiRecorder.Lines; } }
 
-		public static void Reset () {
+		public static void Reset () { Reset(false); }
+
+		// keepPlayerPrefs: the player quits and starts again, and what it saved in PlayerPrefs stays (Unity keeps them on disk)
+		public static void Reset (bool keepPlayerPrefs) {
 			foreach (GameObject g in objects) {
 				foreach (Component c in g.components) c.destroyed = true;
 				g.destroyed = true;
@@ -43,7 +46,7 @@ namespace UnityEngine {
 			levelNames.Clear();
 			levels.Clear();
 			Resources.ClearCache();
-			PlayerPrefs.DeleteAll();
+			if (!keepPlayerPrefs) PlayerPrefs.DeleteAll();
 			GuiRecorder.Reset();
 			Time.Reset();
 			Input.Reset();

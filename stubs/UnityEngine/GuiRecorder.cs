@@ -98,11 +98,11 @@ namespace UnityEngine {
 			current.Add(kind + ": " + text);
 		}
 
-		// Button, RepeatButton: true once when the host clicked this text
+		// Button, RepeatButton: true once when the host clicked this text, or this control's name (GUI.SetNextControlName)
 		internal static bool Press (string kind, string text) {
-			TakeName();
+			string name = TakeName();
 			current.Add(kind + ": " + text);
-			return TakeClick(text);
+			return TakeClick(text) || (name != null && TakeClick(name));
 		}
 
 		static bool TakeClick (string text) {

@@ -10,17 +10,17 @@ public class WebServiceTests {
 	}
 
 	// The menu is guest-only (ctgMainMenu.GUEST_ONLY), so an account is made here as its signup screen makes one.
-	static string SignUp () {
+	internal static string SignUp (bool rememberMe = false) {
 		StartTests.Boot();
 		EngineHost.Frame(200);
 		string name = "Cap" + Guid.NewGuid().ToString("N").Substring(0, 8);
-		Service().RequestSignup(name, name + "@example.com", "secret", false);
+		Service().RequestSignup(name, name + "@example.com", "secret", rememberMe);
 		EngineHost.Frame(30);
 		return name;
 	}
 
 	// Options, its Quit panel, Logout
-	static void LogOut () {
+	internal static void LogOut () {
 		StartTests.Step("Options", 30);
 		StartTests.Step("Quit", 30);
 		StartTests.Step("Logout", 30);

@@ -417,12 +417,12 @@ public class ctgGameService : MonoBehaviour {
 		}, ShowConnectionError);
 	}
 
-	// the reply is the scenario's JSON
+	// the reply is the scenario's JSON; nothing for a scenario that is not a custom one (the menu asks for every scenario it joins)
 	public void RequestCustomScenarioDetails (string id) {
 		WWWForm form = new WWWForm();
 		form.AddField("id", id);
 		Request("scenario", form, text => {
-			if (ReadReply(text) != null) {
+			if (text != string.Empty && ReadReply(text) != null) {
 				SetDetails(id, text);
 			}
 		}, ShowConnectionError);

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using ExitGames.Client.Photon;
 using UnityEngine;
 
 public enum CloudRegionCode { eu = 0, us = 1, asia = 2, jp = 3, none = 4, au = 5 }
@@ -332,6 +333,16 @@ public static class PhotonNetwork {
 			instantiated.Remove(go);
 			UnityEngine.Object.Destroy(go);
 		}
+	}
+
+	// The stand-in's host handle, not PUN's API: a room that another player made on the server and stays in.
+	public static void AddRoomOfAnotherPlayer (string roomName, Hashtable properties, string[] propertiesListedInLobby) {
+		RoomOptions options = new RoomOptions();
+		options.customRoomProperties = properties;
+		options.customRoomPropertiesForLobby = propertiesListedInLobby;
+		Room r = new Room(roomName, options);
+		r.playerCount = 1;
+		serverRooms.Add(r);
 	}
 
 	// PUN's callbacks go to every MonoBehaviour as messages: one argument goes as it is, several as an object[].

@@ -1482,7 +1482,7 @@ public class ctgStats : MonoBehaviour
 	
 	public void SamplerEngines()
 	{
-		foreach(ctgEngine e in parentInterface.GetEngines()) {
+		foreach(ctgEngine e in GetComponentsInChildren<ctgEngine>()) {
 			e.networkActualThrustPercentage = 100;
 			
 			ParticleEmitter[] engineParticles = e.transform.GetComponentsInChildren<ParticleEmitter>();

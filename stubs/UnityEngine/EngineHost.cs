@@ -100,6 +100,8 @@ namespace UnityEngine {
 			Pass("Update");
 			RunRoutines(false);
 			RunInvokes();
+			// like Unity, a script that came alive during Update starts before its first LateUpdate, in this frame
+			RunStarts();
 			Pass("LateUpdate");
 			GuiRecorder.BeginFrame();
 			try {

@@ -20,6 +20,20 @@ public class PlayingTests {
 		return log.ToString();
 	}
 
+	// From the start, as a guest, to the Tutorial's ship picker.
+	static void ToShipPicker () {
+		StartTests.ToScenarioTypes();
+		StartTests.Step("Getting Started", 30);
+		StartTests.Step("Tutorial", 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+	}
+
+	static GameObject Launch () {
+		StartTests.Step("Launch!", 300);
+		return GameObject.FindWithTag("LocalPlayer");
+	}
+
 	[Fact]
 	public void ShowroomBuildsAtBoot () {
 		string log = Logged(() => {
@@ -32,5 +46,28 @@ public class PlayingTests {
 		Assert.Equal(26, sampler.childCount);
 		Assert.NotNull(sampler.FindChild("Blue-Quintet(Clone)"));
 		Assert.DoesNotContain("Exception:", log);
+	}
+
+	[Fact]
+	public void TutorialLaunchBringsTheShipWithItsConsoleAndItsAliensAndStation () {
+		string log = Logged(() => {
+			ToShipPicker();
+			Launch();
+		});
+
+		GameObject ship = GameObject.FindWithTag("LocalPlayer");
+		Assert.StartsWith("Ship-Solo", ship.name);
+		Assert.Same(ship.GetComponent<ctgInterface>(), ShipConsole.GetSceneShipConsole().GetTargetInterface());
+		ctgUIBuilder ui = ctgUIBuilder.GetSceneUIBuilder();
+		Assert.Contains(">Captain<", ui.divConsoleName.innerHTML);
+		// a Solo's captain has no helm station and steers the ship himself
+		Assert.Equal("block", ui.helmControls.style.display);
+		Assert.Equal(2, GameObject.FindGameObjectsWithTag("AIEnemy").Length);
+		Assert.Single(GameObject.FindGameObjectsWithTag("SpaceStation"));
+		Transform radar = GameObject.Find("_radar").transform;
+		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-1"));
+		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-2"));
+		Assert.DoesNotContain("Exception:", log);
+		Assert.DoesNotContain("Error:", log);
 	}
 }

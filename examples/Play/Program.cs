@@ -32,6 +32,7 @@ public static class Play {
 		GameObject mainCamera = new GameObject("Main Camera");
 		mainCamera.tag = "MainCamera";
 		mainCamera.AddComponent<Camera>();
+		mainCamera.AddComponent<ctgCamera>();
 		new GameObject("SceneKickstart").AddComponent<ctgSceneKickstart>();
 	}
 
@@ -67,7 +68,7 @@ public static class Play {
 
 	public static int Main (string[] args) {
 		if (args.Length == 0) {
-			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | screen W H)");
+			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | axis NAME VALUE | screen W H)");
 			return 1;
 		}
 		TextWriter stdout = Console.Out;
@@ -102,6 +103,10 @@ public static class Play {
 				}
 				else if (step == "key" && i + 1 < args.Length) {
 					EngineHost.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[++i], true));
+				}
+				else if (step == "axis" && i + 2 < args.Length) {
+					EngineHost.SetAxis(args[i + 1], float.Parse(args[i + 2], System.Globalization.CultureInfo.InvariantCulture));
+					i += 2;
 				}
 				else {
 					Console.Error.WriteLine("unknown step: " + step);

@@ -70,4 +70,30 @@ public class PlayingTests {
 		Assert.DoesNotContain("Exception:", log);
 		Assert.DoesNotContain("Error:", log);
 	}
+
+	[Fact]
+	public void HelmThrottleAndTurnMoveTheShip () {
+		ToShipPicker();
+		GameObject ship = Launch();
+		Vector3 start = ship.transform.position;
+
+		EngineHost.SetAxis("Horizontal", 1f);
+		for (int i = 0; i < 60; i++) {
+			EngineHost.Press(KeyCode.R);
+			EngineHost.Frame(1);
+		}
+		EngineHost.SetAxis("Horizontal", 0f);
+		EngineHost.Frame(60);
+
+		// each frame R adds 1% throttle; a second of full turn at the Solo's rotate 12
+		Assert.Equal(0.6f, ShipConsole.GetSceneShipConsole().shipConsoleHelm.desiredSpeed, 3);
+		Assert.Equal(12f, ship.transform.eulerAngles.y, 1);
+		Vector3 moved = ship.transform.position - start;
+		Assert.True(moved.magnitude > 50f);
+		Assert.True(moved.x > 0f);
+		// the chase camera follows, behind the ship
+		Vector3 fromShip = Camera.main.transform.position - ship.transform.position;
+		Assert.True(fromShip.magnitude < 80f);
+		Assert.True(Vector3.Dot(fromShip, ship.transform.forward) < 0f);
+	}
 }

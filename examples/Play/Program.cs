@@ -68,7 +68,7 @@ public static class Play {
 
 	public static int Main (string[] args) {
 		if (args.Length == 0) {
-			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | axis NAME VALUE | screen W H)");
+			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | axis NAME VALUE | ui VALUE | screen W H)");
 			return 1;
 		}
 		TextWriter stdout = Console.Out;
@@ -104,6 +104,15 @@ public static class Play {
 				else if (step == "key" && i + 1 < args.Length) {
 					EngineHost.Press((KeyCode)Enum.Parse(typeof(KeyCode), args[++i], true));
 				}
+				else if (step == "ui" && i + 1 < args.Length) {
+					PowerUI.Element pressed = FindByValue(PowerUI.UI.document.html, args[++i]);
+					if (pressed == null) {
+						Console.Error.WriteLine("no element of the HTML UI has the value " + args[i]);
+						return 1;
+					}
+					pressed.OnMouseDown();
+					pressed.OnMouseUp();
+				}
 				else if (step == "axis" && i + 2 < args.Length) {
 					EngineHost.SetAxis(args[i + 1], float.Parse(args[i + 2], System.Globalization.CultureInfo.InvariantCulture));
 					i += 2;
@@ -119,6 +128,20 @@ public static class Play {
 			Console.SetOut(stdout);
 		}
 		return 0;
+	}
+
+	// The element of PowerUI's page that carries the value (the ship console's buttons: switch_helm, ...).
+	static PowerUI.Element FindByValue (PowerUI.Element element, string value) {
+		if (element == null || element.value == value) {
+			return element;
+		}
+		foreach (PowerUI.Element child in element.childNodes) {
+			PowerUI.Element found = FindByValue(child, value);
+			if (found != null) {
+				return found;
+			}
+		}
+		return null;
 	}
 
 	// Prints what the game logged since the last print.

@@ -34,6 +34,20 @@ public class PlayingTests {
 		return GameObject.FindWithTag("LocalPlayer");
 	}
 
+	// The player presses a station's switch on the console's page.
+	static void Switch (string console) {
+		foreach (PowerUI.Element e in ctgUIBuilder.GetSceneUIBuilder().consoleSwitchSwitches.childNodes) {
+			if (e.value == "switch_" + console) {
+				e.OnMouseDown();
+			}
+		}
+		EngineHost.Frame(30);
+	}
+
+	static string Functions () {
+		return PowerUI.UI.document.getElementById("primaryFunctions").innerHTML;
+	}
+
 	[Fact]
 	public void ShowroomBuildsAtBoot () {
 		string log = Logged(() => {
@@ -95,5 +109,47 @@ public class PlayingTests {
 		Vector3 fromShip = Camera.main.transform.position - ship.transform.position;
 		Assert.True(fromShip.magnitude < 80f);
 		Assert.True(Vector3.Dot(fromShip, ship.transform.forward) < 0f);
+	}
+
+	[Fact]
+	public void EachStationDrawsOnAQuintetAndSwitchingChangesIt () {
+		ToShipPicker();
+		StartTests.Step("Quintet", 30);
+		Assert.True(GameObject.Find("_Sampler").transform.FindChild("Ship-Quintet(Clone)").gameObject.activeSelf);
+		Launch();
+		ctgUIBuilder ui = ctgUIBuilder.GetSceneUIBuilder();
+		Assert.Contains("Self Destruct", Functions());
+		Assert.Equal("none", ui.helmControls.style.display);
+
+		Switch("helm");
+		Assert.Contains(">Helm<", ui.divConsoleName.innerHTML);
+		Assert.Equal("block", ui.helmControls.style.display);
+
+		Switch("tactical");
+		Assert.Contains(">Laser<", Functions());
+		Assert.Equal("none", ui.helmControls.style.display);
+
+		Switch("engineering");
+		Assert.Equal("block", ui.repairContainer.style.display);
+		Assert.Contains("Shield", ui.repairNames.innerHTML);
+
+		Switch("science");
+		Assert.Equal("none", ui.repairContainer.style.display);
+		Assert.Equal("block", ui.focusContainer.style.display);
+		Assert.Contains(">Scanner<", Functions());
+	}
+
+	[Fact]
+	public void OnAQuintetOnlyTheHelmStationSteers () {
+		ToShipPicker();
+		StartTests.Step("Quintet", 30);
+		GameObject ship = Launch();
+
+		EngineHost.SetAxis("Horizontal", 1f);
+		EngineHost.Frame(30);
+		Assert.Equal(0f, ship.transform.eulerAngles.y);
+
+		Switch("helm");
+		Assert.True(ship.transform.eulerAngles.y > 1f);
 	}
 }

@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The gamePlay scene: the showroom's ships, the launched ship with its console, its stations and its flight.
+public class PlayingTests {
+
+	// What the game logs while the steps run.
+	static string Logged (Action steps) {
+		TextWriter stdout = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			steps();
+		}
+		finally {
+			Console.SetOut(stdout);
+		}
+		return log.ToString();
+	}
+
+	// From the start, as a guest, to the Tutorial's ship picker.
+	static void ToShipPicker () {
+		StartTests.ToScenarioTypes();
+		StartTests.Step("Getting Started", 30);
+		StartTests.Step("Tutorial", 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+	}
+
+	static GameObject Launch () {
+		StartTests.Step("Launch!", 300);
+		return GameObject.FindWithTag("LocalPlayer");
+	}
+
+	// The player presses a station's switch on the console's page.
+	static void Switch (string console) {
+		foreach (PowerUI.Element e in ctgUIBuilder.GetSceneUIBuilder().consoleSwitchSwitches.childNodes) {
+			if (e.value == "switch_" + console) {
+				e.OnMouseDown();
+			}
+		}
+		EngineHost.Frame(30);
+	}
+
+	static string Functions () {
+		return PowerUI.UI.document.getElementById("primaryFunctions").innerHTML;
+	}
+
+	[Fact]
+	public void ShowroomBuildsAtBoot () {
+		string log = Logged(() => {
+			StartTests.Boot();
+			EngineHost.Frame(200);
+		});
+
+		Transform sampler = GameObject.Find("_Sampler").transform;
+		// its light and the five races' five ships
+		Assert.Equal(26, sampler.childCount);
+		Assert.NotNull(sampler.FindChild("Blue-Quintet(Clone)"));
+		Assert.DoesNotContain("Exception:", log);
+	}
+
+	[Fact]
+	public void TutorialLaunchBringsTheShipWithItsConsoleAndItsAliensAndStation () {
+		string log = Logged(() => {
+			ToShipPicker();
+			Launch();
+		});
+
+		GameObject ship = GameObject.FindWithTag("LocalPlayer");
+		Assert.StartsWith("Ship-Solo", ship.name);
+		Assert.Same(ship.GetComponent<ctgInterface>(), ShipConsole.GetSceneShipConsole().GetTargetInterface());
+		ctgUIBuilder ui = ctgUIBuilder.GetSceneUIBuilder();
+		Assert.Contains(">Captain<", ui.divConsoleName.innerHTML);
+		// a Solo's captain has no helm station and steers the ship himself
+		Assert.Equal("block", ui.helmControls.style.display);
+		Assert.Equal(2, GameObject.FindGameObjectsWithTag("AIEnemy").Length);
+		Assert.Single(GameObject.FindGameObjectsWithTag("SpaceStation"));
+		Transform radar = GameObject.Find("_radar").transform;
+		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-1"));
+		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-2"));
+		Assert.DoesNotContain("Exception:", log);
+		Assert.DoesNotContain("Error:", log);
+	}
+
+	[Fact]
+	public void HelmThrottleAndTurnMoveTheShip () {
+		ToShipPicker();
+		GameObject ship = Launch();
+		Vector3 start = ship.transform.position;
+
+		EngineHost.SetAxis("Horizontal", 1f);
+		for (int i = 0; i < 60; i++) {
+			EngineHost.Press(KeyCode.R);
+			EngineHost.Frame(1);
+		}
+		EngineHost.SetAxis("Horizontal", 0f);
+		EngineHost.Frame(60);
+
+		// each frame R adds 1% throttle; a second of full turn at the Solo's rotate 12
+		Assert.Equal(0.6f, ShipConsole.GetSceneShipConsole().shipConsoleHelm.desiredSpeed, 3);
+		Assert.Equal(12f, ship.transform.eulerAngles.y, 1);
+		Vector3 moved = ship.transform.position - start;
+		Assert.True(moved.magnitude > 50f);
+		Assert.True(moved.x > 0f);
+		// the chase camera follows, behind the ship
+		Vector3 fromShip = Camera.main.transform.position - ship.transform.position;
+		Assert.True(fromShip.magnitude < 80f);
+		Assert.True(Vector3.Dot(fromShip, ship.transform.forward) < 0f);
+	}
+
+	[Fact]
+	public void EachStationDrawsOnAQuintetAndSwitchingChangesIt () {
+		ToShipPicker();
+		StartTests.Step("Quintet", 30);
+		Assert.True(GameObject.Find("_Sampler").transform.FindChild("Ship-Quintet(Clone)").gameObject.activeSelf);
+		Launch();
+		ctgUIBuilder ui = ctgUIBuilder.GetSceneUIBuilder();
+		Assert.Contains("Self Destruct", Functions());
+		Assert.Equal("none", ui.helmControls.style.display);
+
+		Switch("helm");
+		Assert.Contains(">Helm<", ui.divConsoleName.innerHTML);
+		Assert.Equal("block", ui.helmControls.style.display);
+
+		Switch("tactical");
+		Assert.Contains(">Laser<", Functions());
+		Assert.Equal("none", ui.helmControls.style.display);
+
+		Switch("engineering");
+		Assert.Equal("block", ui.repairContainer.style.display);
+		Assert.Contains("Shield", ui.repairNames.innerHTML);
+
+		Switch("science");
+		Assert.Equal("none", ui.repairContainer.style.display);
+		Assert.Equal("block", ui.focusContainer.style.display);
+		Assert.Contains(">Scanner<", Functions());
+	}
+
+	[Fact]
+	public void OnAQuintetOnlyTheHelmStationSteers () {
+		ToShipPicker();
+		StartTests.Step("Quintet", 30);
+		GameObject ship = Launch();
+
+		EngineHost.SetAxis("Horizontal", 1f);
+		EngineHost.Frame(30);
+		Assert.Equal(0f, ship.transform.eulerAngles.y);
+
+		Switch("helm");
+		Assert.True(ship.transform.eulerAngles.y > 1f);
+	}
+}

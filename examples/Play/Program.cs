@@ -90,7 +90,7 @@ public static class Play {
 
 	public static int Main (string[] args) {
 		if (args.Length == 0) {
-			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | axis NAME VALUE | ui VALUE | screen W H | ship NAME TYPE SCENARIO PASSWORD | restart)");
+			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | axis NAME VALUE | ui VALUE | html ID | screen W H | ship NAME TYPE SCENARIO PASSWORD | restart)");
 			return 1;
 		}
 		TextWriter stdout = Console.Out;
@@ -139,8 +139,17 @@ public static class Play {
 						Console.Error.WriteLine("no element of the HTML UI has the value " + args[i]);
 						return 1;
 					}
+					// held for one frame, as a click is
 					pressed.OnMouseDown();
+					EngineHost.Frame(1);
+					frame++;
 					pressed.OnMouseUp();
+				}
+				else if (step == "html" && i + 1 < args.Length) {
+					string id = args[++i];
+					PowerUI.Element shown = (PowerUI.UI.document == null) ? null : PowerUI.UI.document.getElementById(id);
+					stdout.WriteLine("--- html " + id + " ---");
+					stdout.WriteLine((shown == null) ? "(no such element)" : shown.innerHTML);
 				}
 				else if (step == "axis" && i + 2 < args.Length) {
 					EngineHost.SetAxis(args[i + 1], float.Parse(args[i + 2], System.Globalization.CultureInfo.InvariantCulture));

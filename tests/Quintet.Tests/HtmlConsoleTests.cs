@@ -46,6 +46,12 @@ public class HtmlConsoleTests {
 		EngineHost.Frame(1);
 	}
 
+	// A line of an event script, as the game's action controller runs it.
+	static void Script (string line, int frames) {
+		ctgAction.GetSceneActionController().ProcessEventScriptLine(null, null, line, null, null);
+		EngineHost.Frame(frames);
+	}
+
 	[Fact]
 	public void TheConsoleIsBuiltAsElementsWithTheBuildersIds () {
 		Launch();
@@ -138,5 +144,32 @@ public class HtmlConsoleTests {
 		Assert.Equal(Screen.width, Find("console").Style.Computed.InnerWidth);
 		// overflow-y gives the scroller its scrollbar, which the builder names
 		Assert.Equal("targetScrollbar", Find("targetScroller").VerticalScrollbar.Element.className);
+	}
+
+	[Fact]
+	public void ASkinServedByTheWebServiceReplacesTheDefaultOne () {
+		GameObject ship = Launch();
+		Script("loadhtml|console-skin.html", 1);
+		Script("loadcss|console-skin.css", 1);
+
+		Element masthead = Find("masthead");
+		Assert.Equal("skinBar", masthead.className);
+		Assert.Equal("30px", masthead.Style.Computed["font-size"].Text);
+		Assert.Equal(Screen.width / 2, Find("console").Style.Computed.InnerWidth);
+		// the skinned console goes on
+		ship.GetComponent<ctgStats>().Damage(100f);
+		EngineHost.Frame(1);
+		Assert.Contains(">75<", Find("stats").innerHTML);
+		Assert.Contains(">Laser<", Find("primaryFunctions").innerHTML);
+	}
+
+	[Fact]
+	public void ASkinOfOnlyAStyleSheetRestylesTheDefaultPage () {
+		Launch();
+		Script("loadcss|console-skin.css", 1);
+
+		Assert.Equal("", Find("masthead").className);
+		Assert.Equal(Screen.width / 2, Find("console").Style.Computed.InnerWidth);
+		Assert.Contains(">Laser<", Find("primaryFunctions").innerHTML);
 	}
 }

@@ -476,7 +476,8 @@ public class ctgGameService : MonoBehaviour {
 	private void ShowCustomDocument () {
 		ctgUIBuilder uiBuilder = ctgUIBuilder.GetSceneUIBuilder();
 		if (uiBuilder != null) {
-			uiBuilder.SetDocumentSimple(customHTML, customCSS);
+			// a skin's missing part is the default one's, as the builder's own skin from the options
+			uiBuilder.SetDocumentSimple(customHTML == string.Empty ? uiBuilder.GetDefaultHTML() : customHTML, customCSS == string.Empty ? uiBuilder.GetDefaultCSS() : customCSS);
 		}
 	}
 

@@ -284,7 +284,13 @@ public class ctgUIBuilder : MonoBehaviour
     ctgServer.Logger.Log(GetType().ToString(),"UI SetDocument");
     SetDocument(UIHtml, UIStyle);
     LoadFromPrefs();
+    FindElements();
+  }
 
+  // FindElements gets the elements of the document just set and resets
+  // what is dynamic (a new document has new elements).
+  private void FindElements()
+  {
     // get all the elements...
     ctgServer.Logger.Log(GetType().ToString(),"UI getElements");
     divLabels = UI.document.getElementById("labels");
@@ -435,6 +441,7 @@ public class ctgUIBuilder : MonoBehaviour
   public void SetDocumentSimple(string html, string css)
   {
     SetDocument(html, css);
+    FindElements();
     
     ClearFunctionLists();
     ctgGlobal.ClearCache();

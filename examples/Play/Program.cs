@@ -149,6 +149,14 @@ public static class Play {
 					string id = args[++i];
 					PowerUI.Element shown = (PowerUI.UI.document == null) ? null : PowerUI.UI.document.getElementById(id);
 					stdout.WriteLine("--- html " + id + " ---");
+					if (shown != null) {
+						// its computed style: the css that applies to it
+						string style = "display:" + shown.Style.Computed.Display + "; inner size:" + shown.Style.Computed.InnerWidth + "x" + shown.Style.Computed.InnerHeight;
+						foreach (System.Collections.Generic.KeyValuePair<PowerUI.Css.CssProperty, PowerUI.Css.Value> p in shown.Style.Computed.Properties) {
+							style += "; " + p.Key.Name + ":" + p.Value.Text;
+						}
+						stdout.WriteLine("style: " + style);
+					}
 					stdout.WriteLine((shown == null) ? "(no such element)" : shown.innerHTML);
 				}
 				else if (step == "axis" && i + 2 < args.Length) {

@@ -133,7 +133,6 @@ public partial class ctgOptions : MonoBehaviour
 			}
 			else
 			{
-				level = currentLevel;
 			}
 
 			if(level < 2)
@@ -752,6 +751,9 @@ public partial class ctgOptions : MonoBehaviour
 			GUILayout.Space(spacer);
 			
 			OptionsAntiAlias(hspace, bspace, style, labelWidth, r);
+			GUILayout.Space(spacer);
+
+			OptionsBloom(hspace, bspace, style, labelWidth, r);
 			GUILayout.Space(spacer);
 			
 			if(ctgGlobalVariables.AskFullScreen())

@@ -116,7 +116,7 @@ public static class Play {
 					EngineHost.Click(args[++i]);
 				}
 				else if (step == "type" && i + 2 < args.Length) {
-					EngineHost.Type(args[i + 1], args[i + 2]);
+					Type(args[i + 1], args[i + 2]);
 					i += 2;
 				}
 				else if (step == "screen" && i + 2 < args.Length) {
@@ -157,6 +157,16 @@ public static class Play {
 			Console.SetOut(stdout);
 		}
 		return 0;
+	}
+
+	// Typing: into the text field of the GUI named NAME, or into the input of the HTML UI whose id is NAME (the chat's chatText).
+	public static void Type (string name, string text) {
+		PowerUI.Element input = (PowerUI.UI.document == null) ? null : PowerUI.UI.document.getElementById(name);
+		if (input != null) {
+			input.value = text;
+			return;
+		}
+		EngineHost.Type(name, text);
 	}
 
 	// The element of PowerUI's page that carries the value (the ship console's buttons: switch_helm, ...).

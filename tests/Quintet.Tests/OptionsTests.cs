@@ -15,6 +15,40 @@ public class OptionsTests {
 		EngineHost.Frame(5);
 	}
 
+	// From the start, as a guest, a scenario of "Getting Started" launched with the ship named.
+	static void Launch (string scenario, string ship) {
+		StartTests.ToScenarioTypes();
+		StartTests.Step("Getting Started", 30);
+		StartTests.Step(scenario, 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		StartTests.Step(ship, 30);
+		StartTests.Step("Launch!", 300);
+	}
+
+	// The player presses the element of the console's HTML page that carries the value.
+	static void Press (string value) {
+		Assert.True(Find(PowerUI.UI.document.html, value).OnMouseDown());
+		EngineHost.Frame(30);
+	}
+
+	static PowerUI.Element Find (PowerUI.Element e, string value) {
+		if (e.value == value) {
+			return e;
+		}
+		foreach (PowerUI.Element child in e.childNodes) {
+			PowerUI.Element found = Find(child, value);
+			if (found != null) {
+				return found;
+			}
+		}
+		return null;
+	}
+
+	static string ChatShown () {
+		return ctgUIBuilder.GetSceneUIBuilder().chatScroller.innerHTML;
+	}
+
 	[Fact]
 	public void EachPanelsSettingsHoldAfterARestart () {
 		StartTests.Boot();
@@ -59,5 +93,44 @@ public class OptionsTests {
 		Assert.Equal(1, ctgUIBuilder.GetSceneUIBuilder().uiSkinningEnabled);
 		Assert.Equal("Bridge1", ctgGlobalVariables.GetSceneGlobalVariables().Get("deviceid"));
 		Assert.Equal(1, Options().currentViewScreenSetting);
+	}
+
+	[Fact]
+	public void InAGameTheConsoleOpensControlsAndOptionsAndExitLeavesForTheMainMenu () {
+		Launch("Tutorial", "Solo");
+		Press("controls");
+		Assert.Contains("Label: Keyboard Controls", EngineHost.Drawn);
+		StartTests.Step("OK", 30);
+
+		Press("options");
+		Assert.Contains("Button: Graphics", EngineHost.Drawn);
+		StartTests.Step("Quit", 30);
+		StartTests.Step("Exit", 200);
+
+		Assert.Null(PhotonNetwork.room);
+		Assert.Equal("mainMenu", ctgSceneController.GetSceneController().GetCurrentScene());
+		Assert.Contains("Label: Create a Ship", EngineHost.Drawn);
+	}
+
+	[Fact]
+	public void QuickChatAndATypedLineReachTheirChannelsAndAnEmptyLineSendsNothing () {
+		Launch("Tutorial", "Quintet");
+		Press("chatchannel_4");
+		Press("chatquickchat");
+		StartTests.Step("Let's Do This!", 30);
+		Assert.Contains("All Ships - Let's Do This!", ChatShown());
+
+		Play.Type("chatText", "Hold the line");
+		Press("chatsend");
+		Assert.Contains("Hold the line", ChatShown());
+		string shown = ChatShown();
+		Press("chatsend");
+		Assert.Equal(shown, ChatShown());
+
+		// a station's macro goes to the ship's crew
+		Press("chatquickchat");
+		StartTests.Step("Fire At Will", 30);
+		Press("chatchannel_5");
+		Assert.Contains("Tactical - Fire At Will", ChatShown());
 	}
 }

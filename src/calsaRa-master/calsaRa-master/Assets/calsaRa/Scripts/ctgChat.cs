@@ -1031,6 +1031,7 @@ public class ctgChat : MonoBehaviour
 		
 		this.displayPopup=false;
 		this.options.currentInterface=this.shipConsole.GetTargetInterface();
+		this.options.BuildQuickChatLists();
 		this.options.HideAll();
 		this.options.drawQuickChat=true;
 	}
@@ -1430,6 +1431,7 @@ public class ctgChat : MonoBehaviour
 						{
 							PlayButtonPress();
 							options.currentInterface=shipConsole.GetTargetInterface();
+							options.BuildQuickChatLists();
 							
 							options.HideAll();
 							

@@ -133,4 +133,16 @@ public class OptionsTests {
 		Press("chatchannel_5");
 		Assert.Contains("Tactical - Fire At Will", ChatShown());
 	}
+
+	[Fact]
+	public void AChatCommandLoadsTheGameMastersScenarioInsteadOfBeingSent () {
+		StartTests.ToScenarioTypes();
+		EngineHost.Type("txtChatText", "/loadgmscript gm-drill.json");
+		EngineHost.Frame(2);
+		StartTests.Step("Send", 60);
+		StartTests.Step("GM Scenerios", 30);
+
+		Assert.Contains("Button: Gunnery Drill", EngineHost.Drawn);
+		Assert.DoesNotContain(EngineHost.Drawn, line => line.Contains("/loadgmscript"));
+	}
 }

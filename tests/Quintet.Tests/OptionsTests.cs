@@ -145,4 +145,20 @@ public class OptionsTests {
 		Assert.Contains("Button: Gunnery Drill", EngineHost.Drawn);
 		Assert.DoesNotContain(EngineHost.Drawn, line => line.Contains("/loadgmscript"));
 	}
+
+	[Fact]
+	public void LosingTheShipInAScenarioThatForbidsItShowsTheFailureThenTheMainMenu () {
+		Launch("Target Practice", "Quintet");
+		Press("functionID_selfdestruct");
+		EngineHost.Frame(900);
+
+		Assert.Equal("score", ctgSceneController.GetSceneController().GetCurrentScene());
+		Assert.Contains("Label: Target Practice:", EngineHost.Drawn);
+		Assert.Contains("Label:  Failure!", EngineHost.Drawn);
+		Assert.Contains("Label: USS Test", EngineHost.Drawn);
+
+		StartTests.Step("Menu", 200);
+		Assert.Equal("mainMenu", ctgSceneController.GetSceneController().GetCurrentScene());
+		Assert.Contains("Label: Create a Ship", EngineHost.Drawn);
+	}
 }

@@ -249,6 +249,12 @@ public class ctgGamePlay : ctgScene {
 		}
 		if (hadShip) {
 			hadShip = false;
+			// "Don't get your ship destroyed": losing it ends the scenario
+			if (currentGameType.localPlayerDiesMeansFailure) {
+				currentGameType.finalGameStatus = "Failure";
+				currentGameType.SetGameOver();
+				return;
+			}
 			if (isCaptain && currentGameType.respawn) {
 				currentGameType.StartRespawn();
 				respawnPending = true;

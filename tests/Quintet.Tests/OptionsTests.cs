@@ -161,4 +161,26 @@ public class OptionsTests {
 		Assert.Equal("mainMenu", ctgSceneController.GetSceneController().GetCurrentScene());
 		Assert.Contains("Label: Create a Ship", EngineHost.Drawn);
 	}
+
+	[Fact]
+	public void AGameMastersTimeLimitEndsTheGameAsASuccessThatTheServiceIsTold () {
+		string name = WebServiceTests.SignUp();
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("Cooperative", 30);
+		StartTests.Step("Station Defense", 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		StartTests.Step("Launch!", 300);
+		// the service's game-master flag, which its login reply can give
+		ctgGameService.GetSceneGameService().isSYSOP = true;
+		Play.Type("chatText", "/timeleft 0");
+		Press("chatsend");
+		EngineHost.Frame(200);
+
+		Assert.Contains("Label: Station Defense:", EngineHost.Drawn);
+		Assert.Contains("Label:  Success!", EngineHost.Drawn);
+		Assert.Contains("success|" + name + "|mission=", GameService.reports);
+	}
 }

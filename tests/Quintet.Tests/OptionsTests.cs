@@ -1,0 +1,186 @@
+using UnityEngine;
+using Xunit;
+
+// ctgOptions' panels, the chat and the end of a game, from the program's start.
+public class OptionsTests {
+
+	static ctgOptions Options () {
+		return ctgOptions.GetSceneOptions();
+	}
+
+	static void Click (params string[] texts) {
+		foreach (string text in texts) {
+			EngineHost.Click(text);
+		}
+		EngineHost.Frame(5);
+	}
+
+	// From the start, as a guest, a scenario of "Getting Started" launched with the ship named.
+	static void Launch (string scenario, string ship) {
+		StartTests.ToScenarioTypes();
+		StartTests.Step("Getting Started", 30);
+		StartTests.Step(scenario, 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		StartTests.Step(ship, 30);
+		StartTests.Step("Launch!", 300);
+	}
+
+	// The player presses the element of the console's HTML page that carries the value.
+	static void Press (string value) {
+		Assert.True(Find(PowerUI.UI.document.html, value).OnMouseDown());
+		EngineHost.Frame(30);
+	}
+
+	static PowerUI.Element Find (PowerUI.Element e, string value) {
+		if (e.value == value) {
+			return e;
+		}
+		foreach (PowerUI.Element child in e.childNodes) {
+			PowerUI.Element found = Find(child, value);
+			if (found != null) {
+				return found;
+			}
+		}
+		return null;
+	}
+
+	static string ChatShown () {
+		return ctgUIBuilder.GetSceneUIBuilder().chatScroller.innerHTML;
+	}
+
+	[Fact]
+	public void EachPanelsSettingsHoldAfterARestart () {
+		StartTests.Boot();
+		EngineHost.Frame(200);
+		StartTests.Step("Options", 5);
+		Click("low", "es", "5%", "0.75", "4");
+		// the first "On" is the planet atmosphere's (on already), then anti-aliasing and bloom
+		Click("On", "On", "On");
+		Click("Off");
+		StartTests.Step("Sound", 5);
+		Click("low", "low", "low");
+		StartTests.Step("Controls", 5);
+		Click("Off", "Off", "0.10", "0.10");
+		StartTests.Step("UI Skin", 5);
+		Click("Yes");
+		StartTests.Step("Kiosk", 5);
+		EngineHost.Type("txtDeviceID", "Bridge1");
+		Click("Labels");
+		StartTests.Step("OK", 5);
+
+		Play.Restart();
+		EngineHost.Frame(200);
+
+		UIHelper ui = UIHelper.GetSceneUIHelper();
+		ctgCamera cam = Camera.main.GetComponent<ctgCamera>();
+		ctgAudioController audio = ctgAudioController.GetSceneAudioController();
+		Assert.Equal(2, QualitySettings.GetQualityLevel());
+		Assert.Equal("es", ui.language);
+		Assert.Equal(2, ui.TVAdjust);
+		Assert.Equal(0.75f, ui.GetScale());
+		Assert.Equal(4, QualitySettings.antiAliasing);
+		Assert.True(cam.bloom);
+		Assert.Equal(4f, cam.posSpeed);
+		Assert.False(Options().drawPlanetAtmosphere);
+		Assert.Equal(0.25f, audio.GetMusicVolume());
+		Assert.Equal(0.25f, audio.GetSoundEffectsVolume());
+		Assert.Equal(0.25f, audio.GetVoiceChatVolume());
+		Assert.Equal(1, Options().helmYAxis);
+		Assert.Equal(1, Options().tacticalYAxis);
+		Assert.Equal(0.10f, ctgJoystick.GetSceneJoyStick().joystickDeadZone);
+		Assert.Equal(0.10f, ctgJoystick.GetSceneJoyStick().joystickDeadZoneRoll);
+		Assert.Equal(1, ctgUIBuilder.GetSceneUIBuilder().uiSkinningEnabled);
+		Assert.Equal("Bridge1", ctgGlobalVariables.GetSceneGlobalVariables().Get("deviceid"));
+		Assert.Equal(1, Options().currentViewScreenSetting);
+	}
+
+	[Fact]
+	public void InAGameTheConsoleOpensControlsAndOptionsAndExitLeavesForTheMainMenu () {
+		Launch("Tutorial", "Solo");
+		Press("controls");
+		Assert.Contains("Label: Keyboard Controls", EngineHost.Drawn);
+		StartTests.Step("OK", 30);
+
+		Press("options");
+		Assert.Contains("Button: Graphics", EngineHost.Drawn);
+		StartTests.Step("Quit", 30);
+		StartTests.Step("Exit", 200);
+
+		Assert.Null(PhotonNetwork.room);
+		Assert.Equal("mainMenu", ctgSceneController.GetSceneController().GetCurrentScene());
+		Assert.Contains("Label: Create a Ship", EngineHost.Drawn);
+	}
+
+	[Fact]
+	public void QuickChatAndATypedLineReachTheirChannelsAndAnEmptyLineSendsNothing () {
+		Launch("Tutorial", "Quintet");
+		Press("chatchannel_4");
+		Press("chatquickchat");
+		StartTests.Step("Let's Do This!", 30);
+		Assert.Contains("All Ships - Let's Do This!", ChatShown());
+
+		Play.Type("chatText", "Hold the line");
+		Press("chatsend");
+		Assert.Contains("Hold the line", ChatShown());
+		string shown = ChatShown();
+		Press("chatsend");
+		Assert.Equal(shown, ChatShown());
+
+		// a station's macro goes to the ship's crew
+		Press("chatquickchat");
+		StartTests.Step("Fire At Will", 30);
+		Press("chatchannel_5");
+		Assert.Contains("Tactical - Fire At Will", ChatShown());
+	}
+
+	[Fact]
+	public void AChatCommandLoadsTheGameMastersScenarioInsteadOfBeingSent () {
+		StartTests.ToScenarioTypes();
+		EngineHost.Type("txtChatText", "/loadgmscript gm-drill.json");
+		EngineHost.Frame(2);
+		StartTests.Step("Send", 60);
+		StartTests.Step("GM Scenerios", 30);
+
+		Assert.Contains("Button: Gunnery Drill", EngineHost.Drawn);
+		Assert.DoesNotContain(EngineHost.Drawn, line => line.Contains("/loadgmscript"));
+	}
+
+	[Fact]
+	public void LosingTheShipInAScenarioThatForbidsItShowsTheFailureThenTheMainMenu () {
+		Launch("Target Practice", "Quintet");
+		Press("functionID_selfdestruct");
+		EngineHost.Frame(900);
+
+		Assert.Equal("score", ctgSceneController.GetSceneController().GetCurrentScene());
+		Assert.Contains("Label: Target Practice:", EngineHost.Drawn);
+		Assert.Contains("Label:  Failure!", EngineHost.Drawn);
+		Assert.Contains("Label: USS Test", EngineHost.Drawn);
+
+		StartTests.Step("Menu", 200);
+		Assert.Equal("mainMenu", ctgSceneController.GetSceneController().GetCurrentScene());
+		Assert.Contains("Label: Create a Ship", EngineHost.Drawn);
+	}
+
+	[Fact]
+	public void AGameMastersTimeLimitEndsTheGameAsASuccessThatTheServiceIsTold () {
+		string name = WebServiceTests.SignUp();
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("Cooperative", 30);
+		StartTests.Step("Station Defense", 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		StartTests.Step("Launch!", 300);
+		// the service's game-master flag, which its login reply can give
+		ctgGameService.GetSceneGameService().isSYSOP = true;
+		Play.Type("chatText", "/timeleft 0");
+		Press("chatsend");
+		EngineHost.Frame(200);
+
+		Assert.Contains("Label: Station Defense:", EngineHost.Drawn);
+		Assert.Contains("Label:  Success!", EngineHost.Drawn);
+		Assert.Contains("success|" + name + "|mission=", GameService.reports);
+	}
+}

@@ -16,9 +16,10 @@ public static class Play {
 		EngineHost.LoadLevel(startupLevel);
 	}
 
-	// The maker's web services are the stand-in's (stubs/GameService), on a free port of this machine.
+	// The maker's web services are the stand-in's (stubs/GameService), on a free port of this machine; so is the Hue bridge that Options finds.
 	public static void StartGameService () {
 		ctgGameService.serviceHost = GameService.Start(Path.Combine(AppContext.BaseDirectory, "GameService"), ctgVersion.thisVersion);
+		ctgOptions.hueDiscoveryURL = "http://" + HueBridge.Start() + "/api/nupnp";
 	}
 
 	// Another player's ship in the lobby (the step `ship`): the room its captain's game makes for the scenario, with
@@ -160,7 +161,7 @@ public static class Play {
 	}
 
 	// The element of PowerUI's page that carries the value (the ship console's buttons: switch_helm, ...).
-	static PowerUI.Element FindByValue (PowerUI.Element element, string value) {
+	public static PowerUI.Element FindByValue (PowerUI.Element element, string value) {
 		if (element == null || element.value == value) {
 			return element;
 		}

@@ -800,11 +800,14 @@ public partial class ctgOptions : MonoBehaviour
 
     #region Hue support
 
+    // where the Hue bridges on this network are listed (the discovery service); a setting, so that a run can point it at this machine
+    public static string hueDiscoveryURL = "https://www.meethue.com/api/nupnp";
+
 	IEnumerator RequestMeetHue()
 	{
 		meetHueResponseURL = string.Empty;
         hueIPAddress = string.Empty;
-		string URL = "https://www.meethue.com/api/nupnp";
+		string URL = hueDiscoveryURL;
 		WWW www = new WWW(URL);
 
 		yield return www;

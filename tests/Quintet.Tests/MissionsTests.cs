@@ -1,0 +1,116 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Missions, maps, scenario actions, dialogs, event scripts and the light event system, from the program's start.
+public class MissionsTests {
+
+	static ctgGlobalVariables Global () {
+		return ctgGlobalVariables.GetSceneGlobalVariables();
+	}
+
+	// What the game logs while the steps run.
+	static string Logged (Action steps) {
+		TextWriter stdout = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			steps();
+		}
+		finally {
+			Console.SetOut(stdout);
+		}
+		return log.ToString();
+	}
+
+	// From the start, as a guest, a Solo launched into the scenario that the group's button lists.
+	static void Launch (string group, string scenario, int frames) {
+		StartTests.ToScenarioTypes();
+		Pick(group, scenario, frames);
+	}
+
+	// From the scenario types, a Solo launched into the group's scenario.
+	static void Pick (string group, string scenario, int frames) {
+		StartTests.Step(group, 60);
+		StartTests.Step(scenario, 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		StartTests.Step("Launch!", frames);
+	}
+
+	// The player presses an element of the console's HTML page, as Play's step `ui` does.
+	static void Ui (string value, int frames) {
+		PowerUI.Element e = Play.FindByValue(PowerUI.UI.document.html, value);
+		e.OnMouseDown();
+		e.OnMouseUp();
+		EngineHost.Frame(frames);
+	}
+
+	static ctgInterface Named (string name) {
+		foreach (GameObject go in GameObject.FindGameObjectsWithTag("AIEnemy")) {
+			if (go.GetComponent<ctgStats>().objectName.Contains(name)) {
+				return go.GetComponent<ctgInterface>();
+			}
+		}
+		return null;
+	}
+
+	// The light event system
+	// Runs frames until what the light devices were told shows, or a few seconds pass (the commands go out on their own thread).
+	static void FramesUntil (Func<bool> done) {
+		for (int i = 0; i < 100 && !done(); i++) {
+			EngineHost.Frame(5);
+			System.Threading.Thread.Sleep(20);
+		}
+	}
+
+	static void ToShip () {
+		StartTests.Step("Play as Guest", 30);
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		StartTests.Step("Next >", 30);
+		Pick("Getting Started", "Tutorial", 300);
+	}
+
+	[Fact]
+	public void TheEventSystemPanelMakesAHueScriptThatTurnsTheShipsHullIntoALightCommand () {
+		StartTests.Boot();
+		EngineHost.Frame(200);
+		StartTests.Step("Options", 30);
+		StartTests.Step("EventSystem", 30);
+		StartTests.Step("Generate", 60);
+		StartTests.Step("Yes", 30);
+		StartTests.Step("OK", 30);
+		Assert.Contains("/api/quintetapp/lights/", PlayerPrefs.GetString("eventScript"));
+		Assert.Equal(1, PlayerPrefs.GetInt("eventSystemEnabled"));
+
+		int before = HueBridge.states.Count;
+		ToShip();
+		FramesUntil(() => HueBridge.states.Count > before);
+		// a full hull is blue
+		Assert.Equal("lights/1/state {\"on\":true, \"sat\":255, \"bri\":127, \"hue\":43690}", HueBridge.states[before]);
+	}
+
+	[Fact]
+	public void ADmxDeviceGetsTheColourOfTheTriggerWhoseRangeTheHullIsIn () {
+		StartTests.Boot();
+		PlayerPrefs.SetInt("eventSystemEnabled", 1);
+		PlayerPrefs.SetString("eventScript", "{ \"devices\": [ { \"id\": \"bar\", \"type\": \"dmx\", \"address\": \"10\", \"config\": \"rgbm\" } ]," +
+			" \"triggers\": [ { \"tag\": \"LocalPlayer\", \"state\": \"hull\", \"valuelow\": 0, \"valuehigh\": 49, \"action\": \"low\" }," +
+			" { \"tag\": \"LocalPlayer\", \"state\": \"hull\", \"valuelow\": 50, \"valuehigh\": 100, \"action\": \"high\" } ]," +
+			" \"actions\": [ { \"id\": \"low\", \"commands\": [ { \"what\": \"bar\", \"color\": \"#ff000080\" } ] }," +
+			" { \"id\": \"high\", \"commands\": [ { \"what\": \"bar\", \"color\": \"#00ff00ff\" } ] } ] }");
+		Array.Clear(OpenDMX.buffer, 0, OpenDMX.buffer.Length);
+		Play.Restart();
+		EngineHost.Frame(200);
+		ToShip();
+		FramesUntil(() => OpenDMX.buffer[11] == 255);
+		Assert.Equal(new byte[] { 0, 255, 0, 255 }, OpenDMX.buffer[10..14]);
+
+		ctgStats stats = GameObject.FindWithTag("LocalPlayer").GetComponent<ctgStats>();
+		stats.healthCurrent = stats.healthMax * 0.3f;
+		FramesUntil(() => OpenDMX.buffer[10] == 255);
+		Assert.Equal(new byte[] { 255, 0, 0, 128 }, OpenDMX.buffer[10..14]);
+	}
+}

@@ -56,6 +56,76 @@ public class MissionsTests {
 		return null;
 	}
 
+	// Maps and missions
+	static GameObject[] MissionAI () {
+		string guid = new ctgMissionData(Global().currentMissionInfo).missionGUID;
+		return Array.FindAll(GameObject.FindGameObjectsWithTag("AIEnemy"), go => go.GetComponent<ctgInterface>().missionGUID == guid);
+	}
+
+	[Fact]
+	public void AMissionStartsWithItsObjectiveAndItsCompletionIsNoticed () {
+		Launch("Open World / MMO", "Open Space 2.0", 300);
+		Ui("functionID_map", 30);
+		StartTests.Step("Open Space", 30);
+		Assert.Contains("Label: Scouts at Haven [A0]", EngineHost.Drawn);
+		// a mission for upgraded accounts stays locked in the free game
+		Assert.Contains("Label: Relay Watch [B0]", EngineHost.Drawn);
+		Assert.Contains("Button: N/A", EngineHost.Drawn);
+
+		StartTests.Step("btnMission_haven-scouts", 60);
+		ctgMissionData mission = new ctgMissionData(Global().currentMissionInfo);
+		Assert.Equal("haven-scouts", mission.missionKey);
+		Assert.Equal("started", mission.missionStatus);
+		GameObject[] scouts = MissionAI();
+		Assert.Equal(2, scouts.Length);
+		Assert.Contains("Current Mission:", ctgUIBuilder.GetSceneUIBuilder().divScenarioInfo.innerHTML);
+		Assert.Contains("Button: Active", EngineHost.Drawn);
+
+		StartTests.Step("Close", 30);
+		foreach (GameObject scout in scouts) {
+			scout.GetComponent<ctgInterface>().RemoteSendData("a|d");
+		}
+		EngineHost.Frame(300);
+		Assert.Equal(string.Empty, Global().currentMissionInfo);
+		Assert.Contains("Label: Mission Successful", EngineHost.Drawn);
+	}
+
+	[Fact]
+	public void AMapLocationIsChosenAndWarpedToWhereItsFleetWaits () {
+		Launch("Open World / MMO", "Open Space 2.0", 300);
+		Ui("functionID_map", 30);
+		StartTests.Step("A1", 30);
+		Assert.Equal("1,0", Global().nextDesiredLocation);
+		StartTests.Step("Close", 30);
+
+		Ui("functionID_warp", 600);
+		Assert.Equal("1,0", Global().currentCoords);
+		Assert.Equal("sg_os2|1,0||", PhotonNetwork.room.name);
+		Assert.NotNull(GameObject.FindWithTag("LocalPlayer"));
+		// the Drift is a Small alien location: the Patrol fleet, two Solos
+		Assert.Equal(2, GameObject.FindGameObjectsWithTag("AIEnemy").Length);
+	}
+
+	[Fact]
+	public void AMissionTakenElsewhereStartsOnArrivalAndFailsWhenTheShipIsLost () {
+		Launch("Open World / MMO", "Open Space 2.0", 300);
+		Ui("functionID_map", 30);
+		StartTests.Step("Open Space", 30);
+		StartTests.Step("btnMission_drift-sweep", 30);
+		Assert.Equal("1,0", Global().nextDesiredLocation);
+		Assert.Equal(string.Empty, new ctgMissionData(Global().currentMissionInfo).missionStatus);
+		StartTests.Step("Close", 30);
+
+		Ui("functionID_warp", 600);
+		Assert.Equal("started", new ctgMissionData(Global().currentMissionInfo).missionStatus);
+		Assert.Equal(2, MissionAI().Length);
+
+		GameObject.FindWithTag("LocalPlayer").GetComponent<ctgInterface>().RemoteSendData("a|d");
+		EngineHost.Frame(60);
+		Assert.Equal(string.Empty, Global().currentMissionInfo);
+		Assert.Contains("Label: Mission Failed", EngineHost.Drawn);
+	}
+
 	// The light event system
 	// Runs frames until what the light devices were told shows, or a few seconds pass (the commands go out on their own thread).
 	static void FramesUntil (Func<bool> done) {

@@ -2024,6 +2024,8 @@ public class ctgGameType
 		{
 			htmlLabel = string.Empty;
 		}
+		ctgUIBuilder builder = ctgUIBuilder.GetSceneUIBuilder();
+		builder.SetElement(builder.divScenarioInfo, htmlLabel);
 
 		if (gameOver)
 		{

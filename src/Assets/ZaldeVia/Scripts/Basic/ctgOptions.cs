@@ -247,6 +247,30 @@ public partial class ctgOptions : MonoBehaviour {
             GUILayout.Space(40 * yScale);
             GUI.color = Color.white;
 
+            if (missions != null) {
+                string activeKey = new ctgMissionData(teamMission).missionKey;
+                foreach (ctgMission m in missions) {
+                    GUILayout.BeginHorizontal();
+                    GUILayout.BeginVertical();
+                    ctgUIHelper.GUILayoutLabel(ctgUIHelper.LanguageFilter(m.name) + " <color=#888888>[" + m.location + "]</color>", ctgUIHelper.normalText);
+                    ctgUIHelper.GUILayoutLabel("<color=#888888>" + ctgUIHelper.LanguageFilter(m.description) + "</color>", ctgUIHelper.smallText, GUILayout.Width(800 * xScale));
+                    GUILayout.EndVertical();
+                    GUILayout.FlexibleSpace();
+                    if (m.requiresUpgrade && !isRanked) {
+                        ctgUIHelper.GreyButton("N/A", ctgUIHelper.smallButtonOff, false, canvasRect);
+                    } else if (m.key == activeKey) {
+                        ctgUIHelper.GreyButton("Active", ctgUIHelper.smallButtonOff, false, canvasRect);
+                    } else {
+                        GUI.SetNextControlName("btnMission_" + m.key);
+                        if (ctgUIHelper.GreenButton("Accept", ctgUIHelper.smallButtonOff, false, canvasRect)) {
+                            AcceptMission(m, teamName);
+                        }
+                    }
+                    GUILayout.EndHorizontal();
+                    GUILayout.Space(20 * yScale);
+                }
+            }
+
             if (hasCapture) {
                 for (int ii = 0; ii < currentGameType.teamNameList.Length; ii++) {
                     ctgUIHelper.GUILayoutLabel("<color=" + currentGameType.teamColorList[ii] + ">" + currentGameType.teamNameList[ii] + " (" + captureListsTotal[ii] + ")</color>", ctgUIHelper.normalText);
@@ -551,6 +575,18 @@ public partial class ctgOptions : MonoBehaviour {
 
     }
 
+
+    // the team takes the mission on: it starts here when the captain is at its location, else on arrival there
+    void AcceptMission(ctgMission m, string teamName) {
+        PlayButtonPress();
+        string missionInfo = m.key + "," + Guid.NewGuid().ToString() + "," + m.name + "," + m.location + ",";
+        ctgNet.SetTeamMissionInfo(teamName, missionInfo);
+        if (m.location == ctgGameType.CoordsName(ctgGlobal.currentCoords)) {
+            ctgNet.MissionStartup(teamName, missionInfo);
+        } else {
+            SendCoords(ctgGameType.NameToCoords(m.location));
+        }
+    }
 
     public void ChooseScenario(string customScenarioID, string customScenarioName, string teamName, int desiredFaction) {
         PlayButtonPress();

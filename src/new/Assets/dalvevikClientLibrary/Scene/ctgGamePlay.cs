@@ -91,6 +91,11 @@ public class ctgGamePlay : ctgScene {
 
 		if (isCaptain) {
 			SpawnLocalShip();
+			// arriving where the team's accepted mission is: it starts now
+			ctgMissionData mission = new ctgMissionData(ctgGlobal.currentMissionInfo);
+			if (ctgGlobal.currentMissionInfo != string.Empty && mission.missionStatus != "started" && mission.missionCoords == ctgGameType.CoordsName(ctgGlobal.currentCoords)) {
+				ctgNet.MissionStartup(teamName, ctgGlobal.currentMissionInfo);
+			}
 		}
 		isReady = true;
 	}

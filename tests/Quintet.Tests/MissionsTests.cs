@@ -126,6 +126,79 @@ public class MissionsTests {
 		Assert.Contains("Label: Mission Failed", EngineHost.Drawn);
 	}
 
+	// Scenario actions, dialogs and event scripts
+	[Fact]
+	public void AScenarioActionRunsItsStepsInOrderAndItsObjectsCarryTheirActions () {
+		Launch("Created By Other Players", "Range Drill", 30);
+		// the location's action: its text first, the target only after the pause
+		int frames = 0;
+		while (!EngineHost.Drawn.Contains("Label: Range is hot. Target inbound.") && frames++ < 300) {
+			EngineHost.Frame(1);
+		}
+		Assert.Null(Named("Target"));
+		EngineHost.Frame(240);
+		ctgInterface target = Named("Target");
+		Assert.NotNull(target);
+		// it wanders onto its waypoint, whose action runs
+		Assert.Contains("Label: Target is on station.", EngineHost.Drawn);
+
+		// the captain picks it and uses the location's custom action on it
+		EngineHost.SetAxis("ClosestEnemyTarget", 1f);
+		EngineHost.Frame(5);
+		EngineHost.SetAxis("ClosestEnemyTarget", 0f);
+		EngineHost.Frame(30);
+		Ui("functionID_customaction", 30);
+		Assert.Contains("Label: Range officer: weapons free.", EngineHost.Drawn);
+
+		// its death action
+		string log = Logged(() => {
+			target.RemoteSendData("a|d");
+			EngineHost.Frame(60);
+		});
+		Assert.Contains("Label: Target destroyed. Range is cold.", EngineHost.Drawn);
+		EngineHost.Frame(240);
+		Assert.Contains("Label: Mission Successful", EngineHost.Drawn);
+		// variables live on the voice server, which is not on these machines
+		Assert.Contains("[ctgAction] Client Not Connected", log);
+	}
+
+	[Fact]
+	public void AGMScenarioFromTheChatShowsItsDialogAndTheAnswerRunsItsAction () {
+		StartTests.ToScenarioTypes();
+		EngineHost.Type("txtChatText", "/loadgmscript gm-briefing.json");
+		EngineHost.Frame(2);
+		StartTests.Step("Send", 60);
+		Pick("GM Scenerios", "Outpost Briefing", 300);
+		Assert.Contains("Label: Outpost Commander", EngineHost.Drawn);
+		Assert.Contains("Label: We will go.", EngineHost.Drawn);
+		Assert.Contains("Label: Not now.", EngineHost.Drawn);
+
+		StartTests.Step("Choose", 60);
+		Assert.DoesNotContain("Label: Outpost Commander", EngineHost.Drawn);
+		Assert.Contains("Label: Commander: Good hunting.", EngineHost.Drawn);
+		Assert.NotNull(Named("Raider"));
+	}
+
+	[Fact]
+	public void AnEventScriptRunsItsStartEventWhichFiresAnotherAndABadLineIsReportedToTheGM () {
+		Launch("Getting Started", "Tutorial", 300);
+		ctgGameService gs = ctgGameService.GetSceneGameService();
+		gs.isSYSOP = true;
+		// what an event script's "executescript|range-events.txt" line does
+		gs.LoadAndExecute("range-events.txt");
+		EngineHost.Frame(120);
+
+		ctgEventScript script = gs.scriptList["range-events.txt"];
+		Assert.Equal("ran", script.eventList["attack"].status);
+		ctgInterface spawned = Named("Hive-");
+		Assert.NotNull(spawned);
+		// spawned asleep behind the ship, woken by the [attack] event
+		Assert.True(spawned.transform.position.z < -1000f);
+		Assert.Equal("LocalPlayer", spawned.GetComponent<ctgAI>().GetFindByTag());
+		Assert.Equal(ctgAI.State.Attack, spawned.GetComponent<ctgAI>().stateOverride);
+		Assert.Contains("I don't understand: firetorpedoes", PowerUI.UI.document.getElementById("chatScroller").innerHTML);
+	}
+
 	// The light event system
 	// Runs frames until what the light devices were told shows, or a few seconds pass (the commands go out on their own thread).
 	static void FramesUntil (Func<bool> done) {

@@ -1181,8 +1181,8 @@ public class ctgAction : MonoBehaviour{
 		nubUTF8 += currentLine + "\n";
 		nubUTF8 += name + "\n";
 		nubUTF8 += namecolor + "\n";
-		nubUTF8 += behavior + "\n";
 		nubUTF8 += findbytag + "\n";
+		nubUTF8 += behavior + "\n";
 
 		ctgNet.RequestNetworkInstantiate(type, nubUTF8, tPos, tRot);
 	}

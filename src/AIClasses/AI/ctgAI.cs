@@ -211,6 +211,7 @@ public class ctgAI : MonoBehaviour {
 
 	public void SetNewState(State newState) {
 		state = newState;
+		ctgServer.Logger.Log(GetType().ToString(), name + ": " + newState.ToString() + ((targetObject != null) ? " " + targetObject.name : string.Empty));
 		if (IControlThis()) {
 			SendAI("s|" + ((int)newState).ToString());
 		}

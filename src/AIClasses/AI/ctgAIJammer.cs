@@ -34,6 +34,7 @@ public class ctgAIJammer : ctgAI {
 		if (weapons[0].jamTimeLeft > 1f) {
 			return;
 		}
+		ctgServer.Logger.Log(GetType().ToString(), name + " jams " + go.name);
 		theirInterface.RemoteSendData("w|j|" + jamTime.ToString());
 	}
 }

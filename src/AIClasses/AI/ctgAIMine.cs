@@ -32,6 +32,7 @@ public class ctgAIMine : ctgAI {
 		}
 		detonated = true;
 		targetObject = go;
+		ctgServer.Logger.Log(GetType().ToString(), name + " detonates at " + go.name);
 		targetInterface.SendData("a|a|a");
 	}
 }

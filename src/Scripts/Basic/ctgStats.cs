@@ -1435,7 +1435,7 @@ public class ctgStats : MonoBehaviour
 		if(newName.StartsWith("Alien-Quintet")) {
 			newName = "Alien-50-Quintet";
 		}
-		if(newName.StartsWith("Alien-Sentry")) {
+		if(newName.StartsWith("Alien-Sentry") && !newName.StartsWith("Alien-SentryII")) {
 			newName = "Alien-60-Sentry";
 		}
 		name = newName + label;

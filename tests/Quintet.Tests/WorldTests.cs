@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The AI in play and the world objects: what the scenarios spawn, and what it does to the player's ship.
+public class WorldTests {
+
+	// From the start, as a guest, a scenario of a type launched in a Solo; the player's ship.
+	static GameObject Launch (string type, string scenario) {
+		StartTests.ToScenarioTypes();
+		StartTests.Step(type, 30);
+		StartTests.Step(scenario, 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		StartTests.Step("Launch!", 300);
+		return GameObject.FindWithTag("LocalPlayer");
+	}
+
+	static ctgAI[] Aliens () {
+		List<ctgAI> list = new List<ctgAI>();
+		foreach (GameObject go in GameObject.FindGameObjectsWithTag("AIEnemy")) {
+			list.Add(go.GetComponent<ctgAI>());
+		}
+		return list.ToArray();
+	}
+
+	[Fact]
+	public void TargetPracticeDronesFindCloseOnAndFireAtTheShip () {
+		GameObject ship = Launch("Getting Started", "Target Practice");
+		ctgAI[] drones = Aliens();
+		Assert.NotEmpty(drones);
+		float before = Vector3.Distance(drones[0].transform.position, ship.transform.position);
+
+		bool fired = false;
+		for (int i = 0; i < 60 && !fired; i++) {
+			EngineHost.Frame(60);
+			foreach (ctgAI ai in drones) {
+				fired |= ai.GetComponent<ctgInterface>().GetWeapons()[0].coolDownLeft > 0f;
+			}
+		}
+
+		Assert.True(fired);
+		foreach (ctgAI ai in drones) {
+			Assert.Same(ship, ai.targetObject);
+			Assert.Equal(ctgAI.State.Attack, ai.state);
+		}
+		Assert.True(Vector3.Distance(drones[0].transform.position, ship.transform.position) < before - 1000f);
+	}
+
+	[Fact]
+	public void AScenarioScriptStandsTheDronesDown () {
+		Launch("Getting Started", "Target Practice");
+		ctgGameType game = ctgGlobalVariables.GetSceneGlobalVariables().GetGameType();
+		game.actionList["stand-down"] = "{\"command\":\"ai\",\"behavior\":\"ignore\"}";
+
+		ctgAction.GetSceneActionController().ParseActionAtCurrentLocation("stand-down");
+		EngineHost.Frame(120);
+
+		foreach (ctgAI ai in Aliens()) {
+			Assert.Equal(ctgAI.State.Ignore, ai.stateOverride);
+			Assert.Equal(ctgAI.State.Ignore, ai.state);
+			Assert.Null(ai.targetObject);
+		}
+	}
+
+	[Fact]
+	public void MinesAndJammersActOnAShipInRangeAndNotOnOneOutOfRange () {
+		GameObject ship = Launch("Created By Other Players", "Minefield");
+		ctgWeapon laser = ship.GetComponent<ctgInterface>().GetWeapons()[0];
+
+		// the near mine went off at the ship, the near jammer jammed its weapons; the far ones wait
+		Assert.Null(ctgInterface.FindByObjectID("Mine-Near"));
+		Assert.NotNull(ctgInterface.FindByObjectID("Mine-Far"));
+		Assert.True(laser.jamTimeLeft > 5f);
+
+		// out of the jammers' range the jam runs out and is not renewed, and the far mine stays
+		ship.rigidbody.position = ship.transform.position = new Vector3(0f, 0f, -20000f);
+		ship.rigidbody.velocity = Vector3.zero;
+		EngineHost.Frame(900);
+		Assert.Equal(0f, laser.jamTimeLeft);
+		Assert.NotNull(ctgInterface.FindByObjectID("Mine-Far"));
+	}
+}

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +16,20 @@ public class WorldTests {
 		StartTests.Step("OK", 30);
 		StartTests.Step("Launch!", 300);
 		return GameObject.FindWithTag("LocalPlayer");
+	}
+
+	// What the game logs while the steps run.
+	static string Logged (Action steps) {
+		TextWriter stdout = Console.Out;
+		StringWriter log = new StringWriter();
+		Console.SetOut(log);
+		try {
+			steps();
+		}
+		finally {
+			Console.SetOut(stdout);
+		}
+		return log.ToString();
 	}
 
 	static ctgAI[] Aliens () {
@@ -79,5 +95,41 @@ public class WorldTests {
 		EngineHost.Frame(900);
 		Assert.Equal(0f, laser.jamTimeLeft);
 		Assert.NotNull(ctgInterface.FindByObjectID("Mine-Far"));
+	}
+
+	// Transport Escort is paid for: the test's own setting of the service's answer opens it
+	static GameObject LaunchEscort () {
+		StartTests.ToScenarioTypes();
+		ctgGameService.GetSceneGameService().isUpdated = true;
+		StartTests.Step("Cooperative", 30);
+		StartTests.Step("Transport Escort", 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		StartTests.Step("Launch!", 300);
+		return GameObject.FindWithTag("AIAlly");
+	}
+
+	[Fact]
+	public void TheTransportWarpsOutAndTheEscortSucceeds () {
+		GameObject transport = LaunchEscort();
+		Assert.NotNull(transport.GetComponent<ctgAITransport>());
+
+		string log = Logged(() => EngineHost.Frame(3000));
+
+		Assert.True(transport == null);
+		Assert.Contains("TransportShip(Clone)-Transport-Ship warps out", log);
+		Assert.Contains("RPCSetGameOver: Success", log);
+	}
+
+	[Fact]
+	public void TheEscortFailsWhenTheTransportIsDestroyed () {
+		GameObject transport = LaunchEscort();
+		ctgGameType game = ctgGlobalVariables.GetSceneGlobalVariables().GetGameType();
+
+		transport.GetComponent<ctgInterface>().SendData("a|d");
+		EngineHost.Frame(600);
+
+		Assert.True(game.IsGameOver());
+		Assert.Equal("Failure", game.finalGameStatus);
 	}
 }

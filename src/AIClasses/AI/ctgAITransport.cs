@@ -33,6 +33,7 @@ public class ctgAITransport : ctgAI {
 		}
 		warping = true;
 		warpTimeLeft = warpTime;
+		ctgServer.Logger.Log(GetType().ToString(), name + " warps out");
 		ctgEngine engine = targetInterface.GetTheEngine();
 		if (engine != null) {
 			engine.SetBoost(true);

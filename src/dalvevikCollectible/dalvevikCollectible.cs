@@ -472,6 +472,10 @@ public class ctgCollectible : MonoBehaviour
     //
     void OnTriggerEnter(Collider other)
     {
+        if (this.isAttached == true && other.transform.root.tag == "Base")
+        {
+            DropOff(other.transform.root.gameObject);
+        }
 		if (this.dropOffType != DropOffType.PointsOnPickup)
 		{
 			if (this.attachWhenPickedUp == false) 

@@ -32,6 +32,13 @@ public class WorldTests {
 		return log.ToString();
 	}
 
+	// the host puts the ship there, at rest, and runs a second
+	static void MoveTo (GameObject ship, Vector3 position) {
+		ship.rigidbody.position = ship.transform.position = position;
+		ship.rigidbody.velocity = Vector3.zero;
+		EngineHost.Frame(60);
+	}
+
 	static ctgAI[] Aliens () {
 		List<ctgAI> list = new List<ctgAI>();
 		foreach (GameObject go in GameObject.FindGameObjectsWithTag("AIEnemy")) {
@@ -131,5 +138,25 @@ public class WorldTests {
 
 		Assert.True(game.IsGameOver());
 		Assert.Equal("Failure", game.finalGameStatus);
+	}
+
+	[Fact]
+	public void AFlagIsPickedUpCarriedHomeAndScores () {
+		GameObject ship = Launch("Created By Other Players", "Flag Run");
+		GameObject flag = GameObject.FindWithTag("Collectible");
+		ctgCollectible collectible = flag.GetComponent<ctgCollectible>();
+		ctgTeam team = ctgTeam.FindTeam(ctgNetworkProperties.GetSceneNetworkProperties(), "USS Test");
+		Assert.Equal(0, team.points);
+
+		MoveTo(ship, flag.transform.position);
+		Assert.True(collectible.isAttached);
+		Assert.Same(ship, collectible.attachedToObject);
+		MoveTo(ship, new Vector3(0f, 0f, 400f));
+		Assert.Equal(ship.transform.position, flag.transform.position);
+
+		MoveTo(ship, GameObject.FindWithTag("Base").transform.position + new Vector3(-60f, 0f, 0f));
+		Assert.True(flag == null);
+		team = ctgTeam.FindTeam(ctgNetworkProperties.GetSceneNetworkProperties(), "USS Test");
+		Assert.Equal(1, team.points);
 	}
 }

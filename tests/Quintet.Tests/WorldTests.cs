@@ -159,4 +159,41 @@ public class WorldTests {
 		team = ctgTeam.FindTeam(ctgNetworkProperties.GetSceneNetworkProperties(), "USS Test");
 		Assert.Equal(1, team.points);
 	}
+
+	[Fact]
+	public void TheTeleportGateAndTheRiftRingMoveAShipThatMeetsThem () {
+		GameObject ship = Launch("Created By Other Players", "Proving Grounds");
+		Vector3 gateB = ctgInterface.FindByObjectID("Gate-B").transform.position;
+
+		MoveTo(ship, ctgInterface.FindByObjectID("Gate-A").transform.position + new Vector3(0f, 0f, -40f));
+		Assert.True(Vector3.Distance(ship.transform.position, gateB) < 50f);
+
+		MoveTo(ship, ctgInterface.FindByObjectID("Rift").transform.position + new Vector3(0f, 0f, -40f));
+		Assert.True(ship.rigidbody.velocity.z > 100f);
+	}
+
+	[Fact]
+	public void TheGravityWellPullsAShipInAndTheRockKillsOneThatTouchesIt () {
+		GameObject ship = Launch("Created By Other Players", "Proving Grounds");
+		Vector3 well = GameObject.Find("GravityWell(Clone)").transform.position;
+
+		MoveTo(ship, well + new Vector3(0f, 0f, 1000f));
+		Assert.True(ship.rigidbody.velocity.z < -10f);
+
+		MoveTo(ship, ctgInterface.FindByObjectID("Rock").transform.position + new Vector3(0f, 0f, -100f));
+		Assert.True(ship == null);
+	}
+
+	[Fact]
+	public void TheWatcherDestroysAShipInItsSight () {
+		GameObject ship = null;
+		string log = Logged(() => {
+			ship = Launch("Created By Other Players", "Dead Zone");
+			EngineHost.Frame(300);
+		});
+
+		Assert.True(ship == null);
+		Assert.Contains("Pew! Pew! Pew!", log);
+		Assert.Contains("[ctgStats] Die: a|i", log);
+	}
 }

@@ -196,4 +196,25 @@ public class WorldTests {
 		Assert.Contains("Pew! Pew! Pew!", log);
 		Assert.Contains("[ctgStats] Die: a|i", log);
 	}
+
+	[Fact]
+	public void TheRadarShowsTheWorldObjectsUnderTheStarsTheStationsTurnAndTheReactorHums () {
+		Launch("Created By Other Players", "Proving Grounds");
+		Transform outpost = ctgInterface.FindByObjectID("Outpost").transform;
+		Transform antennae = ctgInterface.FindByObjectID("Science Station").transform.FindChild("Model").FindChild("Antennae");
+		float turned = outpost.eulerAngles.y;
+		float antennaeTurned = antennae.eulerAngles.y;
+		EngineHost.Frame(60);
+
+		Assert.Equal(10f, outpost.eulerAngles.y - turned, 1);
+		Assert.Equal(40f, antennae.eulerAngles.y - antennaeTurned, 1);
+		Assert.True(ctgInterface.FindByObjectID(ctgGameType.reactorName).GetComponent<AudioSource>().isPlaying);
+		// a blip for each of the gates, the rift ring, the rock, the outpost, the station and the reactor
+		int blips = 0;
+		foreach (Transform t in GameObject.Find("_radar").transform.Children()) {
+			blips += t.name.StartsWith("RadarBlip") ? 1 : 0;
+		}
+		Assert.Equal(7, blips);
+		Assert.Equal(64, GameObject.Find("Stars").transform.childCount);
+	}
 }

@@ -217,4 +217,24 @@ public class WorldTests {
 		Assert.Equal(7, blips);
 		Assert.Equal(64, GameObject.Find("Stars").transform.childCount);
 	}
+
+	// the station's engine boost wave, made as ctgMultiEffectControl and ctgProjectile make one, spreads to the ship
+	[Fact]
+	public void AnEngineBoostWaveBoostsTheShipWithinItsReach () {
+		GameObject ship = Launch("Getting Started", "Tutorial");
+		ctgInterface station = GameObject.FindWithTag("SpaceStation").GetComponent<ctgInterface>();
+		ctgEngine engine = ship.GetComponent<ctgInterface>().GetTheEngine();
+
+		Wave(station, ship.transform.position + new Vector3(0f, 0f, 600f));
+		Assert.Equal(0f, engine.GetTempBoostLengthLeft());
+
+		Wave(station, ship.transform.position + new Vector3(0f, 0f, 300f));
+		Assert.True(engine.GetTempBoostLengthLeft() > 5f);
+	}
+
+	static void Wave (ctgInterface from, Vector3 position) {
+		GameObject wave = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Environment/MultiEffect-EngineBoost"), position, Quaternion.identity);
+		wave.GetComponent<ctgMultiEffect>().SetMultiEffect(from, 500f);
+		EngineHost.Frame(90);
+	}
 }

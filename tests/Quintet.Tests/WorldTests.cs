@@ -237,4 +237,19 @@ public class WorldTests {
 		wave.GetComponent<ctgMultiEffect>().SetMultiEffect(from, 500f);
 		EngineHost.Frame(90);
 	}
+
+	[Fact]
+	public void AShipComesBackAtASpawningPointThatIsFree () {
+		Launch("Created By Other Players", "Arena");
+		ctgSpawningPoint taken = GameObject.Find("Point-2").GetComponent<ctgSpawningPoint>();
+		ctgSpawningPoint free = GameObject.Find("Point-1").GetComponent<ctgSpawningPoint>();
+		Assert.False(taken.isOK);
+		Assert.True(free.isOK);
+
+		EngineHost.Frame(600);
+
+		GameObject ship = GameObject.FindWithTag("LocalPlayer");
+		Assert.Equal(free.transform.position, ship.transform.position);
+		Assert.False(free.isOK);
+	}
 }

@@ -217,7 +217,15 @@ public class ctgGamePlay : ctgScene {
 		if (useSpawnPoints) {
 			GameObject[] points = GameObject.FindGameObjectsWithTag("Respawn");
 			if (points != null && points.Length > 0) {
-				return points[Random.Range(0, points.Length)].transform.position;
+				int first = Random.Range(0, points.Length);
+				// the first point from a random one that no ship or object takes up (ctgSpawningPoint.isOK)
+				for (int i = 0; i < points.Length; i++) {
+					ctgSpawningPoint point = points[(first + i) % points.Length].GetComponent<ctgSpawningPoint>();
+					if (point != null && point.isOK) {
+						return point.transform.position;
+					}
+				}
+				return points[first].transform.position;
 			}
 		}
 		if (spawnDistance > 0f) {

@@ -209,12 +209,12 @@ public class WorldTests {
 		Assert.Equal(10f, outpost.eulerAngles.y - turned, 1);
 		Assert.Equal(40f, antennae.eulerAngles.y - antennaeTurned, 1);
 		Assert.True(ctgInterface.FindByObjectID(ctgGameType.reactorName).GetComponent<AudioSource>().isPlaying);
-		// a blip for each of the gates, the rift ring, the rock, the outpost, the station and the reactor
+		// a blip for each of the gates, the rift ring, the rock, the outpost, the station, the anomaly and the reactor
 		int blips = 0;
 		foreach (Transform t in GameObject.Find("_radar").transform.Children()) {
 			blips += t.name.StartsWith("RadarBlip") ? 1 : 0;
 		}
-		Assert.Equal(7, blips);
+		Assert.Equal(8, blips);
 		Assert.Equal(64, GameObject.Find("Stars").transform.childCount);
 	}
 
@@ -251,5 +251,21 @@ public class WorldTests {
 		GameObject ship = GameObject.FindWithTag("LocalPlayer");
 		Assert.Equal(free.transform.position, ship.transform.position);
 		Assert.False(free.isOK);
+	}
+
+	[Fact]
+	public void TheFriendlyAnomalyBoostsAShipInItsRange () {
+		GameObject ship = Launch("Created By Other Players", "Proving Grounds");
+		ctgShipComponent[] systems = ship.GetComponentsInChildren<ctgShipComponent>();
+
+		bool boosted = false;
+		for (int i = 0; i < 45 && !boosted; i++) {
+			EngineHost.Frame(60);
+			foreach (ctgShipComponent system in systems) {
+				boosted |= system.GetTempBoostLengthLeft() > 0f;
+			}
+		}
+
+		Assert.True(boosted);
 	}
 }

@@ -90,7 +90,7 @@ public static class Play {
 
 	public static int Main (string[] args) {
 		if (args.Length == 0) {
-			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | axis NAME VALUE | ui VALUE | screen W H | ship NAME TYPE SCENARIO PASSWORD | restart)");
+			Console.Error.WriteLine("usage: Play STEP... (frames N | click TEXT | type NAME TEXT | key KEYCODE | axis NAME VALUE | ui VALUE | html ID | screen W H | ship NAME TYPE SCENARIO PASSWORD | restart)");
 			return 1;
 		}
 		TextWriter stdout = Console.Out;
@@ -141,6 +141,12 @@ public static class Play {
 					}
 					pressed.OnMouseDown();
 					pressed.OnMouseUp();
+				}
+				else if (step == "html" && i + 1 < args.Length) {
+					// the text of an element of the HTML UI (e.g. stats, primaryFunctions, targetInfo, chatScroller)
+					PowerUI.Element shown = PowerUI.UI.document.getElementById(args[++i]);
+					string text = shown == null ? "(no such element)" : System.Text.RegularExpressions.Regex.Replace(shown.innerHTML, "(<[^>]*>|\\s)+", " ");
+					stdout.WriteLine("html " + args[i] + ": " + text.Trim());
 				}
 				else if (step == "axis" && i + 2 < args.Length) {
 					EngineHost.SetAxis(args[i + 1], float.Parse(args[i + 2], System.Globalization.CultureInfo.InvariantCulture));

@@ -1016,7 +1016,7 @@ public class ctgGlobalVariables : MonoBehaviour
 					{					
 						isTarget = true;
 					}
-					if (isTarget) {
+					if (isTarget && h.distance < targetDist) {
 						hitsTarget = true;
 						targetDist = h.distance;
 						targetRaycastHit = h;

@@ -5,10 +5,10 @@ using Xunit;
 // and hull, destruction and what follows it.
 public class CombatTests {
 
-	static GameObject Launch (string shipType) {
+	static GameObject Launch (string scenario, string shipType) {
 		StartTests.ToScenarioTypes();
 		StartTests.Step("Getting Started", 30);
-		StartTests.Step("Tutorial", 30);
+		StartTests.Step(scenario, 30);
 		StartTests.Step("Next >", 30);
 		StartTests.Step("OK", 30);
 		StartTests.Step(shipType, 30);
@@ -39,20 +39,36 @@ public class CombatTests {
 		return PowerUI.UI.document.getElementById("primaryFunctions").innerHTML;
 	}
 
-	// one of the Tutorial's drones, ahead of the ship, targeted with the closest-enemy button
-	static GameObject TargetDrone (GameObject ship, float distance) {
+	// one of the Tutorial's drones, brought ahead of the ship
+	static GameObject Drone (GameObject ship, float distance) {
 		GameObject drone = GameObject.FindGameObjectsWithTag("AIEnemy")[0];
 		drone.transform.position = ship.transform.position + ship.transform.forward * distance;
+		return drone;
+	}
+
+	// the station's systems take the closest enemy as their target
+	static void TargetClosest () {
 		EngineHost.SetAxis("ClosestEnemyTarget", 1f);
 		EngineHost.Frame(1);
 		EngineHost.SetAxis("ClosestEnemyTarget", 0f);
-		return drone;
+		EngineHost.Frame(10);
+	}
+
+	// a Quintet's captain switches to another station
+	static void Switch (string console) {
+		EngineHost.Frame(30);
+		Press("switch_" + console, 30);
+	}
+
+	static GameObject LaunchQuintet () {
+		return Launch("Tutorial", "Quintet");
 	}
 
 	[Fact]
 	public void LockedLaserTakesADronesShieldThenItsHullAndDestroysIt () {
-		GameObject ship = Launch("Solo");
-		GameObject drone = TargetDrone(ship, 300f);
+		GameObject ship = Launch("Tutorial", "Solo");
+		GameObject drone = Drone(ship, 300f);
+		TargetClosest();
 		ctgShield shield = drone.GetComponentInChildren<ctgShield>();
 		ctgStats stats = drone.GetComponent<ctgStats>();
 		// the laser on another frequency than the drone's shield, which lets a beam on its own through
@@ -76,5 +92,120 @@ public class CombatTests {
 		Assert.Single(GameObject.FindGameObjectsWithTag("AIEnemy"));
 		Assert.NotNull(GameObject.Find("Explosion(Clone)"));
 		Assert.Equal(1, ctgTeam.FindTeam(ctgNetworkProperties.GetSceneNetworkProperties(), "USS Test").aiKills);
+	}
+
+	[Fact]
+	public void ThePlayersShipDestroyedByTheDronesRespawns () {
+		GameObject ship = Launch("Target Practice", "Solo");
+		// the drones close in and fire until the ship is lost
+		for (int i = 0; i < 60 && ship != null; i++) {
+			EngineHost.Frame(60);
+		}
+		Assert.True(ship == null);
+		Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+		Assert.Equal(1, ctgTeam.FindTeam(ctgNetworkProperties.GetSceneNetworkProperties(), "USS Test").deaths);
+
+		EngineHost.Frame(330);
+		GameObject respawned = GameObject.FindWithTag("LocalPlayer");
+		Assert.NotNull(respawned);
+		Assert.True(respawned.GetComponent<ctgStats>().healthCurrent > 0f);
+		Assert.Same(respawned.GetComponent<ctgInterface>(), ShipConsole.GetSceneShipConsole().GetTargetInterface());
+	}
+
+	[Fact]
+	public void ScienceScansPullsModulatesAndCloaks () {
+		GameObject ship = LaunchQuintet();
+		ctgInterface self = ship.GetComponent<ctgInterface>();
+		GameObject drone = Drone(ship, 300f);
+		Switch("science");
+		// without a target the tractor beam is refused: no button to press
+		Assert.Null(Find(PowerUI.UI.document.html, "functionID_componentButtonID_2"));
+		Assert.False(self.GetTractors()[0].CanActivate());
+		TargetClosest();
+
+		Press("functionID_componentButtonID_0", 400);
+		Assert.Contains(drone.GetComponent<ctgStats>().ObjectID(), self.GetScanners()[0].scannedObjectList);
+
+		Press("functionID_componentButtonID_2", 60);
+		Assert.True(Vector3.Dot(drone.rigidbody.velocity, ship.transform.position - drone.transform.position) > 0f);
+
+		int frequency = self.GetTheShield().shieldFrequency;
+		Press("functionID_componentButtonID_3", 30);
+		Assert.NotEqual(frequency, self.GetTheShield().shieldFrequency);
+
+		Press("functionID_componentButtonID_1", 30);
+		Assert.True(self.IsCloaked());
+	}
+
+	[Fact]
+	public void TacticalHacksTheDroneFiresATorpedoAndDropsAMine () {
+		GameObject ship = LaunchQuintet();
+		GameObject drone = Drone(ship, 300f);
+		Switch("tactical");
+		TargetClosest();
+		EngineHost.Frame(200);
+
+		Press("functionID_componentButtonID_2", 300);
+		// the hacked drone's laser has no power left and refuses to fire
+		ctgWeapon droneLaser = drone.GetComponentInChildren<ctgWeapon>();
+		Assert.Equal(0f, droneLaser.Effeciency());
+		Assert.False(droneLaser.CanFire());
+
+		Press("functionID_componentButtonID_1", 60);
+		Assert.True(drone.GetComponentInChildren<ctgShield>().GetSegmentHealth()[0] < 100f);
+
+		Press("functionID_componentButtonID_3", 200);
+		Assert.NotNull(GameObject.Find("Ship-Thing-Mine(Clone)-(DAT-M0) USS Test"));
+	}
+
+	[Fact]
+	public void EngineeringDrainsTheDronesShieldAndRepairsItsHull () {
+		GameObject ship = LaunchQuintet();
+		GameObject drone = Drone(ship, 300f);
+		ctgStats stats = drone.GetComponent<ctgStats>();
+		Switch("engineering");
+		TargetClosest();
+
+		Press("functionID_componentButtonID_1", 300);
+		Assert.True(drone.GetComponentInChildren<ctgShield>().GetSegmentHealth()[0] < 10f);
+
+		// with its shield gone the laser takes the hull down
+		Switch("tactical");
+		TargetClosest();
+		EngineHost.Frame(200);
+		Press("functionID_componentButtonID_0", 70);
+		float hull = stats.healthCurrent;
+		Assert.True(hull < 300f);
+
+		Switch("engineering");
+		Press("functionID_componentButtonID_0", 300);
+		Assert.True(stats.healthCurrent > hull);
+	}
+
+	[Fact]
+	public void HelmPushesRaisesTheFieldsAndTeleports () {
+		GameObject ship = LaunchQuintet();
+		GameObject drone = Drone(ship, 150f);
+		Switch("helm");
+		TargetClosest();
+
+		Press("functionID_componentButtonID_3", 30);
+		Assert.True(Vector3.Dot(drone.rigidbody.velocity, drone.transform.position - ship.transform.position) > 0f);
+
+		Press("functionID_componentButtonID_2", 10);
+		Assert.True(ship.transform.FindChild("ComponentContainer").GetComponentInChildren<ctgDeflector>().transform.FindChild("Deflector-Field").collider.enabled);
+		Press("functionID_componentButtonID_1", 10);
+		Assert.True(ship.transform.FindChild("ComponentContainer").GetComponentInChildren<ctgRam>().transform.FindChild("Ram-Field").collider.enabled);
+
+		Vector3 before = ship.transform.position;
+		Press("functionID_componentButtonID_0", 250);
+		Assert.True(Vector3.Distance(before, ship.transform.position) > 4000f);
+	}
+
+	[Fact]
+	public void CaptainRaisesTheAlert () {
+		GameObject ship = LaunchQuintet();
+		Press("functionID_componentButtonID_0_sub0_1", 30);
+		Assert.Equal(1, ship.GetComponent<ctgStats>().alertStatus);
 	}
 }

@@ -183,19 +183,27 @@ public class CombatTests {
 	}
 
 	[Fact]
-	public void HelmPushesRaisesTheFieldsAndTeleports () {
+	public void HelmRamsPushesRaisesTheDeflectorAndTeleports () {
 		GameObject ship = LaunchQuintet();
-		GameObject drone = Drone(ship, 150f);
+		GameObject drone = Drone(ship, 60f);
 		Switch("helm");
 		TargetClosest();
 
+		// the ram's field up, the ship runs into the drone: the drone's hull takes it, the ship's does not
+		Press("functionID_componentButtonID_1", 10);
+		for (int i = 0; i < 240 && drone.GetComponent<ctgStats>().healthCurrent == 300f; i++) {
+			EngineHost.Press(KeyCode.R);
+			EngineHost.Frame(1);
+		}
+		Assert.True(drone.GetComponent<ctgStats>().healthCurrent < 300f);
+		Assert.Equal(2200f, ship.GetComponent<ctgStats>().healthCurrent);
+
+		drone = Drone(ship, 150f);
 		Press("functionID_componentButtonID_3", 30);
 		Assert.True(Vector3.Dot(drone.rigidbody.velocity, drone.transform.position - ship.transform.position) > 0f);
 
 		Press("functionID_componentButtonID_2", 10);
-		Assert.True(ship.transform.FindChild("ComponentContainer").GetComponentInChildren<ctgDeflector>().transform.FindChild("Deflector-Field").collider.enabled);
-		Press("functionID_componentButtonID_1", 10);
-		Assert.True(ship.transform.FindChild("ComponentContainer").GetComponentInChildren<ctgRam>().transform.FindChild("Ram-Field").collider.enabled);
+		Assert.True(ship.GetComponentInChildren<ctgDeflector>().transform.FindChild("Deflector-Field").collider.enabled);
 
 		Vector3 before = ship.transform.position;
 		Press("functionID_componentButtonID_0", 250);
@@ -207,5 +215,21 @@ public class CombatTests {
 		GameObject ship = LaunchQuintet();
 		Press("functionID_componentButtonID_0_sub0_1", 30);
 		Assert.Equal(1, ship.GetComponent<ctgStats>().alertStatus);
+	}
+
+	[Fact]
+	public void CaptainsSelfDestructDamagesTheDroneNearbyAndTheShipRespawns () {
+		GameObject ship = LaunchQuintet();
+		GameObject drone = Drone(ship, 100f);
+		Press("functionID_selfdestruct", 30);
+		Assert.True(ship.GetComponent<ctgStats>().selfDestructTimeLeft > 0f);
+
+		EngineHost.Frame(660);
+		Assert.True(ship == null);
+		Assert.True(drone.GetComponent<ctgStats>().healthCurrent < 300f);
+		Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+
+		EngineHost.Frame(330);
+		Assert.NotNull(GameObject.FindWithTag("LocalPlayer"));
 	}
 }

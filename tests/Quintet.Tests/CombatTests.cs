@@ -138,7 +138,7 @@ public class CombatTests {
 	}
 
 	[Fact]
-	public void TacticalHacksTheDroneFiresATorpedoAndDropsAMine () {
+	public void TacticalHacksTheDroneFiresATorpedoDropsAMineAndTurnsTheTurret () {
 		GameObject ship = LaunchQuintet();
 		GameObject drone = Drone(ship, 300f);
 		Switch("tactical");
@@ -156,6 +156,12 @@ public class CombatTests {
 
 		Press("functionID_componentButtonID_3", 200);
 		Assert.NotNull(GameObject.Find("Ship-Thing-Mine(Clone)-(DAT-M0) USS Test"));
+
+		// the tactical station's stick turns the turret
+		EngineHost.SetAxis("Horizontal", 1f);
+		EngineHost.Frame(30);
+		EngineHost.SetAxis("Horizontal", 0f);
+		Assert.True(ship.GetComponentInChildren<ctgTurretController>().transform.localEulerAngles.y > 0f);
 	}
 
 	[Fact]

@@ -95,6 +95,19 @@ public class CombatTests {
 	}
 
 	[Fact]
+	public void ABeamOnTheShieldsOwnFrequencyGoesThroughToTheHull () {
+		GameObject ship = Launch("Tutorial", "Solo");
+		GameObject drone = Drone(ship, 300f);
+		TargetClosest();
+		ctgShield shield = drone.GetComponentInChildren<ctgShield>();
+		Press("functionID_componentButtonID_0_sub0_" + shield.shieldFrequency, 400);
+
+		Press("functionID_componentButtonID_0", 70);
+		Assert.Equal(100f, shield.GetSegmentHealth()[0]);
+		Assert.True(drone.GetComponent<ctgStats>().healthCurrent < 300f);
+	}
+
+	[Fact]
 	public void ThePlayersShipDestroyedByTheDronesRespawns () {
 		GameObject ship = Launch("Target Practice", "Solo");
 		// the drones close in and fire until the ship is lost

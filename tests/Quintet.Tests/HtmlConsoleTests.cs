@@ -83,10 +83,10 @@ public class HtmlConsoleTests {
 		EngineHost.Frame(300);
 		Assert.Equal(3, laser.weaponFrequency);
 
-		// the laser's own button fires it
+		// the laser's own button fires it; with no target locked its beam has nothing to reach
 		Press("functionID_componentButtonID_0", 1);
 		Assert.True(laser.effectTimeLeft > 0f);
-		Assert.Contains(">Active<", Find("functionID_componentButtonID_0").innerHTML);
+		Assert.Contains(">Select a  target<", Find("functionID_componentButtonID_0").innerHTML);
 
 		// the helm's button, held for half a second
 		Press("helm_speedup", 30);

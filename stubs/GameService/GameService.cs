@@ -49,18 +49,23 @@ public static class GameService {
 			if (listener == null) {
 				folder = filesFolder;
 				gameVersion = version;
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				address = "127.0.0.1:" + port;
-				listener = new HttpListener();
-				listener.Prefixes.Add("http://" + address + "/");
-				listener.Start();
+				listener = Listen(out address);
 				Task.Run(Serve);
 			}
 			return address;
 		}
+	}
+
+	// An HTTP listener on a free loopback port, and its address (host:port).
+	internal static HttpListener Listen (out string address) {
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		HttpListener http = new HttpListener();
+		http.Prefixes.Add("http://" + address + "/");
+		http.Start();
+		return http;
 	}
 
 	static async Task Serve () {

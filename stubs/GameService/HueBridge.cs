@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -21,13 +20,7 @@ public static class HueBridge {
 	public static string Start () {
 		lock (gate) {
 			if (listener == null) {
-				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-				probe.Start();
-				address = "127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-				probe.Stop();
-				listener = new HttpListener();
-				listener.Prefixes.Add("http://" + address + "/");
-				listener.Start();
+				listener = GameService.Listen(out address);
 				Task.Run(Serve);
 			}
 			return address;

@@ -5,33 +5,13 @@ using Xunit;
 // and hull, destruction and what follows it.
 public class CombatTests {
 
-	static GameObject Launch (string scenario, string shipType, string group = "Getting Started") {
-		StartTests.ToScenarioTypes();
-		StartTests.Step(group, 30);
-		StartTests.Step(scenario, 30);
-		StartTests.Step("Next >", 30);
-		StartTests.Step("OK", 30);
-		StartTests.Step(shipType, 30);
-		StartTests.Step("Launch!", 300);
-		return GameObject.FindWithTag("LocalPlayer");
-	}
-
-	static PowerUI.Element Find (PowerUI.Element element, string value) {
-		if (element == null || element.value == value) {
-			return element;
-		}
-		foreach (PowerUI.Element child in element.childNodes) {
-			PowerUI.Element found = Find(child, value);
-			if (found != null) {
-				return found;
-			}
-		}
-		return null;
+	static GameObject Launch (string scenario, string shipType) {
+		return StartTests.Launch("Getting Started", scenario, shipType);
 	}
 
 	// the player presses an element of the console's page, then frames run
 	static void Press (string value, int frames) {
-		Find(PowerUI.UI.document.html, value).OnMouseDown();
+		Play.FindByValue(PowerUI.UI.document.html, value).OnMouseDown();
 		EngineHost.Frame(frames);
 	}
 
@@ -110,7 +90,7 @@ public class CombatTests {
 	[Fact]
 	public void ThePlayersShipDestroyedByTheAliensRespawns () {
 		// Station Defense gives a respawn (Target Practice's "dontdie" ends the game instead)
-		GameObject ship = Launch("Station Defense", "Solo", "Cooperative");
+		GameObject ship = StartTests.Launch("Cooperative", "Station Defense", "Solo");
 		// the aliens close in and fire until the ship is lost
 		for (int i = 0; i < 120 && ship != null; i++) {
 			EngineHost.Frame(60);
@@ -133,7 +113,7 @@ public class CombatTests {
 		GameObject drone = Drone(ship, 300f);
 		Switch("science");
 		// without a target the tractor beam is refused: no button to press
-		Assert.Null(Find(PowerUI.UI.document.html, "functionID_componentButtonID_2"));
+		Assert.Null(Play.FindByValue(PowerUI.UI.document.html, "functionID_componentButtonID_2"));
 		Assert.False(self.GetTractors()[0].CanActivate());
 		TargetClosest();
 

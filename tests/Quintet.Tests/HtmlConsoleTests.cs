@@ -10,13 +10,7 @@ public class HtmlConsoleTests {
 
 	// From the start, as a guest, the Tutorial's Solo launched with its console.
 	static GameObject Launch () {
-		StartTests.ToScenarioTypes();
-		StartTests.Step("Getting Started", 30);
-		StartTests.Step("Tutorial", 30);
-		StartTests.Step("Next >", 30);
-		StartTests.Step("OK", 30);
-		StartTests.Step("Launch!", 300);
-		return GameObject.FindWithTag("LocalPlayer");
+		return StartTests.Launch("Getting Started", "Tutorial");
 	}
 
 	static Element Find (string id) {

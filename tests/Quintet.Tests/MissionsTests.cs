@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -8,20 +7,6 @@ public class MissionsTests {
 
 	static ctgGlobalVariables Global () {
 		return ctgGlobalVariables.GetSceneGlobalVariables();
-	}
-
-	// What the game logs while the steps run.
-	static string Logged (Action steps) {
-		TextWriter stdout = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try {
-			steps();
-		}
-		finally {
-			Console.SetOut(stdout);
-		}
-		return log.ToString();
 	}
 
 	// From the start, as a guest, a Solo launched into the scenario that the group's button lists.
@@ -151,7 +136,7 @@ public class MissionsTests {
 		Assert.Contains("Label: Range officer: weapons free.", EngineHost.Drawn);
 
 		// its death action
-		string log = Logged(() => {
+		string log = StartTests.Logged(() => {
 			target.RemoteSendData("a|d");
 			EngineHost.Frame(60);
 		});

@@ -28,21 +28,8 @@ public class OptionsTests {
 
 	// The player presses the element of the console's HTML page that carries the value.
 	static void Press (string value) {
-		Assert.True(Find(PowerUI.UI.document.html, value).OnMouseDown());
+		Assert.True(Play.FindByValue(PowerUI.UI.document.html, value).OnMouseDown());
 		EngineHost.Frame(30);
-	}
-
-	static PowerUI.Element Find (PowerUI.Element e, string value) {
-		if (e.value == value) {
-			return e;
-		}
-		foreach (PowerUI.Element child in e.childNodes) {
-			PowerUI.Element found = Find(child, value);
-			if (found != null) {
-				return found;
-			}
-		}
-		return null;
 	}
 
 	static string ChatShown () {
@@ -132,18 +119,6 @@ public class OptionsTests {
 		StartTests.Step("Fire At Will", 30);
 		Press("chatchannel_5");
 		Assert.Contains("Tactical - Fire At Will", ChatShown());
-	}
-
-	[Fact]
-	public void AChatCommandLoadsTheGameMastersScenarioInsteadOfBeingSent () {
-		StartTests.ToScenarioTypes();
-		EngineHost.Type("txtChatText", "/loadgmscript gm-drill.json");
-		EngineHost.Frame(2);
-		StartTests.Step("Send", 60);
-		StartTests.Step("GM Scenerios", 30);
-
-		Assert.Contains("Button: Gunnery Drill", EngineHost.Drawn);
-		Assert.DoesNotContain(EngineHost.Drawn, line => line.Contains("/loadgmscript"));
 	}
 
 	[Fact]

@@ -1,24 +1,9 @@
 using System;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The gamePlay scene: the showroom's ships, the launched ship with its console, its stations and its flight.
 public class PlayingTests {
-
-	// What the game logs while the steps run.
-	static string Logged (Action steps) {
-		TextWriter stdout = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try {
-			steps();
-		}
-		finally {
-			Console.SetOut(stdout);
-		}
-		return log.ToString();
-	}
 
 	// From the start, as a guest, to the Tutorial's ship picker.
 	static void ToShipPicker () {
@@ -50,7 +35,7 @@ public class PlayingTests {
 
 	[Fact]
 	public void ShowroomBuildsAtBoot () {
-		string log = Logged(() => {
+		string log = StartTests.Logged(() => {
 			StartTests.Boot();
 			EngineHost.Frame(200);
 		});
@@ -64,7 +49,7 @@ public class PlayingTests {
 
 	[Fact]
 	public void TutorialLaunchBringsTheShipWithItsConsoleAndItsAliensAndStation () {
-		string log = Logged(() => {
+		string log = StartTests.Logged(() => {
 			ToShipPicker();
 			Launch();
 		});

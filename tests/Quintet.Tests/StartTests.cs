@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,34 @@ public class StartTests {
 	internal static void Step (string click, int frames) {
 		EngineHost.Click(click);
 		EngineHost.Frame(frames);
+	}
+
+	// What the game logs while the steps run.
+	internal static string Logged (System.Action steps) {
+		TextWriter stdout = System.Console.Out;
+		StringWriter log = new StringWriter();
+		System.Console.SetOut(log);
+		try {
+			steps();
+		}
+		finally {
+			System.Console.SetOut(stdout);
+		}
+		return log.ToString();
+	}
+
+	// From the start, as a guest, a scenario of a type launched in a ship (a Solo unless named); the player's ship.
+	internal static GameObject Launch (string type, string scenario, string ship = null) {
+		ToScenarioTypes();
+		Step(type, 30);
+		Step(scenario, 30);
+		Step("Next >", 30);
+		Step("OK", 30);
+		if (ship != null) {
+			Step(ship, 30);
+		}
+		Step("Launch!", 300);
+		return GameObject.FindWithTag("LocalPlayer");
 	}
 
 	// From the start, as a guest, through "Create a Ship" to the scenario types.

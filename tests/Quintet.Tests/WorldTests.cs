@@ -1,36 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 // The AI in play and the world objects: what the scenarios spawn, and what it does to the player's ship.
 public class WorldTests {
-
-	// From the start, as a guest, a scenario of a type launched in a Solo; the player's ship.
-	static GameObject Launch (string type, string scenario) {
-		StartTests.ToScenarioTypes();
-		StartTests.Step(type, 30);
-		StartTests.Step(scenario, 30);
-		StartTests.Step("Next >", 30);
-		StartTests.Step("OK", 30);
-		StartTests.Step("Launch!", 300);
-		return GameObject.FindWithTag("LocalPlayer");
-	}
-
-	// What the game logs while the steps run.
-	static string Logged (Action steps) {
-		TextWriter stdout = Console.Out;
-		StringWriter log = new StringWriter();
-		Console.SetOut(log);
-		try {
-			steps();
-		}
-		finally {
-			Console.SetOut(stdout);
-		}
-		return log.ToString();
-	}
 
 	// the host puts the ship there, at rest, and runs a second
 	static void MoveTo (GameObject ship, Vector3 position) {
@@ -49,7 +23,7 @@ public class WorldTests {
 
 	[Fact]
 	public void TargetPracticeDronesFindCloseOnAndFireAtTheShip () {
-		GameObject ship = Launch("Getting Started", "Target Practice");
+		GameObject ship = StartTests.Launch("Getting Started", "Target Practice");
 		ctgAI[] drones = Aliens();
 		Assert.NotEmpty(drones);
 		float before = Vector3.Distance(drones[0].transform.position, ship.transform.position);
@@ -72,7 +46,7 @@ public class WorldTests {
 
 	[Fact]
 	public void AScenarioScriptStandsTheDronesDown () {
-		Launch("Getting Started", "Target Practice");
+		StartTests.Launch("Getting Started", "Target Practice");
 		ctgGameType game = ctgGlobalVariables.GetSceneGlobalVariables().GetGameType();
 		game.actionList["stand-down"] = "{\"command\":\"ai\",\"behavior\":\"ignore\"}";
 
@@ -88,7 +62,7 @@ public class WorldTests {
 
 	[Fact]
 	public void MinesAndJammersActOnAShipInRangeAndNotOnOneOutOfRange () {
-		GameObject ship = Launch("Created By Other Players", "Minefield");
+		GameObject ship = StartTests.Launch("Created By Other Players", "Minefield");
 		ctgWeapon laser = ship.GetComponent<ctgInterface>().GetWeapons()[0];
 
 		// the near mine went off at the ship, the near jammer jammed its weapons; the far ones wait
@@ -121,7 +95,7 @@ public class WorldTests {
 		GameObject transport = LaunchEscort();
 		Assert.NotNull(transport.GetComponent<ctgAITransport>());
 
-		string log = Logged(() => EngineHost.Frame(3000));
+		string log = StartTests.Logged(() => EngineHost.Frame(3000));
 
 		Assert.True(transport == null);
 		Assert.Contains("TransportShip(Clone)-Transport-Ship warps out", log);
@@ -142,7 +116,7 @@ public class WorldTests {
 
 	[Fact]
 	public void AFlagIsPickedUpCarriedHomeAndScores () {
-		GameObject ship = Launch("Created By Other Players", "Flag Run");
+		GameObject ship = StartTests.Launch("Created By Other Players", "Flag Run");
 		GameObject flag = GameObject.FindWithTag("Collectible");
 		ctgCollectible collectible = flag.GetComponent<ctgCollectible>();
 		ctgTeam team = ctgTeam.FindTeam(ctgNetworkProperties.GetSceneNetworkProperties(), "USS Test");
@@ -162,7 +136,7 @@ public class WorldTests {
 
 	[Fact]
 	public void TheTeleportGateAndTheRiftRingMoveAShipThatMeetsThem () {
-		GameObject ship = Launch("Created By Other Players", "Proving Grounds");
+		GameObject ship = StartTests.Launch("Created By Other Players", "Proving Grounds");
 		Vector3 gateB = ctgInterface.FindByObjectID("Gate-B").transform.position;
 
 		MoveTo(ship, ctgInterface.FindByObjectID("Gate-A").transform.position + new Vector3(0f, 0f, -40f));
@@ -174,7 +148,7 @@ public class WorldTests {
 
 	[Fact]
 	public void TheGravityWellPullsAShipInAndTheRockKillsOneThatTouchesIt () {
-		GameObject ship = Launch("Created By Other Players", "Proving Grounds");
+		GameObject ship = StartTests.Launch("Created By Other Players", "Proving Grounds");
 		Vector3 well = GameObject.Find("GravityWell(Clone)").transform.position;
 
 		MoveTo(ship, well + new Vector3(0f, 0f, 1000f));
@@ -187,8 +161,8 @@ public class WorldTests {
 	[Fact]
 	public void TheWatcherDestroysAShipInItsSight () {
 		GameObject ship = null;
-		string log = Logged(() => {
-			ship = Launch("Created By Other Players", "Dead Zone");
+		string log = StartTests.Logged(() => {
+			ship = StartTests.Launch("Created By Other Players", "Dead Zone");
 			EngineHost.Frame(300);
 		});
 
@@ -199,7 +173,7 @@ public class WorldTests {
 
 	[Fact]
 	public void TheRadarShowsTheWorldObjectsUnderTheStarsTheStationsTurnAndTheReactorHums () {
-		Launch("Created By Other Players", "Proving Grounds");
+		StartTests.Launch("Created By Other Players", "Proving Grounds");
 		Transform outpost = ctgInterface.FindByObjectID("Outpost").transform;
 		Transform antennae = ctgInterface.FindByObjectID("Science Station").transform.FindChild("Model").FindChild("Antennae");
 		float turned = outpost.eulerAngles.y;
@@ -221,7 +195,7 @@ public class WorldTests {
 	// the station's engine boost wave, made as ctgMultiEffectControl and ctgProjectile make one, spreads to the ship
 	[Fact]
 	public void AnEngineBoostWaveBoostsTheShipWithinItsReach () {
-		GameObject ship = Launch("Getting Started", "Tutorial");
+		GameObject ship = StartTests.Launch("Getting Started", "Tutorial");
 		ctgInterface station = GameObject.FindWithTag("SpaceStation").GetComponent<ctgInterface>();
 		ctgEngine engine = ship.GetComponent<ctgInterface>().GetTheEngine();
 
@@ -240,7 +214,7 @@ public class WorldTests {
 
 	[Fact]
 	public void AShipComesBackAtASpawningPointThatIsFree () {
-		Launch("Created By Other Players", "Arena");
+		StartTests.Launch("Created By Other Players", "Arena");
 		ctgSpawningPoint taken = GameObject.Find("Point-2").GetComponent<ctgSpawningPoint>();
 		ctgSpawningPoint free = GameObject.Find("Point-1").GetComponent<ctgSpawningPoint>();
 		Assert.False(taken.isOK);
@@ -255,7 +229,7 @@ public class WorldTests {
 
 	[Fact]
 	public void TheFriendlyAnomalyBoostsAShipInItsRange () {
-		GameObject ship = Launch("Created By Other Players", "Proving Grounds");
+		GameObject ship = StartTests.Launch("Created By Other Players", "Proving Grounds");
 		ctgShipComponent[] systems = ship.GetComponentsInChildren<ctgShipComponent>();
 
 		bool boosted = false;

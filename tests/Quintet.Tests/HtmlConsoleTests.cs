@@ -18,22 +18,9 @@ public class HtmlConsoleTests {
 	}
 
 	// The element of the page that carries the value (the builder's buttons).
-	static Element ByValue (Element e, string value) {
-		if (e.value == value) {
-			return e;
-		}
-		foreach (Element child in e.childNodes) {
-			Element found = ByValue(child, value);
-			if (found != null) {
-				return found;
-			}
-		}
-		return null;
-	}
-
 	// The player holds the element with the value down for some frames, then lets go; a frame follows.
 	static void Press (string value, int held) {
-		Element e = ByValue(UI.document.html, value);
+		Element e = Play.FindByValue(UI.document.html, value);
 		e.OnMouseDown();
 		EngineHost.Frame(held);
 		e.OnMouseUp();
@@ -130,7 +117,7 @@ public class HtmlConsoleTests {
 
 		// an id's rule, a class's, an inline style
 		Assert.Equal("22px", Find("masthead").Style.Computed["font-size"].Text);
-		Element laser = ByValue(UI.document.html, "functionID_componentButtonID_0");
+		Element laser = Play.FindByValue(UI.document.html, "functionID_componentButtonID_0");
 		Assert.Equal(new Color(0f, 0f, 0f, 0x99 / 255f), laser.Style.Computed.BGColour.BaseColour);
 		Assert.Equal(DisplayType.InlineBlock, Find("menuView").Style.Computed.Display);
 		Assert.Equal(DisplayType.None, Find("functionTemplate").Style.Computed.Display);

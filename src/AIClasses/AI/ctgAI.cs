@@ -378,6 +378,14 @@ public class ctgAI : MonoBehaviour {
 		return false;
 	}
 
+	// what a mine or a jammer acts on, once its proximity detector has met it: an enemy, unless it is told to ignore
+	protected bool ActsOn(GameObject go) {
+		if (!initialized) {
+			Initialize();
+		}
+		return state != State.Ignore && IsEnemy(go);
+	}
+
 	// for what a ship lays (a mine, a jammer): something it hunts that its maker may fight
 	protected bool IsEnemy(GameObject go) {
 		if (go == null || go == gameObject || !IsHunted(go.tag)) {

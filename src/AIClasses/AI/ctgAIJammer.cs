@@ -18,13 +18,7 @@ public class ctgAIJammer : ctgAI {
 	}
 
 	void Jam(GameObject go, ctgInterface theirInterface) {
-		if (!initialized) {
-			Initialize();
-		}
-		if (state == State.Ignore) {
-			return;
-		}
-		if (!IsEnemy(go)) {
+		if (!ActsOn(go)) {
 			return;
 		}
 		ctgWeapon[] weapons = theirInterface.GetWeapons();

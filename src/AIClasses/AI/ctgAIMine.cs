@@ -18,16 +18,7 @@ public class ctgAIMine : ctgAI {
 	}
 
 	void Detonate(GameObject go, ctgInterface theirInterface) {
-		if (detonated) {
-			return;
-		}
-		if (!initialized) {
-			Initialize();
-		}
-		if (state == State.Ignore) {
-			return;
-		}
-		if (!IsEnemy(go)) {
+		if (detonated || !ActsOn(go)) {
 			return;
 		}
 		detonated = true;

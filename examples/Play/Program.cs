@@ -101,7 +101,8 @@ public static class Play {
 		try {
 			StartGameService();
 			BuildScenes();
-			for (int i = 0; i < args.Length; i++) {
+			// the game's Quit ends the player: the steps after it are not run
+			for (int i = 0; i < args.Length && !EngineHost.HasQuit; i++) {
 				string step = args[i];
 				if (step == "frames" && i + 1 < args.Length) {
 					int n = int.Parse(args[++i]);
@@ -168,6 +169,9 @@ public static class Play {
 					Console.Error.WriteLine("unknown step: " + step);
 					return 1;
 				}
+			}
+			if (EngineHost.HasQuit) {
+				stdout.WriteLine("--- the player has quit ---");
 			}
 		}
 		finally {

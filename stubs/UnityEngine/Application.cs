@@ -11,9 +11,13 @@ namespace UnityEngine {
 		public static RuntimePlatform platform { get { return RuntimePlatform.WindowsPlayer; } }
 		public static string srcValue { get { return ""; } }
 
+		// set by Quit: the player has ended, and the host runs no further frames
+		internal static bool quit;
+
 		internal static void Reset () {
 			loadedLevelName = "";
 			loadedLevel = -1;
+			quit = false;
 		}
 
 		public static void LoadLevel (string name) { EngineHost.LoadLevel(name, false); }
@@ -22,7 +26,7 @@ namespace UnityEngine {
 		public static bool CanStreamedLevelBeLoaded (string levelName) { return true; }
 		public static float GetStreamProgressForLevel (string levelName) { return 1f; }
 		public static void OpenURL (string url) { Debug.Log("OpenURL: " + url); }
-		public static void Quit () { Debug.Log("Application.Quit"); }
+		public static void Quit () { Debug.Log("Application.Quit"); quit = true; }
 	}
 
 	public static class Screen {
@@ -40,7 +44,8 @@ namespace UnityEngine {
 		public static int width { get { return m_width; } }
 		public static int height { get { return m_height; } }
 		public static bool fullScreen { get { return m_fullScreen; } set { m_fullScreen = value; } }
-		public static Resolution currentResolution { get { return new Resolution { width = m_width, height = m_height, refreshRate = 60 }; } }
+		// the display's own resolution, which a windowed player does not change
+		public static Resolution currentResolution { get { return new Resolution { width = 1920, height = 1080, refreshRate = 60 }; } }
 		public static void SetResolution (int width, int height, bool fullscreen) {
 			m_width = width;
 			m_height = height;

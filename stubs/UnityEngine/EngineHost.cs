@@ -31,6 +31,9 @@ namespace UnityEngine {
 
 		public static List<string> Drawn { get { return GuiRecorder.Lines; } }
 
+		// the game called Application.Quit: the player has ended
+		public static bool HasQuit { get { return Application.quit; } }
+
 		public static void Reset () { Reset(false); }
 
 		// keepPlayerPrefs: the player quits and starts again, and what it saved in PlayerPrefs stays (Unity keeps them on disk)
@@ -90,7 +93,7 @@ namespace UnityEngine {
 
 		// ---- the frame ----
 		public static void Frame (int n = 1) {
-			for (int i = 0; i < n; i++) OneFrame();
+			for (int i = 0; i < n && !Application.quit; i++) OneFrame();
 		}
 
 		static void OneFrame () {

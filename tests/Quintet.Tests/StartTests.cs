@@ -59,14 +59,14 @@ public class StartTests {
 	public void StartupScreenHandsOverToTheMainMenu () {
 		Boot();
 		EngineHost.Frame(1);
-		Assert.Contains("Label: Initializing...", EngineHost.Drawn);
+		// a desktop player shows no loading text (ctgStartup.ShowLoading)
+		Assert.DoesNotContain("Label: Initializing...", EngineHost.Drawn);
 		Assert.NotNull(Object.FindObjectOfType(typeof(ctgStartup)));
 
 		EngineHost.Frame(200);
 
 		Assert.Null(Object.FindObjectOfType(typeof(ctgStartup)));
 		Assert.NotNull(Camera.main);
-		Assert.DoesNotContain("Label: Initializing...", EngineHost.Drawn);
 		// The main menu's first screen, with the web service's news and no connection error.
 		Assert.Contains("Label: News", EngineHost.Drawn);
 		Assert.Contains(EngineHost.Drawn, line => line.StartsWith("Label: Welcome aboard, Captain."));

@@ -37,11 +37,30 @@ public class OptionsTests {
 	}
 
 	[Fact]
+	public void TheChosenLanguageTranslatesTheOptionsTheConsoleAndTheMenuAfterARestart () {
+		StartTests.Launch("Getting Started", "Tutorial");
+		EngineHost.Press(KeyCode.Escape);
+		EngineHost.Frame(5);
+		StartTests.Step("es", 5);
+		Assert.Contains("Label: Idioma", EngineHost.Drawn);
+		Assert.Contains("Button: Sonido", EngineHost.Drawn);
+		// a text that the table lacks stays as it is
+		Assert.Contains("Button: EventSystem", EngineHost.Drawn);
+		StartTests.Step("OK", 30);
+		Assert.Contains(">Capitán<", ctgUIBuilder.GetSceneUIBuilder().divConsoleName.innerHTML);
+
+		Play.Restart();
+		EngineHost.Frame(200);
+		Assert.Contains("Button: Jugar como invitado", EngineHost.Drawn);
+		Assert.Contains("Label: Noticias", EngineHost.Drawn);
+	}
+
+	[Fact]
 	public void EachPanelsSettingsHoldAfterARestart () {
 		StartTests.Boot();
 		EngineHost.Frame(200);
 		StartTests.Step("Options", 5);
-		Click("low", "es", "5%", "0.75", "4");
+		Click("low", "5%", "0.75", "4");
 		// the first "On" is the planet atmosphere's (on already), then anti-aliasing and bloom
 		Click("On", "On", "On");
 		Click("Off");
@@ -63,7 +82,6 @@ public class OptionsTests {
 		ctgCamera cam = Camera.main.GetComponent<ctgCamera>();
 		ctgAudioController audio = ctgAudioController.GetSceneAudioController();
 		Assert.Equal(2, QualitySettings.GetQualityLevel());
-		Assert.Equal("es", ui.language);
 		Assert.Equal(2, ui.TVAdjust);
 		Assert.Equal(0.75f, ui.GetScale());
 		Assert.Equal(4, QualitySettings.antiAliasing);

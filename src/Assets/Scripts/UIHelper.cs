@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -488,8 +489,26 @@ public class UIHelper : MonoBehaviour {
 		PlayerPrefs.SetString("language", s);
 	}
 
-	// there is no translation table: the text stays as it is
+	// the translations (json/language): a header line of the languages, then a line per English text with its
+	// translations in the same order; loaded once
+	private static string[] languageColumns;
+	private static Dictionary<string, string[]> languageTable;
+
+	// the text in the chosen language; as it is when the table has none, or for en
 	public string LanguageFilter (string text) {
+		if (languageTable == null) {
+			languageTable = new Dictionary<string, string[]>();
+			string[] lines = ((TextAsset)Resources.Load("json/language")).text.Replace("\r", string.Empty).Split('\n');
+			languageColumns = lines[0].Split('|');
+			for (int i = 1; i < lines.Length; i++) {
+				string[] row = lines[i].Split('|');
+				languageTable[row[0]] = row;
+			}
+		}
+		int column = Array.IndexOf(languageColumns, language);
+		string[] translations;
+		if (column > 0 && text != null && languageTable.TryGetValue(text, out translations) && column < translations.Length)
+			return translations[column];
 		return text;
 	}
 	#endregion

@@ -25,16 +25,32 @@ public class MainMenuTests {
 		Assert.Contains("Label: Logged in as: Waiting for login...", EngineHost.Drawn);
 	}
 
+	// Offline, the game plays in a room of its own, on no server; the setting holds at the next start.
 	[Fact]
 	public void NetworkSetupGoesOfflineThenBackToAnotherServer () {
 		StartTests.Boot();
 		EngineHost.Frame(200);
+		Play.AddShipOfAnotherPlayer("USS Alpha", "Ship-Duet", "defense", string.Empty);
 		StartTests.Step("Network Setup", 30);
 		StartTests.Step("btnNetworkSetupOffline", 30);
 		StartTests.Step("OK", 30);
 		Assert.Contains("Label: Network Status: Offline Mode!", EngineHost.Drawn);
-		Assert.Contains("Button: Play Offline", EngineHost.Drawn);
+		StartTests.Step("Play Offline", 30);
+		Assert.Contains("Label: There are no ships to join right now.", EngineHost.Drawn);
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		foreach (string click in new string[] { "Next >", "Next >", "OK" }) {
+			StartTests.Step(click, 30);
+		}
+		StartTests.Step("Launch!", 300);
+		Assert.NotNull(GameObject.FindWithTag("LocalPlayer"));
+		Assert.True(PhotonNetwork.offlineMode);
+		Assert.DoesNotContain(PhotonNetwork.GetRoomList(), r => r.name == PhotonNetwork.room.name);
+		Assert.Equal(0, PhotonNetwork.countOfPlayers);
 
+		Play.Restart();
+		EngineHost.Frame(200);
+		Assert.Contains("Button: Play Offline", EngineHost.Drawn);
 		StartTests.Step("Network Setup", 30);
 		StartTests.Step("btnNetworkSetupInternet", 30);
 		StartTests.Step("EU", 30);
@@ -42,6 +58,7 @@ public class MainMenuTests {
 		StartTests.Step("Play as Guest", 200);
 
 		Assert.Contains("Label: Network Status: Connected to Server! (EU)", EngineHost.Drawn);
+		Assert.Contains("Label: USS Alpha", EngineHost.Drawn);
 		Assert.Equal(CloudRegionCode.eu, PhotonNetwork.PhotonServerSettings.PreferredRegion);
 		Assert.Equal((int)ctgNetworkController.NetworkSystem.Internet, PlayerPrefs.GetInt("networkSystem"));
 	}

@@ -109,10 +109,8 @@ public static class PhotonNetwork {
 			Debug.LogWarning(call + " failed. Can only connect while in state 'Disconnected'.");
 			return false;
 		}
-		if (isOffline) {
-			Debug.LogWarning(call + " disabled the offline mode. No longer offline.");
-			offlineMode = false;
-		}
+		// the offline mode that the game set before connecting stays on: it is connected already, to no server
+		if (isOffline) return true;
 		serverAddress = address;
 		onServer = true;
 		SendMonoMessage("OnConnectedToPhoton");
@@ -139,6 +137,7 @@ public static class PhotonNetwork {
 
 	public static RoomInfo[] GetRoomList () {
 		List<RoomInfo> list = new List<RoomInfo>();
+		if (isOffline) return list.ToArray();
 		foreach (Room r in serverRooms) {
 			if (r.visible) list.Add(r.Listing());
 		}

@@ -26,6 +26,7 @@ public static class GameService {
 		public string userName;
 		public Account account;
 		public string version = string.Empty;
+		public string where = "||";
 	}
 
 	const int chatLinesKept = 50;
@@ -123,7 +124,7 @@ public static class GameService {
 			case "redeem": return Error("That code is not valid.");
 			case "updatefriend": return UpdateList(session?.account?.friends, fields);
 			case "updatemute": return UpdateList(session?.account?.muted, fields);
-			case "chatlist": return session == null ? string.Empty : ChatList();
+			case "chatlist": return session == null ? string.Empty : ChatList(session, fields);
 			case "chatadd": return ChatAdd(session, fields);
 			case "shadowban": return Error("Only a moderator can do that.");
 			case "feedback":
@@ -234,11 +235,13 @@ public static class GameService {
 	#endregion
 
 	#region Chat
-	// "userSessionList|name|location|occupation|server|version~~~...", then "chat|id|user|message" lines
-	static string ChatList () {
+	// "userSessionList|name|location|occupation|server|version~~~...", then "chat|id|user|message" lines; the asking
+	// session's location (scenario), occupation (station) and server are kept from its request
+	static string ChatList (Session session, NameValueCollection fields) {
+		session.where = Clean(fields["location"]) + "|" + Clean(fields["occupation"]) + "|" + Clean(fields["server"]);
 		List<string> users = new List<string>();
 		foreach (Session s in sessions.Values) {
-			users.Add(s.userName + "||||" + s.version);
+			users.Add(s.userName + "|" + s.where + "|" + s.version);
 		}
 		return "userSessionList|" + string.Join("~~~", users) + "\n" + string.Join("\n", chatLines);
 	}

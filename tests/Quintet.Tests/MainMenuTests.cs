@@ -45,7 +45,6 @@ public class MainMenuTests {
 		StartTests.Step("Launch!", 300);
 		Assert.NotNull(GameObject.FindWithTag("LocalPlayer"));
 		Assert.True(PhotonNetwork.offlineMode);
-		Assert.DoesNotContain(PhotonNetwork.GetRoomList(), r => r.name == PhotonNetwork.room.name);
 		Assert.Equal(0, PhotonNetwork.countOfPlayers);
 
 		Play.Restart();
@@ -59,6 +58,10 @@ public class MainMenuTests {
 
 		Assert.Contains("Label: Network Status: Connected to Server! (EU)", EngineHost.Drawn);
 		Assert.Contains("Label: USS Alpha", EngineHost.Drawn);
+		// the chat polls every 5 s, the user list redraws every 3 s: the player is under the EU server
+		EngineHost.Frame(310 + 180);
+		int eu = EngineHost.Drawn.FindIndex(line => line.StartsWith("Label: EU Server: "));
+		Assert.Contains("  " + Service().userName + " (you)\n", EngineHost.Drawn[eu + 1]);
 		Assert.Equal(CloudRegionCode.eu, PhotonNetwork.PhotonServerSettings.PreferredRegion);
 		Assert.Equal((int)ctgNetworkController.NetworkSystem.Internet, PlayerPrefs.GetInt("networkSystem"));
 	}

@@ -329,12 +329,20 @@ public class ctgGameService : MonoBehaviour {
 	#endregion
 
 	#region Chat
-	// the reply is the chat text: "chat|id|user|message", "userSessionList|..." and "chatPingList|..." lines
+	// the reply is the chat text: "chat|id|user|message", "userSessionList|..." and "chatPingList|..." lines;
+	// the request says where the player is for the user list: its server, and in a game the scenario and station
 	public void RequestChatList () {
 		if (sessionKey == string.Empty) {
 			return;
 		}
-		Request("chatlist", new WWWForm(), text => { chatData = text; }, null);
+		WWWForm form = new WWWForm();
+		form.AddField("server", ctgNetworkController.serverArrayNames[ctgNetworkController.GetSceneNetworkController().currentServer]);
+		if (ctgSceneController.GetSceneController().GetCurrentScene() == "gamePlay") {
+			ctgGlobalVariables ctgGlobal = ctgGlobalVariables.GetSceneGlobalVariables();
+			form.AddField("location", ctgGlobal.GetGameType().gameName);
+			form.AddField("occupation", ctgGlobal.Get("consoleName"));
+		}
+		Request("chatlist", form, text => { chatData = text; }, null);
 	}
 
 	public void RequestChatAdd (string channel, string toUser, string chatMsgID, string msg) {

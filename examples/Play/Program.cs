@@ -18,7 +18,7 @@ public static class Play {
 
 	// The maker's web services are the stand-in's (stubs/GameService), on a free port of this machine; so is the Hue bridge that Options finds.
 	public static void StartGameService () {
-		ctgGameService.serviceHost = GameService.Start(Path.Combine(AppContext.BaseDirectory, "GameService"), ctgVersion.thisVersion);
+		ctgGameService.serviceHost = GameService.Start(Path.Combine(AppContext.BaseDirectory, "GameService"));
 		ctgOptions.hueDiscoveryURL = "http://" + HueBridge.Start() + "/api/nupnp";
 	}
 

@@ -38,18 +38,16 @@ public static class GameService {
 	static HttpListener listener;
 	static string address;
 	static string folder;
-	static string gameVersion;
 
 	// what the game sent: feedback messages, and the launch, battle and success reports ("action|user|fields")
 	public static readonly List<string> feedback = new List<string>();
 	public static readonly List<string> reports = new List<string>();
 
 	// Starts the service once a process, on a free loopback port; gives its address (host:port).
-	public static string Start (string filesFolder, string version) {
+	public static string Start (string filesFolder) {
 		lock (gate) {
 			if (listener == null) {
 				folder = filesFolder;
-				gameVersion = version;
 				listener = Listen(out address);
 				Task.Run(Serve);
 			}
@@ -143,10 +141,11 @@ public static class GameService {
 		return Error("Unknown action: " + action);
 	}
 
+	// the version and the download links are the folder's version.txt, as the maker's server keeps them
 	static string VersionReply (string app) {
 		StringBuilder s = new StringBuilder();
 		s.Append("<" + app + ">\n");
-		s.Append("<version>" + gameVersion + "</version>\n");
+		s.Append(File.ReadAllText(Path.Combine(folder, "version.txt")));
 		s.Append("<news>Welcome aboard, Captain. This is the Quintet service on this machine.\\nCustom scenarios and the global chat are open.</news>\n");
 		s.Append("<server>Local</server>\n");
 		s.Append("<roomprefix>sg_</roomprefix>\n");

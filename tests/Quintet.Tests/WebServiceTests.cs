@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -120,6 +121,22 @@ public class WebServiceTests {
 
 		Assert.Contains("Label: That code is not valid.", EngineHost.Drawn);
 		Assert.False(ctgGlobalVariables.GetSceneGlobalVariables().IsUpgraded());
+	}
+
+	[Fact]
+	public void ANewerVersionOnTheServiceShowsTheUpdateScreenWhoseGoOpensTheDesktopLink () {
+		string file = Path.Combine(AppContext.BaseDirectory, "GameService", "version.txt");
+		string served = File.ReadAllText(file);
+		File.WriteAllText(file, served.Replace("<version>16.1</version>", "<version>17.0</version>"));
+		try {
+			StartTests.Boot();
+			EngineHost.Frame(200);
+		}
+		finally {
+			File.WriteAllText(file, served);
+		}
+		Assert.Contains("Label: There is a newer version of Quintet.", EngineHost.Drawn);
+		Assert.Contains("OpenURL: http://www.game-info.example/download/quintet-desktop", StartTests.Logged(() => StartTests.Step("Go", 2)));
 	}
 
 	[Fact]

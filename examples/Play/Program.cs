@@ -177,7 +177,7 @@ public static class Play {
 		return 0;
 	}
 
-	// Typing: into the text field of the GUI named NAME, or into the input of the HTML UI whose id is NAME (the chat's chatText).
+	// Typing: into the text field of the GUI named NAME (a field with no name: under the label NAME), or into the input of the HTML UI whose id is NAME (the chat's chatText).
 	public static void Type (string name, string text) {
 		PowerUI.Element input = (PowerUI.UI.document == null) ? null : PowerUI.UI.document.getElementById(name);
 		if (input != null) {

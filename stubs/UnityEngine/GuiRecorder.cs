@@ -15,6 +15,7 @@ namespace UnityEngine {
 		static Regex richTags = new Regex(@"</?(?:b|i|color|size|material|quad)\b[^>]*>");
 
 		internal static string nextControlName;
+		static string lastLabel;
 		internal static string focusedControl = "";
 		internal static Rect lastRect = new Rect(0f, 0f, 100f, 20f);
 
@@ -38,6 +39,7 @@ namespace UnityEngine {
 			Event.current = e;
 			GUI.ResetState();
 			nextControlName = null;
+			lastLabel = null;
 		}
 
 		public static void EndFrame () {
@@ -95,6 +97,7 @@ namespace UnityEngine {
 		// a control that only shows its text (Label, Box, Window)
 		internal static void Show (string kind, string text) {
 			TakeName();
+			if (kind == "Label") lastLabel = text;
 			current.Add(kind + ": " + text);
 		}
 
@@ -133,9 +136,10 @@ namespace UnityEngine {
 			return value;
 		}
 
-		// TextField, TextArea, PasswordField: "Kind: name=value", value as the host typed it
+		// TextField, TextArea, PasswordField: "Kind: name=value", value as the host typed it; a field with no name
+		// (GUI.SetNextControlName) goes by the label drawn last before it
 		internal static string Field (string kind, string value, int maxLength, char mask) {
-			string name = TakeName();
+			string name = TakeName() ?? lastLabel;
 			if (value == null) value = "";
 			string t;
 			if (name != null && GUI.enabled && typed.TryGetValue(name, out t)) {

@@ -186,14 +186,14 @@ public class MissionsTests {
 
 	// The light event system
 	// Runs frames until what the light devices were told shows, or a few seconds pass (the commands go out on their own thread).
-	static void FramesUntil (Func<bool> done) {
+	internal static void FramesUntil (Func<bool> done) {
 		for (int i = 0; i < 100 && !done(); i++) {
 			EngineHost.Frame(5);
 			System.Threading.Thread.Sleep(20);
 		}
 	}
 
-	static void ToShip () {
+	internal static void ToShip () {
 		StartTests.Step("Play as Guest", 30);
 		EngineHost.Type("txtShipName", "USS Test");
 		EngineHost.Frame(30);

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -80,6 +82,31 @@ public class OptionsTests {
 		Assert.Equal(1, ctgUIBuilder.GetSceneUIBuilder().uiSkinningEnabled);
 		Assert.Equal("Bridge1", ctgGlobalVariables.GetSceneGlobalVariables().Get("deviceid"));
 		Assert.Equal(1, Options().currentViewScreenSetting);
+	}
+
+	// The panels' text areas have no control name: the player types into each by the label drawn before it.
+	[Fact]
+	public void ASkinAndAnEventScriptTypedIntoTheOptionsTakeHoldInTheGame () {
+		StartTests.Boot();
+		EngineHost.Frame(200);
+		string served = Path.Combine(AppContext.BaseDirectory, "GameService");
+		StartTests.Step("Options", 30);
+		StartTests.Step("UI Skin", 30);
+		EngineHost.Type("HTML", File.ReadAllText(Path.Combine(served, "console-skin.html")));
+		EngineHost.Type("CSS", File.ReadAllText(Path.Combine(served, "console-skin.css")));
+		StartTests.Step("Yes", 30);
+		StartTests.Step("EventSystem", 30);
+		EngineHost.Type("The event system let's you write your own script files to trigger DMX or Philips HUE lights, sounds, music and more.",
+			"{ \"devices\": [ { \"id\": \"bar\", \"type\": \"dmx\", \"address\": \"10\", \"config\": \"rgbm\" } ], \"triggers\": [ { \"tag\": \"LocalPlayer\"," +
+			" \"state\": \"hull\", \"valuelow\": 0, \"valuehigh\": 100, \"action\": \"on\" } ], \"actions\": [ { \"id\": \"on\", \"commands\": [ { \"what\": \"bar\", \"color\": \"#00ff00ff\" } ] } ] }");
+		StartTests.Step("Yes", 30);
+		StartTests.Step("OK", 30);
+		Array.Clear(OpenDMX.buffer, 0, OpenDMX.buffer.Length);
+		MissionsTests.ToShip();
+		MissionsTests.FramesUntil(() => OpenDMX.buffer[11] == 255);
+
+		Assert.Equal("skinBar", PowerUI.UI.document.getElementById("masthead").className);
+		Assert.Equal(new byte[] { 0, 255, 0, 255 }, OpenDMX.buffer[10..14]);
 	}
 
 	[Fact]

@@ -26,6 +26,7 @@ public static class GameService {
 		public string userName;
 		public Account account;
 		public string version = string.Empty;
+		public string where = "||";
 	}
 
 	const int chatLinesKept = 50;
@@ -37,18 +38,16 @@ public static class GameService {
 	static HttpListener listener;
 	static string address;
 	static string folder;
-	static string gameVersion;
 
 	// what the game sent: feedback messages, and the launch, battle and success reports ("action|user|fields")
 	public static readonly List<string> feedback = new List<string>();
 	public static readonly List<string> reports = new List<string>();
 
 	// Starts the service once a process, on a free loopback port; gives its address (host:port).
-	public static string Start (string filesFolder, string version) {
+	public static string Start (string filesFolder) {
 		lock (gate) {
 			if (listener == null) {
 				folder = filesFolder;
-				gameVersion = version;
 				listener = Listen(out address);
 				Task.Run(Serve);
 			}
@@ -123,7 +122,7 @@ public static class GameService {
 			case "redeem": return Error("That code is not valid.");
 			case "updatefriend": return UpdateList(session?.account?.friends, fields);
 			case "updatemute": return UpdateList(session?.account?.muted, fields);
-			case "chatlist": return session == null ? string.Empty : ChatList();
+			case "chatlist": return session == null ? string.Empty : ChatList(session, fields);
 			case "chatadd": return ChatAdd(session, fields);
 			case "shadowban": return Error("Only a moderator can do that.");
 			case "feedback":
@@ -142,10 +141,11 @@ public static class GameService {
 		return Error("Unknown action: " + action);
 	}
 
+	// the version and the download links are the folder's version.txt, as the maker's server keeps them
 	static string VersionReply (string app) {
 		StringBuilder s = new StringBuilder();
 		s.Append("<" + app + ">\n");
-		s.Append("<version>" + gameVersion + "</version>\n");
+		s.Append(File.ReadAllText(Path.Combine(folder, "version.txt")));
 		s.Append("<news>Welcome aboard, Captain. This is the Quintet service on this machine.\\nCustom scenarios and the global chat are open.</news>\n");
 		s.Append("<server>Local</server>\n");
 		s.Append("<roomprefix>sg_</roomprefix>\n");
@@ -234,11 +234,13 @@ public static class GameService {
 	#endregion
 
 	#region Chat
-	// "userSessionList|name|location|occupation|server|version~~~...", then "chat|id|user|message" lines
-	static string ChatList () {
+	// "userSessionList|name|location|occupation|server|version~~~...", then "chat|id|user|message" lines; the asking
+	// session's location (scenario), occupation (station) and server are kept from its request
+	static string ChatList (Session session, NameValueCollection fields) {
+		session.where = Clean(fields["location"]) + "|" + Clean(fields["occupation"]) + "|" + Clean(fields["server"]);
 		List<string> users = new List<string>();
 		foreach (Session s in sessions.Values) {
-			users.Add(s.userName + "||||" + s.version);
+			users.Add(s.userName + "|" + s.where + "|" + s.version);
 		}
 		return "userSessionList|" + string.Join("~~~", users) + "\n" + string.Join("\n", chatLines);
 	}

@@ -16,8 +16,10 @@ public static class Play {
 		EngineHost.LoadLevel(startupLevel);
 	}
 
-	// The maker's web services are the stand-in's (stubs/GameService), on a free port of this machine; so is the Hue bridge that Options finds.
+	// The maker's web services are the stand-in's (stubs/GameService), on a free port of this machine; so are the voice chat
+	// server that the version reply names and the Hue bridge that Options finds.
 	public static void StartGameService () {
+		GameService.voiceChatServer = VoiceServer.Start();
 		ctgGameService.serviceHost = GameService.Start(Path.Combine(AppContext.BaseDirectory, "GameService"), ctgVersion.thisVersion);
 		ctgOptions.hueDiscoveryURL = "http://" + HueBridge.Start() + "/api/nupnp";
 	}

@@ -38,6 +38,8 @@ public static class GameService {
 	static string address;
 	static string folder;
 	static string gameVersion;
+	// the voice chat server that the version reply names (host:port), when one runs
+	public static string voiceChatServer = string.Empty;
 
 	// what the game sent: feedback messages, and the launch, battle and success reports ("action|user|fields")
 	public static readonly List<string> feedback = new List<string>();
@@ -149,6 +151,7 @@ public static class GameService {
 		s.Append("<news>Welcome aboard, Captain. This is the Quintet service on this machine.\\nCustom scenarios and the global chat are open.</news>\n");
 		s.Append("<server>Local</server>\n");
 		s.Append("<roomprefix>sg_</roomprefix>\n");
+		s.Append("<voicechatserver>" + voiceChatServer + "</voicechatserver>\n");
 		s.Append("</" + app + ">\n");
 		return s.ToString();
 	}

@@ -35,6 +35,10 @@ namespace UnityEngine {
 
 		// keepPlayerPrefs: the player quits and starts again, and what it saved in PlayerPrefs stays (Unity keeps them on disk)
 		public static void Reset (bool keepPlayerPrefs) {
+			// the player that ran so far quits
+			foreach (GameObject g in objects.ToArray())
+				foreach (Component c in g.components.ToArray())
+					if (c is MonoBehaviour mb && c.awoken && !c.destroyed) Messages.Call(mb, "OnApplicationQuit");
 			foreach (GameObject g in objects) {
 				foreach (Component c in g.components) c.destroyed = true;
 				g.destroyed = true;

@@ -32,7 +32,7 @@ public class MissionsTests {
 		EngineHost.Frame(frames);
 	}
 
-	static ctgInterface Named (string name) {
+	internal static ctgInterface Named (string name) {
 		foreach (GameObject go in GameObject.FindGameObjectsWithTag("AIEnemy")) {
 			if (go.GetComponent<ctgStats>().objectName.Contains(name)) {
 				return go.GetComponent<ctgInterface>();
@@ -136,15 +136,11 @@ public class MissionsTests {
 		Assert.Contains("Label: Range officer: weapons free.", EngineHost.Drawn);
 
 		// its death action
-		string log = StartTests.Logged(() => {
-			target.RemoteSendData("a|d");
-			EngineHost.Frame(60);
-		});
+		target.RemoteSendData("a|d");
+		EngineHost.Frame(60);
 		Assert.Contains("Label: Target destroyed. Range is cold.", EngineHost.Drawn);
 		EngineHost.Frame(240);
 		Assert.Contains("Label: Mission Successful", EngineHost.Drawn);
-		// variables live on the voice server, which is not on these machines
-		Assert.Contains("[ctgAction] Client Not Connected", log);
 	}
 
 	[Fact]

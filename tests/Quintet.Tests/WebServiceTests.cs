@@ -9,10 +9,14 @@ public class WebServiceTests {
 		return ctgGameService.GetSceneGameService();
 	}
 
-	// The menu is guest-only (ctgMainMenu.GUEST_ONLY), so an account is made here as its signup screen makes one.
-	internal static string SignUp (bool rememberMe = false) {
+	// The menu is guest-only (ctgMainMenu.GUEST_ONLY), so an account is made here as its signup screen makes one;
+	// voiceServer: the voice chat server's address in place of the one that the version reply named.
+	internal static string SignUp (bool rememberMe = false, string voiceServer = null) {
 		StartTests.Boot();
 		EngineHost.Frame(200);
+		if (voiceServer != null) {
+			ctgVersion.GetSceneVersion().voicechatserver = voiceServer;
+		}
 		string name = "Cap" + Guid.NewGuid().ToString("N").Substring(0, 8);
 		Service().RequestSignup(name, name + "@example.com", "secret", rememberMe);
 		EngineHost.Frame(30);

@@ -135,6 +135,11 @@ public class ctgGameService : MonoBehaviour {
 		return loggedIn;
 	}
 
+	// an account's or a guest's session with the service
+	public bool HasSession () {
+		return sessionKey != string.Empty;
+	}
+
 	public bool IsUpgraded () {
 		return isUpdated;
 	}

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// Voice chat: the game's client (ctgClientController) with the voice server stand-in, from the program's start.
+public class VoiceTests {
+
+	static ctgClientController Client () {
+		return ctgClientController.GetSceneClientController();
+	}
+
+	// the server's messages come on the connection's thread: frames run until the condition holds
+	static void Until (Func<bool> condition) {
+		for (int i = 0; i < 300 && !condition(); i++) {
+			EngineHost.Frame(1);
+			Thread.Sleep(5);
+		}
+	}
+
+	// An account (the panel tells a guest to log in) launches the Tutorial in USS Test and opens the console's voice panel.
+	static string LaunchSignedIn (string voiceServer = null) {
+		string name = WebServiceTests.SignUp(voiceServer: voiceServer);
+		EngineHost.Type("txtShipName", "USS Test");
+		EngineHost.Frame(30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("Getting Started", 30);
+		StartTests.Step("Tutorial", 30);
+		StartTests.Step("Next >", 30);
+		StartTests.Step("OK", 30);
+		EngineHost.Click("Launch!");
+		Until(() => GameObject.FindWithTag("LocalPlayer") != null);
+		Play.FindByValue(PowerUI.UI.document.html, "chatvoicecomm").OnMouseDown();
+		EngineHost.Frame(2);
+		return name;
+	}
+
+	// what the panel lists under a channel's button
+	static List<string> Under (string channel) {
+		List<string> drawn = EngineHost.Drawn;
+		List<string> lines = new List<string>();
+		for (int i = drawn.IndexOf("Button: " + channel) + 1; i > 0 && i < drawn.Count && drawn[i] != "Button: Your Ship" && drawn[i] != "Button: Close"; i++) {
+			lines.Add(drawn[i]);
+		}
+		return lines;
+	}
+
+	// another user of the voice server, a connection of the test's own
+	static StreamWriter Connect (TcpClient other, string name) {
+		string[] address = GameService.voiceChatServer.Split(':');
+		other.Connect(address[0], int.Parse(address[1]));
+		StreamWriter writer = new StreamWriter(other.GetStream()) { AutoFlush = true, NewLine = "\n" };
+		writer.WriteLine("login\t" + name);
+		return writer;
+	}
+
+	[Fact]
+	public void ThePanelListsTheScenarioAndShipChannelsWithThePlayerInTheShipsThenSwitchesAndLeaves () {
+		string name = LaunchSignedIn();
+		string me = "Label:  " + name;
+		Until(() => Under("Your Ship").Contains(me));
+		Assert.Contains("Label: Connected to server.", EngineHost.Drawn);
+		Assert.Equal(new[] { "Label: (empty)" }, Under("Scenario"));
+		Assert.Equal(new[] { me }, Under("Your Ship"));
+
+		EngineHost.Click("Scenario");
+		Until(() => Under("Scenario").Contains(me));
+		Assert.Equal(new[] { me }, Under("Scenario"));
+		Assert.Equal(new[] { "Label: (empty)" }, Under("Your Ship"));
+
+		EngineHost.Click("Scenario");
+		Until(() => !Under("Scenario").Contains(me));
+		Assert.Equal(new[] { "Label: (empty)" }, Under("Scenario"));
+		Assert.Equal(new[] { "Label: (empty)" }, Under("Your Ship"));
+	}
+
+	[Fact]
+	public void AnotherUserInTheChannelIsListedDrawnTalkingWhileItsVoiceArrivesAndIsMutedAndBefriended () {
+		string name = LaunchSignedIn();
+		ctgAudioController.GetSceneAudioController().SetVoiceChatVolume(0.25f);
+		using (TcpClient other = new TcpClient()) {
+			StreamWriter wingman = Connect(other, "Wingman");
+			wingman.WriteLine("join\tquintet_ship|USS Test");
+			Until(() => Under("Your Ship").Contains("Button:  Wingman"));
+			Assert.Equal(new[] { "Label:  " + name, "Button:  Wingman" }, Under("Your Ship"));
+
+			Until(() => {
+				wingman.WriteLine("voice\t" + Convert.ToBase64String(new byte[320]));
+				return EngineHost.Drawn.Contains("Button: •Wingman");
+			});
+			Assert.Contains("Button: •Wingman", EngineHost.Drawn);
+			// played at the Voice Chat Volume
+			Assert.Contains(Client().GetComponents<AudioSource>(), s => s.clip != null && s.clip.samples == 160 && s.volume == 0.25f);
+			// and no longer talking a quarter second after the last
+			Until(() => EngineHost.Drawn.Contains("Button:  Wingman"));
+			Assert.Contains("Button:  Wingman", EngineHost.Drawn);
+
+			StartTests.Step(" Wingman", 2);
+			Assert.Contains("Label: Mute Audio", EngineHost.Drawn);
+			// Yes on both rows: Mute Audio, On friends list
+			EngineHost.Click("Yes");
+			EngineHost.Click("Yes");
+			EngineHost.Frame(2);
+			ctgGameService gs = ctgGameService.GetSceneGameService();
+			Assert.True(gs.IsMuted("Wingman"));
+			Assert.True(gs.IsFriend("Wingman"));
+		}
+	}
+
+	[Fact]
+	public void AVoiceServerWhereNothingListensLeavesThePanelConnectingThenNotConnected () {
+		string log = StartTests.Logged(() => {
+			LaunchSignedIn("127.0.0.1:1");
+			Assert.Contains("Label: Connecting to server...", EngineHost.Drawn);
+			EngineHost.Frame(400);
+		});
+		Assert.DoesNotContain("Label: Connecting to server...", EngineHost.Drawn);
+		Assert.DoesNotContain("Label: Connected to server.", EngineHost.Drawn);
+		Assert.Contains("Label: Voice Communications", EngineHost.Drawn);
+		Assert.False(Client().IsConnected());
+		Assert.DoesNotContain("Exception", log);
+	}
+}

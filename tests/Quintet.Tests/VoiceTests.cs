@@ -111,6 +111,35 @@ public class VoiceTests {
 	}
 
 	[Fact]
+	public void RangeDrillCountsItsTargetsOnTheVoiceServerAndAComparisonTakesItsBranch () {
+		using (TcpClient other = new TcpClient()) {
+			// the count outlives the sessions: another player clears it first
+			StreamWriter range = Connect(other, "Range Officer");
+			range.WriteLine("nvp\t1\tc1008|targets\t");
+			other.ReceiveTimeout = 5000;
+			StreamReader reader = new StreamReader(other.GetStream());
+			// what the server sent at the login (the pairs, then the users) is read past
+			while (!reader.ReadLine().StartsWith("users")) {
+			}
+			StartTests.Launch("Created By Other Players", "Range Drill");
+			Assert.True(Client().IsConnected());
+			Assert.Equal(string.Empty, Client().GetNVPValue("c1008|targets"));
+			EngineHost.Frame(480);
+			MissionsTests.Named("Target").RemoteSendData("a|d");
+			EngineHost.Frame(30);
+
+			Assert.Equal("1", Client().GetNVPValue("c1008|targets"));
+			// the server told the other player
+			string line;
+			while ((line = reader.ReadLine()) != "nvp\tc1008|targets\t1") {
+				Assert.NotNull(line);
+			}
+			// "gte 1" ran its action: the mission text, its @0 the count
+			Assert.Contains("Targets down: 1", PowerUI.UI.document.getElementById("scenarioinfo").innerHTML);
+		}
+	}
+
+	[Fact]
 	public void AVoiceServerWhereNothingListensLeavesThePanelConnectingThenNotConnected () {
 		string log = StartTests.Logged(() => {
 			LaunchSignedIn("127.0.0.1:1");

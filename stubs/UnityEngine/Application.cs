@@ -26,7 +26,7 @@ namespace UnityEngine {
 		public static bool CanStreamedLevelBeLoaded (string levelName) { return true; }
 		public static float GetStreamProgressForLevel (string levelName) { return 1f; }
 		public static void OpenURL (string url) { Debug.Log("OpenURL: " + url); }
-		public static void Quit () { Debug.Log("Application.Quit"); quit = true; }
+		public static void Quit () { Debug.Log("Application.Quit"); EngineHost.Quit(); }
 	}
 
 	public static class Screen {

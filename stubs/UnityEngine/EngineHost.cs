@@ -39,9 +39,7 @@ namespace UnityEngine {
 		// keepPlayerPrefs: the player quits and starts again, and what it saved in PlayerPrefs stays (Unity keeps them on disk)
 		public static void Reset (bool keepPlayerPrefs) {
 			// the player that ran so far quits
-			foreach (GameObject g in objects.ToArray())
-				foreach (Component c in g.components.ToArray())
-					if (c is MonoBehaviour mb && c.awoken && !c.destroyed) Messages.Call(mb, "OnApplicationQuit");
+			Quit();
 			foreach (GameObject g in objects) {
 				foreach (Component c in g.components) c.destroyed = true;
 				g.destroyed = true;
@@ -63,6 +61,15 @@ namespace UnityEngine {
 			RenderSettings.Reset();
 			QualitySettings.Reset();
 			Random.Reset(0);
+		}
+
+		// the player quits (Application.Quit, or a reset): every live script hears OnApplicationQuit, once
+		internal static void Quit () {
+			if (Application.quit) return;
+			Application.quit = true;
+			foreach (GameObject g in objects.ToArray())
+				foreach (Component c in g.components.ToArray())
+					if (c is MonoBehaviour mb && c.awoken && !c.destroyed) Messages.Call(mb, "OnApplicationQuit");
 		}
 
 		public static void AddLevel (string name, Action builder) {

@@ -211,6 +211,20 @@ public class CombatTests {
 	}
 
 	[Fact]
+	public void ADronePulledIntoTheRamsFieldTakesTheDamage () {
+		GameObject ship = LaunchQuintet();
+		GameObject drone = Drone(ship, 300f);
+		Switch("helm");
+		Press("functionID_componentButtonID_1", 10);
+		Switch("science");
+		TargetClosest();
+
+		string log = StartTests.Logged(() => Press("functionID_componentButtonID_2", 400));
+		Assert.DoesNotContain("Exception", log);
+		Assert.True(drone.GetComponent<ctgStats>().healthCurrent < 300f);
+	}
+
+	[Fact]
 	public void CaptainRaisesTheAlert () {
 		GameObject ship = LaunchQuintet();
 		Press("functionID_componentButtonID_0_sub0_1", 30);

@@ -1096,10 +1096,10 @@ public class ctgStats : MonoBehaviour
 			dmg2 = 0;
 			ctgRam r = theirCollider.GetComponent<ctgRam>();
 			if(r == null) {
-				r = myCollider.transform.parent.GetComponent<ctgRam>();
+				r = theirCollider.transform.parent.GetComponent<ctgRam>();
 			}
 			if(r == null) {
-				r = myCollider.GetComponentInChildren<ctgRam>();
+				r = theirCollider.GetComponentInChildren<ctgRam>();
 			}
 			if(r != null) {
 				if(r.componentName.Contains("Shield")) {

@@ -66,6 +66,8 @@ public class PlayingTests {
 		Transform radar = GameObject.Find("_radar").transform;
 		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-1"));
 		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-2"));
+		// Drone-1, behind the ship, has its label on the radar
+		Assert.Contains("Label: Drone-1", EngineHost.Drawn);
 		Assert.DoesNotContain("Exception:", log);
 		Assert.DoesNotContain("Error:", log);
 	}

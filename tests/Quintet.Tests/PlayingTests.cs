@@ -99,6 +99,27 @@ public class PlayingTests {
 	}
 
 	[Fact]
+	public void InvertingTheHelmsYAxisTurnsTheNoseTheOtherWay () {
+		ToShipPicker();
+		GameObject ship = Launch();
+		// a desktop's default: the Y axis inverted, the stick up lifts the nose
+		EngineHost.SetAxis("Vertical", 1f);
+		EngineHost.Frame(30);
+		EngineHost.SetAxis("Vertical", 0f);
+		EngineHost.Frame(1);
+		float up = ship.transform.forward.y;
+		Assert.True(up > 0f);
+
+		Play.FindByValue(PowerUI.UI.document.html, "options").OnMouseDown();
+		StartTests.Step("Controls", 5);
+		StartTests.Step("Off", 5);
+		StartTests.Step("OK", 5);
+		EngineHost.SetAxis("Vertical", 1f);
+		EngineHost.Frame(30);
+		Assert.True(ship.transform.forward.y < up);
+	}
+
+	[Fact]
 	public void EachStationDrawsOnAQuintetAndSwitchingChangesIt () {
 		ToShipPicker();
 		StartTests.Step("Quintet", 30);

@@ -92,7 +92,7 @@ public class ShipConsoleHelm : MonoBehaviour {
 			}
 		}
 
-		turnDesired = new Vector3(Mathf.Clamp(turn.x, -1f, 1f), Mathf.Clamp(turn.y, -1f, 1f), Mathf.Clamp(turn.z, -1f, 1f));
+		turnDesired = new Vector3(Mathf.Clamp(turn.x, -1f, 1f), Mathf.Clamp(turn.y * ctgOptions.GetSceneOptions().helmYAxis, -1f, 1f), Mathf.Clamp(turn.z, -1f, 1f));
 	}
 
 	// the speed readout and buttons, shown to whoever steers (helm, or a captain without one)

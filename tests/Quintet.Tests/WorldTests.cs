@@ -122,6 +122,8 @@ public class WorldTests {
 		ctgTeam team = ctgTeam.FindTeam(ctgNetworkProperties.GetSceneNetworkProperties(), "USS Test");
 		Assert.Equal(0, team.points);
 
+		// picked up where it lies, ahead of the ship
+		Assert.Equal(new Vector3(0f, 0f, 150f), flag.transform.position);
 		MoveTo(ship, flag.transform.position);
 		Assert.True(collectible.isAttached);
 		Assert.Same(ship, collectible.attachedToObject);

@@ -99,6 +99,22 @@ public class PlayingTests {
 	}
 
 	[Fact]
+	public void TheTargetDistancesFollowTheShipAfterItStops () {
+		GameObject ship = StartTests.Launch("Created By Other Players", "Flag Run");
+		for (int i = 0; i < 35; i++) {
+			EngineHost.Press(KeyCode.R);
+			EngineHost.Frame(1);
+		}
+		EngineHost.Press(KeyCode.X);
+		EngineHost.Frame(600);
+
+		// the base's row comes first
+		Vector3 closest;
+		float distance = GameObject.FindWithTag("Base").GetComponent<ctgStats>().GetDistance(ship.transform.position, out closest);
+		Assert.StartsWith((int)distance + "<br", ctgUIBuilder.GetSceneUIBuilder().targetDistances.innerHTML);
+	}
+
+	[Fact]
 	public void InvertingTheHelmsYAxisTurnsTheNoseTheOtherWay () {
 		ToShipPicker();
 		GameObject ship = Launch();

@@ -3900,7 +3900,7 @@ public class ShipConsole : MonoBehaviour
 		key = "targetDistances";
 		value = rowsDistances.Trim();
 		
-		if(ctgGlobal.NeedsUpdate(key, value) == true && displayTickLeft <= 0)
+		if(displayTickLeft <= 0 && ctgGlobal.NeedsUpdate(key, value) == true)
 		{
 			uiBuilder.SetElement3(uiBuilder.targetDistances, value);
 		}

@@ -66,6 +66,8 @@ public class PlayingTests {
 		Transform radar = GameObject.Find("_radar").transform;
 		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-1"));
 		Assert.NotNull(radar.FindChild("RadarBlip(Clone)-Drone-2"));
+		// Drone-1, behind the ship, has its label on the radar
+		Assert.Contains("Label: Drone-1", EngineHost.Drawn);
 		Assert.DoesNotContain("Exception:", log);
 		Assert.DoesNotContain("Error:", log);
 	}
@@ -94,6 +96,43 @@ public class PlayingTests {
 		Vector3 fromShip = Camera.main.transform.position - ship.transform.position;
 		Assert.True(fromShip.magnitude < 80f);
 		Assert.True(Vector3.Dot(fromShip, ship.transform.forward) < 0f);
+	}
+
+	[Fact]
+	public void TheTargetDistancesFollowTheShipAfterItStops () {
+		GameObject ship = StartTests.Launch("Created By Other Players", "Flag Run");
+		for (int i = 0; i < 35; i++) {
+			EngineHost.Press(KeyCode.R);
+			EngineHost.Frame(1);
+		}
+		EngineHost.Press(KeyCode.X);
+		EngineHost.Frame(600);
+
+		// the base's row comes first
+		Vector3 closest;
+		float distance = GameObject.FindWithTag("Base").GetComponent<ctgStats>().GetDistance(ship.transform.position, out closest);
+		Assert.StartsWith((int)distance + "<br", ctgUIBuilder.GetSceneUIBuilder().targetDistances.innerHTML);
+	}
+
+	[Fact]
+	public void InvertingTheHelmsYAxisTurnsTheNoseTheOtherWay () {
+		ToShipPicker();
+		GameObject ship = Launch();
+		// a desktop's default: the Y axis inverted, the stick up lifts the nose
+		EngineHost.SetAxis("Vertical", 1f);
+		EngineHost.Frame(30);
+		EngineHost.SetAxis("Vertical", 0f);
+		EngineHost.Frame(1);
+		float up = ship.transform.forward.y;
+		Assert.True(up > 0f);
+
+		Play.FindByValue(PowerUI.UI.document.html, "options").OnMouseDown();
+		StartTests.Step("Controls", 5);
+		StartTests.Step("Off", 5);
+		StartTests.Step("OK", 5);
+		EngineHost.SetAxis("Vertical", 1f);
+		EngineHost.Frame(30);
+		Assert.True(ship.transform.forward.y < up);
 	}
 
 	[Fact]

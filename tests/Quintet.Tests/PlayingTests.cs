@@ -118,13 +118,13 @@ public class PlayingTests {
 	public void InvertingTheHelmsYAxisTurnsTheNoseTheOtherWay () {
 		ToShipPicker();
 		GameObject ship = Launch();
-		// a desktop's default: the Y axis inverted, the stick up lifts the nose
+		// a desktop's default: the Y axis inverted, the stick up pitches the nose down
 		EngineHost.SetAxis("Vertical", 1f);
 		EngineHost.Frame(30);
 		EngineHost.SetAxis("Vertical", 0f);
 		EngineHost.Frame(1);
-		float up = ship.transform.forward.y;
-		Assert.True(up > 0f);
+		float down = ship.transform.forward.y;
+		Assert.True(down < 0f);
 
 		Play.FindByValue(PowerUI.UI.document.html, "options").OnMouseDown();
 		StartTests.Step("Controls", 5);
@@ -132,7 +132,7 @@ public class PlayingTests {
 		StartTests.Step("OK", 5);
 		EngineHost.SetAxis("Vertical", 1f);
 		EngineHost.Frame(30);
-		Assert.True(ship.transform.forward.y < up);
+		Assert.True(ship.transform.forward.y > down);
 	}
 
 	[Fact]

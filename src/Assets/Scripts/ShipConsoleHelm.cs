@@ -92,7 +92,8 @@ public class ShipConsoleHelm : MonoBehaviour {
 			}
 		}
 
-		turnDesired = new Vector3(Mathf.Clamp(turn.x, -1f, 1f), Mathf.Clamp(turn.y * ctgOptions.GetSceneOptions().helmYAxis, -1f, 1f), Mathf.Clamp(turn.z, -1f, 1f));
+		// the stick's Y by the helm's Y axis setting: inverted (-1), the stick up pitches the nose down
+		turnDesired = new Vector3(Mathf.Clamp(turn.x, -1f, 1f), Mathf.Clamp(-turn.y * ctgOptions.GetSceneOptions().helmYAxis, -1f, 1f), Mathf.Clamp(turn.z, -1f, 1f));
 	}
 
 	// the speed readout and buttons, shown to whoever steers (helm, or a captain without one)

@@ -28,13 +28,13 @@ public class ShipConsoleTactical : MonoBehaviour {
 		if (uiBuilder != null && uiBuilder.TextBoxFocused()) {
 			return;
 		}
-		Vector3 turn = new Vector3(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"), 0f);
+		Vector3 turn = new Vector3(Input.GetAxis("Horizontal"), -Input.GetAxis("Vertical"), 0f);
 		if (joystick == null) {
 			joystick = ctgJoystick.GetSceneJoyStick();
 		}
 		if (joystick != null && joystick.used) {
 			turn.x += joystick.leftStick.x;
-			turn.y += joystick.leftStick.y;
+			turn.y -= joystick.leftStick.y;
 		}
 		turnDesired = new Vector3(Mathf.Clamp(turn.x, -1f, 1f), Mathf.Clamp(turn.y * ctgOptions.GetSceneOptions().tacticalYAxis, -1f, 1f), 0f);
 	}

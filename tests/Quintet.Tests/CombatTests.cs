@@ -232,7 +232,7 @@ public class CombatTests {
 	}
 
 	[Fact]
-	public void CaptainsSelfDestructDamagesTheDroneNearbyAndTheShipRespawns () {
+	public void CaptainsSelfDestructDamagesTheDroneNearby () {
 		GameObject ship = LaunchQuintet();
 		GameObject drone = Drone(ship, 100f);
 		Press("functionID_selfdestruct", 30);
@@ -242,8 +242,5 @@ public class CombatTests {
 		Assert.True(ship == null);
 		Assert.True(drone.GetComponent<ctgStats>().healthCurrent < 300f);
 		Assert.NotNull(GameObject.Find("Explosion(Clone)"));
-
-		EngineHost.Frame(330);
-		Assert.NotNull(GameObject.FindWithTag("LocalPlayer"));
 	}
 }

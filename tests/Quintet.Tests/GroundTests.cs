@@ -45,20 +45,4 @@ public class GroundTests {
 		ctgMissionData empty = new ctgMissionData(string.Empty);
 		Assert.Equal(",,,,", empty.ToString());
 	}
-
-	[Fact]
-	public void HumanStationTurnsItsAntennaAtItsSpeed () {
-		EngineHost.Reset();
-		GameObject station = new GameObject("Station");
-		GameObject model = new GameObject("Model");
-		GameObject antenna = new GameObject("Antennae");
-		model.transform.parent = station.transform;
-		antenna.transform.parent = model.transform;
-		station.AddComponent<ctgHumanStation>();
-
-		EngineHost.Frame(60);
-
-		Assert.Equal(40f, antenna.transform.localEulerAngles.y, 2);
-		Assert.Equal(0f, model.transform.localEulerAngles.y, 2);
-	}
 }

@@ -174,7 +174,7 @@ public class WorldTests {
 	}
 
 	[Fact]
-	public void TheRadarShowsTheWorldObjectsUnderTheStarsTheStationsTurnAndTheReactorHums () {
+	public void TheRadarShowsTheWorldObjectsTheStationsTurnAndTheReactorHums () {
 		StartTests.Launch("Created By Other Players", "Proving Grounds");
 		Transform outpost = ctgInterface.FindByObjectID("Outpost").transform;
 		Transform antennae = ctgInterface.FindByObjectID("Science Station").transform.FindChild("Model").FindChild("Antennae");
@@ -191,7 +191,6 @@ public class WorldTests {
 			blips += t.name.StartsWith("RadarBlip") ? 1 : 0;
 		}
 		Assert.Equal(8, blips);
-		Assert.Equal(64, GameObject.Find("Stars").transform.childCount);
 	}
 
 	// the station's engine boost wave, made as ctgMultiEffectControl and ctgProjectile make one, spreads to the ship

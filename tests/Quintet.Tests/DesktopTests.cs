@@ -28,21 +28,22 @@ public class DesktopTests {
 		Screen.SetResolution(1280, 720, false);
 		EngineHost.Frame(200);
 		StartTests.Step("Options", 5);
-		// the fourth "On" and "Off" of the Graphics panel are Full Screen's (after atmosphere, anti-aliasing, bloom)
-		StartTests.Step("On", 0);
-		StartTests.Step("On", 0);
-		StartTests.Step("On", 0);
-		StartTests.Step("On", 5);
+		FourthOfTheGraphicsPanel("On");
 		Assert.True(Screen.fullScreen);
 		Assert.Equal(1920, Screen.width);
 
-		StartTests.Step("Off", 0);
-		StartTests.Step("Off", 0);
-		StartTests.Step("Off", 0);
-		StartTests.Step("Off", 5);
+		FourthOfTheGraphicsPanel("Off");
 		Assert.False(Screen.fullScreen);
 		Assert.Equal(1280, Screen.width);
 		Assert.Equal(720, Screen.height);
+	}
+
+	// the fourth "On" or "Off" of the Graphics panel is Full Screen's (after atmosphere, anti-aliasing, bloom)
+	static void FourthOfTheGraphicsPanel (string text) {
+		for (int i = 0; i < 4; i++) {
+			EngineHost.Click(text);
+		}
+		EngineHost.Frame(5);
 	}
 
 	static void Escape (bool optionsShown) {

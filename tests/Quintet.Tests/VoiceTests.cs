@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -11,14 +10,6 @@ public class VoiceTests {
 
 	static ctgClientController Client () {
 		return ctgClientController.GetSceneClientController();
-	}
-
-	// the server's messages come on the connection's thread: frames run until the condition holds
-	static void Until (Func<bool> condition) {
-		for (int i = 0; i < 300 && !condition(); i++) {
-			EngineHost.Frame(1);
-			Thread.Sleep(5);
-		}
 	}
 
 	// An account (the panel tells a guest to log in) launches the Tutorial in USS Test and opens the console's voice panel.
@@ -32,7 +23,7 @@ public class VoiceTests {
 		StartTests.Step("Next >", 30);
 		StartTests.Step("OK", 30);
 		EngineHost.Click("Launch!");
-		Until(() => GameObject.FindWithTag("LocalPlayer") != null);
+		MissionsTests.FramesUntil(() => GameObject.FindWithTag("LocalPlayer") != null);
 		Play.FindByValue(PowerUI.UI.document.html, "chatvoicecomm").OnMouseDown();
 		EngineHost.Frame(2);
 		return name;
@@ -61,18 +52,18 @@ public class VoiceTests {
 	public void ThePanelListsTheScenarioAndShipChannelsWithThePlayerInTheShipsThenSwitchesAndLeaves () {
 		string name = LaunchSignedIn();
 		string me = "Label:  " + name;
-		Until(() => Under("Your Ship").Contains(me));
+		MissionsTests.FramesUntil(() => Under("Your Ship").Contains(me));
 		Assert.Contains("Label: Connected to server.", EngineHost.Drawn);
 		Assert.Equal(new[] { "Label: (empty)" }, Under("Scenario"));
 		Assert.Equal(new[] { me }, Under("Your Ship"));
 
 		EngineHost.Click("Scenario");
-		Until(() => Under("Scenario").Contains(me));
+		MissionsTests.FramesUntil(() => Under("Scenario").Contains(me));
 		Assert.Equal(new[] { me }, Under("Scenario"));
 		Assert.Equal(new[] { "Label: (empty)" }, Under("Your Ship"));
 
 		EngineHost.Click("Scenario");
-		Until(() => !Under("Scenario").Contains(me));
+		MissionsTests.FramesUntil(() => !Under("Scenario").Contains(me));
 		Assert.Equal(new[] { "Label: (empty)" }, Under("Scenario"));
 		Assert.Equal(new[] { "Label: (empty)" }, Under("Your Ship"));
 	}
@@ -84,10 +75,10 @@ public class VoiceTests {
 		using (TcpClient other = new TcpClient()) {
 			StreamWriter wingman = Connect(other, "Wingman");
 			wingman.WriteLine("join\tquintet_ship|USS Test");
-			Until(() => Under("Your Ship").Contains("Button:  Wingman"));
+			MissionsTests.FramesUntil(() => Under("Your Ship").Contains("Button:  Wingman"));
 			Assert.Equal(new[] { "Label:  " + name, "Button:  Wingman" }, Under("Your Ship"));
 
-			Until(() => {
+			MissionsTests.FramesUntil(() => {
 				wingman.WriteLine("voice\t" + Convert.ToBase64String(new byte[320]));
 				return EngineHost.Drawn.Contains("Button: •Wingman");
 			});
@@ -95,7 +86,7 @@ public class VoiceTests {
 			// played at the Voice Chat Volume
 			Assert.Contains(Client().GetComponents<AudioSource>(), s => s.clip != null && s.clip.samples == 160 && s.volume == 0.25f);
 			// and no longer talking a quarter second after the last
-			Until(() => EngineHost.Drawn.Contains("Button:  Wingman"));
+			MissionsTests.FramesUntil(() => EngineHost.Drawn.Contains("Button:  Wingman"));
 			Assert.Contains("Button:  Wingman", EngineHost.Drawn);
 
 			StartTests.Step(" Wingman", 2);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
@@ -85,6 +86,21 @@ public class VoiceTests {
 			Assert.Contains("Button: •Wingman", EngineHost.Drawn);
 			// played at the Voice Chat Volume
 			Assert.Contains(Client().GetComponents<AudioSource>(), s => s.clip != null && s.clip.samples == 160 && s.volume == 0.25f);
+			// Normalize incoming audio: on, a packet's loudest sample (a quarter of full scale) plays at full scale; off, as it came
+			AudioSource voice = Array.Find(Client().GetComponents<AudioSource>(), s => s.clip != null && s.clip.name == "voice");
+			float LoudestPlayed (int autoGain) {
+				Client().SetVoiceChatAutoGain(autoGain);
+				voice.clip = null;
+				float[] played = new float[2];
+				MissionsTests.FramesUntil(() => {
+					// 16-bit samples 8192 and 4096
+					wingman.WriteLine("voice\t" + Convert.ToBase64String(new byte[] { 0, 0x20, 0, 0x10 }));
+					return voice.clip != null && voice.clip.GetData(played, 0) && played.Max() > 0;
+				});
+				return played.Max();
+			}
+			Assert.Equal(1f, LoudestPlayed(1), 3);
+			Assert.Equal(0.25f, LoudestPlayed(0), 3);
 			// and no longer talking a quarter second after the last
 			MissionsTests.FramesUntil(() => EngineHost.Drawn.Contains("Button:  Wingman"));
 			Assert.Contains("Button:  Wingman", EngineHost.Drawn);
@@ -127,6 +143,14 @@ public class VoiceTests {
 			}
 			// "gte 1" ran its action: the mission text, its @0 the count
 			Assert.Contains("Targets down: 1", PowerUI.UI.document.getElementById("scenarioinfo").innerHTML);
+
+			// a mission text's @0 and @1: each its own variable's value
+			range.WriteLine("nvp\t1\tc1008|hits\t7");
+			range.WriteLine("nvp\t1\tc1008|misses\t3");
+			MissionsTests.FramesUntil(() => Client().GetNVPValue("c1008|misses") == "3");
+			ctgNetworkController.GetSceneNetworkController().MissionText("Hits: @0, misses: @1", "all", "hits", "misses", "");
+			MissionsTests.FramesUntil(() => PowerUI.UI.document.getElementById("scenarioinfo").innerHTML.Contains("Hits:"));
+			Assert.Contains("Hits: 7, misses: 3", PowerUI.UI.document.getElementById("scenarioinfo").innerHTML);
 		}
 	}
 

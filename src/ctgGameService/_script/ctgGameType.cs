@@ -2192,13 +2192,13 @@ public class ctgGameType
 				}
 				if (actionText.Contains("@1"))
 				{
-					string varToSet = ctgGlobal.actionMissionText_var0.Replace("%COORDS%", currentCoordName).Replace("%OWNER%", myLocation.race);
+					string varToSet = ctgGlobal.actionMissionText_var1.Replace("%COORDS%", currentCoordName).Replace("%OWNER%", myLocation.race);
 					key = id + "|" + varToSet;
 					actionText = actionText.Replace("@1", clientController.GetNVPValue(key));
 				}
 				if (actionText.Contains("@2"))
 				{
-					string varToSet = ctgGlobal.actionMissionText_var0.Replace("%COORDS%", currentCoordName).Replace("%OWNER%", myLocation.race);
+					string varToSet = ctgGlobal.actionMissionText_var2.Replace("%COORDS%", currentCoordName).Replace("%OWNER%", myLocation.race);
 					key = id + "|" + varToSet;
 					actionText = actionText.Replace("@2", clientController.GetNVPValue(key));
 				}

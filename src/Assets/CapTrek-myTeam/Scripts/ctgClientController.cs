@@ -389,6 +389,16 @@ public class ctgClientController : MonoBehaviour {
 			return;
 		}
 		float[] samples = Decode(data);
+		// Normalize incoming audio: the loudest sample at full scale, a silent packet left silent
+		if (VoiceChatAutoGain() == 1) {
+			float loudest = 0;
+			foreach (float sample in samples) {
+				loudest = Mathf.Max(loudest, Mathf.Abs(sample));
+			}
+			for (int i = 0; loudest > 0 && i < samples.Length; i++) {
+				samples[i] /= loudest;
+			}
+		}
 		AudioClip clip = AudioClip.Create("voice", samples.Length, 1, voiceFrequency, false, false);
 		clip.SetData(samples, 0);
 		if (voiceSource == null) {

@@ -405,8 +405,12 @@ public class ctgClientController : MonoBehaviour {
 			voiceSource = gameObject.AddComponent<AudioSource>();
 		}
 		voiceSource.volume = ctgAudioController.GetSceneAudioController().GetVoiceChatVolume();
+		AudioClip previous = voiceSource.clip;
 		voiceSource.clip = clip;
 		voiceSource.Play();
+		if (previous != null) {
+			Destroy(previous);
+		}
 	}
 
 	// 16-bit PCM, little-endian, as base64

@@ -1515,6 +1515,7 @@ public class ctgNetworkController : MonoBehaviour
         if (failed)
         {
             SendRPC("RPCAddPlayerFailed",playerName,consoleName);
+            ctgNetProp.ClearBusy();
             return;
         }
 

@@ -120,7 +120,10 @@ public class ctgTeleport : ctgShipComponent
 			this.mr.enabled = true;
 		}
 		this.materialAnimate += 0.5f * Time.deltaTime;
-		this.mat.mainTextureScale = new Vector2(this.materialAnimate, this.materialAnimate);
+		if (this.mat != null)
+		{
+			this.mat.mainTextureScale = new Vector2(this.materialAnimate, this.materialAnimate);
+		}
 	}
 
 	public override void HandleUpdate()

@@ -86,8 +86,11 @@ public class ctgWarpDrive : ctgShipComponent
 			this.mr.enabled = true;
 		}
 		this.materialAnimate += this.textureAnimate * Time.deltaTime;
-		this.mat.mainTextureScale = new Vector2(1f, this.materialAnimate);
-		this.mr.transform.Rotate(0f, Time.deltaTime * this.spinSpeed, 0f);
+		if (this.mr != null)
+		{
+			this.mat.mainTextureScale = new Vector2(1f, this.materialAnimate);
+			this.mr.transform.Rotate(0f, Time.deltaTime * this.spinSpeed, 0f);
+		}
 	}
 
 	public override void HandleUpdate()

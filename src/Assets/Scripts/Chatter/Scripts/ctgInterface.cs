@@ -626,7 +626,7 @@ public class ctgInterface : MonoBehaviour
 		Dictionary<string, ctgShipComponent> lookup = new Dictionary<string, ctgShipComponent>();
 		foreach(ctgShipComponent c in componentList)
 		{
-			lookup.Add(c.componentName, c);
+			lookup[c.componentName] = c;
 			ctgServer.Logger.Log(this.GetType().ToString(), "Added Component: " + c.componentName);
 		}
 
@@ -3652,7 +3652,7 @@ public class ctgInterface : MonoBehaviour
 				exWait = (int)(TenSecondPeriods/2.0f);
 			}
 			periodEx++;
-			if (periodEx == exWait)
+			if (periodEx >= exWait)
 			{
 				periodEx = 0;
 				string exString = BuildExString();
@@ -3743,7 +3743,7 @@ public class ctgInterface : MonoBehaviour
 		foreach(ctgShipComponent sc in allComponents)
 		{
 			sb.Append("ex|" + sc.componentName + "|r|" + sc.exBoostRange.ToString("0.00") + "\n");
-			sb.Append("ex|" + sc.componentName + "|d|" + sc.exBoostStrength.ToString("0.00") + "\n");
+			sb.Append("ex|" + sc.componentName + "|s|" + sc.exBoostStrength.ToString("0.00") + "\n");
 			sb.Append("ex|" + sc.componentName + "|c|" + sc.exBoostCoolDown.ToString("0.00") + "\n");
 		}
 		return sb.ToString();

@@ -889,6 +889,13 @@ public class ctgGlobalVariables : MonoBehaviour
 		float.TryParse(t,out f);
 		return f;
 	}
+	// a number that another client wrote in the invariant culture
+	public static float CheckFloat(string s, IFormatProvider format)
+	{
+		float f = 0.0f;
+		float.TryParse(s, System.Globalization.NumberStyles.Float, format, out f);
+		return f;
+	}
 	#endregion
 	#region ResetJumpSaves
 	public void ResetJumpSaves()

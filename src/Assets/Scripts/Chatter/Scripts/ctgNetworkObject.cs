@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 // The network sync of a ship. The client flying it (imFlying, set by ctgInterface) sends position,
@@ -110,7 +111,7 @@ public class ctgNetworkObject : MonoBehaviour {
 			if (i > 0) {
 				s += ";";
 			}
-			s += v.y.ToString() + "," + v.x.ToString();
+			s += v.y.ToString(CultureInfo.InvariantCulture) + "," + v.x.ToString(CultureInfo.InvariantCulture);
 		}
 		return s;
 	}
@@ -128,7 +129,7 @@ public class ctgNetworkObject : MonoBehaviour {
 			if (yawPitch.Length < 2) {
 				continue;
 			}
-			turrets[i].SetInfo(new Vector3(ctgGlobalVariables.CheckFloat(yawPitch[1]), ctgGlobalVariables.CheckFloat(yawPitch[0]), 0f));
+			turrets[i].SetInfo(new Vector3(ctgGlobalVariables.CheckFloat(yawPitch[1], CultureInfo.InvariantCulture), ctgGlobalVariables.CheckFloat(yawPitch[0], CultureInfo.InvariantCulture), 0f));
 		}
 	}
 }

@@ -64,7 +64,7 @@ public class CombatTests {
 		Assert.Equal(300f, stats.healthCurrent);
 		EngineHost.Frame(180);
 
-		for (int i = 0; i < 10 && drone != null; i++) {
+		for (int i = 0; i < 60 && drone != null; i++) {
 			Press("functionID_componentButtonID_0", 250);
 			Assert.True(drone == null || stats.healthCurrent < 300f || shield.GetSegmentHealth()[0] > 0f);
 		}
@@ -85,6 +85,8 @@ public class CombatTests {
 		Press("functionID_componentButtonID_0", 70);
 		Assert.Equal(100f, shield.GetSegmentHealth()[0]);
 		Assert.True(drone.GetComponent<ctgStats>().healthCurrent < 300f);
+		// the config's dps of 10 takes at most 10 a second: 70 frames take less than 12
+		Assert.True(drone.GetComponent<ctgStats>().healthCurrent > 288f);
 	}
 
 	[Fact]
@@ -92,7 +94,7 @@ public class CombatTests {
 		// Station Defense gives a respawn (Target Practice's "dontdie" ends the game instead)
 		GameObject ship = StartTests.Launch("Cooperative", "Station Defense", "Solo");
 		// the aliens close in and fire until the ship is lost
-		for (int i = 0; i < 120 && ship != null; i++) {
+		for (int i = 0; i < 300 && ship != null; i++) {
 			EngineHost.Frame(60);
 		}
 		Assert.True(ship == null);

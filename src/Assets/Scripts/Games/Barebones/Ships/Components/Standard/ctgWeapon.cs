@@ -743,7 +743,7 @@ public class ctgWeapon : ctgShipComponent {
           return hitInterface;
         }
 
-        float thisDamage = dps * CalculatedDamagePerSecond() * Time.deltaTime;
+        float thisDamage = CalculatedDamagePerSecond() * Time.deltaTime;
 
         if (debugSendDamage) {
           ctgServer.Logger.Log(this.GetType().ToString(), "RemoteSendData: " + hitInterface.ObjectID() + " from " + parentInterface.ObjectID());

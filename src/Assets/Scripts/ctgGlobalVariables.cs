@@ -394,7 +394,7 @@ public class ctgGlobalVariables : MonoBehaviour
 				return g;
 			}
 		}
-		if (gs.customScenarioFileData != null && gs.customScenarioFileData.ContainsKey(id))
+		if (gs != null && gs.customScenarioFileData != null && gs.customScenarioFileData.ContainsKey(id))
 		{
 			if (customScenarios == null)
 			{

@@ -817,9 +817,9 @@ public class ctgScore : ctgScene {
 				if(faction>=currentGameType.teamNameList.Length) {
 					faction=0;
 				}
-				teamName=currentGameType.teamNameList[faction];
+				teamName=currentGameType.teamNameList[Math.Max(faction,0)];
 			}
-			ctgLocation startLocation=currentGameType.map.GetStartLocation(teamName);
+			ctgLocation startLocation=gameType.map.GetStartLocation(teamName);
 						
 			ctgGlobal.currentCoords=startLocation.coords;
 			

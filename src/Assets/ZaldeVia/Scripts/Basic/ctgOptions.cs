@@ -21,7 +21,7 @@ public partial class ctgOptions : MonoBehaviour {
         bool isRanked = ctgGlobal.IsUpgraded();
         string teamName = ctgGlobal.Get("teamName");
 
-        if (ctgGlobal.warpSequenceStarted || ctgGlobal.warpSequenceActivated) {
+        if (ctgGlobal.warpSequenceStarted || ctgGlobal.warpSequenceActivated || currentGameType.map == null) {
             drawMissions = false;
             return;
         }

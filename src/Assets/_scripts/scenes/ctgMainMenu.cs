@@ -653,7 +653,7 @@ public partial class ctgMainMenu : ctgScene {
 
 		GUI.SetNextControlName("btnBack");
 
-		if (ctgUIHelper.RedSmallButtonOff("< Back", false) || aButtonPressed || joystick.BButtonPressed()) {
+		if (ctgUIHelper.RedSmallButtonOff("< Back", false) || joystick.BButtonPressed()) {
 
 			PlayButtonSelect();
 
@@ -1037,7 +1037,9 @@ public partial class ctgMainMenu : ctgScene {
 
 				GUILayout.Space(20 * yScale);
 
-				DrawGameType(currentSelectedGameType, false);
+				if (currentSelectedGameType != null) {
+					DrawGameType(currentSelectedGameType, false);
+				}
 				}
 				GUILayout.EndVertical();
 

@@ -231,14 +231,18 @@ public partial class ctgOptions:MonoBehaviour {
 			float c = chaseCamArray [i];
 			
 			if (JoystickLeft ()) {
-				selectLeft = Mathf.Clamp (current - 1, 0, scaleArray.Length - 1);
-				joystickDelayLeft = joystickDelay;
-				use = true;
+				selectLeft = Mathf.Clamp (current - 1, 0, chaseCamArray.Length - 1);
+				if (selectLeft == i) {
+					joystickDelayLeft = joystickDelay;
+					use = true;
+				}
 			}
 			if (JoystickRight ()) {
-				selectLeft = Mathf.Clamp (current + 1, 0, scaleArray.Length - 1);
-				joystickDelayLeft = joystickDelay;
-				use = true;
+				selectLeft = Mathf.Clamp (current + 1, 0, chaseCamArray.Length - 1);
+				if (selectLeft == i) {
+					joystickDelayLeft = joystickDelay;
+					use = true;
+				}
 			}
 
 			string text = c.ToString ("0");
@@ -348,13 +352,17 @@ public partial class ctgOptions:MonoBehaviour {
 
 			if (JoystickLeft ()) {
 				selectLeft = Mathf.Clamp (current - 1, 0, scaleArray.Length - 1);
-				joystickDelayLeft = joystickDelay;
-				use = true;
+				if (selectLeft == i) {
+					joystickDelayLeft = joystickDelay;
+					use = true;
+				}
 			}
 			if (JoystickRight ()) {
 				selectLeft = Mathf.Clamp (current + 1, 0, scaleArray.Length - 1);
-				joystickDelayLeft = joystickDelay;
-				use = true;
+				if (selectLeft == i) {
+					joystickDelayLeft = joystickDelay;
+					use = true;
+				}
 			}
 
 			string text = c.ToString ("0.00");

@@ -285,6 +285,7 @@ public class ctgUIBuilder : MonoBehaviour
     SetDocument(UIHtml, UIStyle);
     LoadFromPrefs();
     FindElements();
+    initialized = true;
   }
 
   // FindElements gets the elements of the document just set and resets

@@ -1106,6 +1106,10 @@ public partial class ctgMainMenu : ctgScene {
 		}
 		if (gametype == null) return;
 
+		if (gametype.id != string.Empty && gametype.customJSON != String.Empty) {
+			gs.SetDetails(gametype.id, gametype.customJSON);
+		}
+
 		PlayButtonPress();
 		if (gametype.requiresUpgrade && !IsUpgraded()) {
 			showNeedsUpgrade = true;

@@ -242,6 +242,7 @@ public partial class ctgOptions : MonoBehaviour {
 		if(ctgUIHelper.BlueSmallButtonOff(buttonText) || joyPress) 
 		{
 			PlayButtonPress();
+			GUILayout.EndHorizontal();
 			return true;
 		}
 		
@@ -262,6 +263,7 @@ public partial class ctgOptions : MonoBehaviour {
 		if(ctgUIHelper.RedSmallButtonOff(buttonText,false) || joyPress) 
 		{
 			PlayButtonPress();
+			GUILayout.EndHorizontal();
 			return true;
 		}
 		

@@ -1371,6 +1371,7 @@ public class ctgStats : MonoBehaviour
 			sliceable.infillers[i].regionForInfill = new Rect(0, 0, 1f, 1f);
 			sliceable.infillers[i].material = materialList[i];
 		}
+		rend.materials = materialList;
 		
 		List<GameObject> slicedObjects = TurboSlice.instance.shatter(gameObjectToShatter, slices);
 		

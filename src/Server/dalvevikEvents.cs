@@ -444,7 +444,7 @@ namespace selveNix
 				return false;
 			}
 			
-			if (this.msg != string.Empty && !msg.StartsWith(this.msg))
+			if (this.msg != string.Empty && !msg.ToLower().StartsWith(this.msg))
 			{
 				return false;
 			}
@@ -456,7 +456,7 @@ namespace selveNix
 			
 			// Parse the state value.
 			string what = "|"+state+":";
-			int index	= msg.IndexOf(what);
+			int index	= msg.ToLower().IndexOf(what);
 			
 			if (index <= 0)
 			{

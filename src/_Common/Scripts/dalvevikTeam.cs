@@ -594,6 +594,18 @@ public class ctgTeam
 		{
 			return true;
 		}
+		if(searchString == "extraseat1" && this.consoleLock.Contains("1"))
+		{
+			return true;
+		}
+		if(searchString == "extraseat2" && this.consoleLock.Contains("2"))
+		{
+			return true;
+		}
+		if(searchString == "extraseat3" && this.consoleLock.Contains("3"))
+		{
+			return true;
+		}
 		return false;
 	}
     public bool IsConsoleTaken(string consoleName)

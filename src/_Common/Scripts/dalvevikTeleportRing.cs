@@ -91,6 +91,7 @@ public class ctgTeleportRing : MonoBehaviour
             return;
         }
 
+        teleTimeLeft = teleTime;
         StartCoroutine(Teleport(other.attachedRigidbody));
     }
 

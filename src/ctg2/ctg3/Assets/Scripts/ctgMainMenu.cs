@@ -553,7 +553,7 @@ public partial class ctgMainMenu : ctgScene
 
 					if (gt.teamNameList != null && gt.teamNameList.Length > 0)
 					{
-						if (selectedFaction >= gt.teamNameList.Length)
+						if (selectedFaction < 0 || selectedFaction >= gt.teamNameList.Length)
 						{
 							selectedFaction = 0;
 						}

@@ -1454,7 +1454,7 @@ public class ctgGameType
 				}
 			}
 
-			if (collectibleObjects != null && preLengthInSecondsLeft <= 0f && collectibleObjects.Count > 0 && collectibleCount != collectibleObjects.Count)
+			if (collectibleObjects != null && preLengthInSecondsLeft <= 0f && collectibleObjects.Count > 0 && collectibleCount == 0)
 			{
 				if (playerShipCount >= minShipsToPlay || gs.ignoreMinShipsAndTeams)
 				{

@@ -109,7 +109,7 @@ public class ctgShield : ctgShipComponent
 		shieldFocus = ctgGlobalVariables.CheckInt(s2[0].Trim());
 		for (int i=1;i<s2.Length;i++)
 		{
-			float f = ctgGlobalVariables.CheckFloat(s2[i].Trim());
+			float f = ctgGlobalVariables.CheckFloat(s2[i].Trim(), System.Globalization.CultureInfo.InvariantCulture);
 			shieldSegmentHealth[i-1] = f;
 		}
 	}
@@ -132,7 +132,7 @@ public class ctgShield : ctgShipComponent
 			{
 				s += ",";
 			}
-			s += shieldSegmentHealth[i].ToString();
+			s += shieldSegmentHealth[i].ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 		return s;
 	}
@@ -270,13 +270,7 @@ public class ctgShield : ctgShipComponent
 		}
 		float af = Mathf.Abs(amount);
 		float fs = af / l;
-		float tot = 0f;
-		float enough = 0f;
-		for (int i=0;i<l;i++)
-		{
-			tot += shieldSegmentHealth[i];
-			enough += (shieldMax - shieldSegmentHealth[i]);
-		}
+		float moved = 0f;
 	
 		if (amount < 0f)
 		{
@@ -288,13 +282,10 @@ public class ctgShield : ctgShipComponent
 					continue;
 				}
 				s = Mathf.Clamp(s - fs, 0f, shieldMax);
+				moved += shieldSegmentHealth[i] - s;
 				shieldSegmentHealth[i] = s;
 			}
-			if (tot < af)
-			{
-				return tot;
-			}
-			return af;
+			return moved;
 		}
 	
 		if (amount > 0f)
@@ -307,13 +298,10 @@ public class ctgShield : ctgShipComponent
 					continue;
 				}
 				s = Mathf.Clamp(s + fs, 0f, shieldMax);
+				moved += s - shieldSegmentHealth[i];
 				shieldSegmentHealth[i] = s;
 			}
-			if (af > enough)
-			{
-				return -enough;
-			}
-			return -af;
+			return -moved;
 		}
 		
 		return 0f;
@@ -388,12 +376,12 @@ public class ctgShield : ctgShipComponent
 
 		shieldSegmentHealth[segmentNumber] = Mathf.Clamp(shieldSegmentHealth[segmentNumber] - damage * (1f / strength), 0f, shieldMax);
 	
-		if (oldHealth > damage)
+		if (oldHealth * strength > damage)
 		{
 			return 0f;
 		}
 	
-		return damage - oldHealth;
+		return damage - oldHealth * strength;
 	}
 	
 	

@@ -198,7 +198,7 @@ public class ctgChatMessage
     // StringFormat
     public string StringFormat()
     {
-        string s = message.Replace("%1", "{0}").Replace("%2", "{1}");
+        string s = message.Replace("{", "{{").Replace("}", "}}").Replace("%1", "{0}").Replace("%2", "{1}");
                 
         return string.Format(s, this.objectName1, this.objectName2);
     }
@@ -358,11 +358,11 @@ public class ctgChatMessage
 
         //-----------------------------------------------------------------
         //
-        // No %1 or %2, show message and quit
+        // No %1, or %2 before %1, show plain message and quit
         //
-        if (pos1 < 0 && pos2 < 0)
+        if (pos1 < 0 || (pos2 >= 0 && pos2 < pos1))
         {
-            GUILayout.Label(this.message.Trim(), style);
+            GUILayout.Label(ToPlainText().Trim(), style);
 
             GUI.color = Color.white;
             return;

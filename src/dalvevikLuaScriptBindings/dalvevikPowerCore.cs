@@ -300,7 +300,7 @@ public class ctgShipComponent : MonoBehaviour
       return;
     }
 
-    if (mountCycle)
+    if (mountCycle && mountList[0] != null)
     {
       currentMountTransform = mountList[0].mount;
     }
@@ -583,14 +583,14 @@ public class ctgShipComponent : MonoBehaviour
 
     if (mountList.Length <= 1)
     {
-      return mountList[0].CanSeeTarget(targetObject, targetObjectStats, targetObjectInterface);
+      return mountList[0] != null && mountList[0].CanSeeTarget(targetObject, targetObjectStats, targetObjectInterface);
     }
 
     if (mountCycle == false)
     {
       foreach (ctgMountHandler mh in mountList)
       {
-        if (mh.mount == currentMountTransform)
+        if (mh != null && mh.mount == currentMountTransform)
         {
           return mh.CanSeeTarget(targetObject, targetObjectStats, targetObjectInterface);
         }
@@ -601,7 +601,7 @@ public class ctgShipComponent : MonoBehaviour
     for (int i = 0; i < mountList.Length; i++)
     {
       ctgMountHandler mh = mountList[i];
-      if (mh.CanSeeTarget(targetObject, targetObjectStats, targetObjectInterface))
+      if (mh != null && mh.CanSeeTarget(targetObject, targetObjectStats, targetObjectInterface))
       {
         SwitchMount(i);
         return true;

@@ -114,7 +114,7 @@ public class ctgScanner : ctgShipComponent
 
         if (timeForScanLeft > 0)
         {
-            timeForScanLeft = Mathf.Clamp(timeForScanLeft - Time.deltaTime, 0.0f, timeForScan);
+            timeForScanLeft = Mathf.Max(timeForScanLeft - Time.deltaTime, 0.0f);
 
             if (scannerType == ScannerType.Beam)
             {

@@ -381,7 +381,7 @@ public class ctgSceneController : MonoBehaviour {
         if (sceneNumber == 4)
             includeSun = false;
 
-        if (universeSeed == 0)
+        if (universeSeed == 0 && sceneNumber >= 0)
             universeSeed = seeds[sceneNumber];
 
         universe.DisplayWithSeed(universeSeed, includeSun);
@@ -401,7 +401,7 @@ public class ctgSceneController : MonoBehaviour {
             RenderSettings.fog = false;
             RenderSettings.ambientLight = ambientLight;
 
-            scene0GameObjects[0].SetActive(true);
+            if (scene0GameObjects[0] != null) scene0GameObjects[0].SetActive(true);
             GameObject lightObject = GameObject.Find("DirectionalLight");
             if (lightObject != null)
                 lightObject.GetComponent<Light>().enabled = true;

@@ -1327,9 +1327,6 @@ public class ctgChat : MonoBehaviour
 			{
 				if (this.gs.isGuest == true || this.gs.IsLoggedIn() == true)
 				{
-					Texture2D ctgOuyaButton=ctgUIHelper.ouyaIcons[10];
-
-					Rect ctgDPadBKF=new Rect(40 * xScale, 150 * yScale, ctgOuyaButton.width * xScale, ctgOuyaButton.height * yScale);
 					Color opc=ctgUIHelper.colorBlue;
 
 					opc.a=0.7f;

@@ -878,7 +878,7 @@ public class ctgShipComponent : MonoBehaviour
     }
     else
     {
-      nowhere = Physics.Raycast(myPos, toTarget, out lastBeamHit, (float)CalculatedRange(), ctgGlobalVariables.layersForRayCasting);
+      nowhere = Physics.Raycast(myPos, toTarget, out lastBeamHit, CalculatedRange(), ctgGlobalVariables.layersForRayCasting);
     }
 
     if (nowhere)

@@ -884,16 +884,14 @@ public class ctgGlobalVariables : MonoBehaviour
 	#region CheckFloat
 	public static float CheckFloat(string s)
 	{
-		string t = s.Replace("%","");
-		float f = 0.0f;
-		float.TryParse(t,out f);
-		return f;
+		return CheckFloat(s, System.Globalization.CultureInfo.CurrentCulture);
 	}
-	// a number that another client wrote in the invariant culture
+	// a number written in the given culture (another client writes in the invariant one)
 	public static float CheckFloat(string s, IFormatProvider format)
 	{
+		string t = s.Replace("%","");
 		float f = 0.0f;
-		float.TryParse(s, System.Globalization.NumberStyles.Float, format, out f);
+		float.TryParse(t, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, format, out f);
 		return f;
 	}
 	#endregion

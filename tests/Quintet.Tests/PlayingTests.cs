@@ -176,4 +176,23 @@ public class PlayingTests {
 		Switch("helm");
 		Assert.True(ship.transform.eulerAngles.y > 1f);
 	}
+
+	[Fact]
+	public void TheCaptainEjectsHisOwnCrewButNoOneFromAnotherShip () {
+		ToShipPicker();
+		StartTests.Step("Quintet", 30);
+		Launch();
+		ctgNetworkProperties room = ctgNetworkProperties.GetSceneNetworkProperties();
+		ctgTeam mine = ctgTeam.FindTeam(room, "USS Test");
+		mine.helm = "Dave";
+		mine.Save(room);
+		new ctgTeam(string.Empty, "USS Other", "Bob", "Ship-Duet", string.Empty, false, -1, string.Empty, string.Empty, string.Empty) { helm = "Carol" }.Save(room);
+		EngineHost.Frame(30);
+
+		Play.FindByValue(PowerUI.UI.document.html, "eject_helm").OnMouseDown();
+		EngineHost.Frame(1);
+		ctgNetworkController.GetSceneNetworkController().EjectPlayer("Carol");
+		Assert.Equal(string.Empty, ctgTeam.FindTeam(room, "USS Test").helm);
+		Assert.Equal("Carol", ctgTeam.FindTeam(room, "USS Other").helm);
+	}
 }

@@ -863,14 +863,13 @@ public class ctgNetworkController : MonoBehaviour
 
     public void EjectPlayer(string whichPlayer)
     {
-        string whoWantsTo = GetPlayerName();
-
-        SendRPC("RPCEjectPlayer",NetworkTarget.All,whoWantsTo,whichPlayer);
+        SendRPC("RPCEjectPlayer",NetworkTarget.All,whichPlayer);
     }
 
     [PunRPC]		
-    public void RPCEjectPlayer(string whoWantsTo, string whichPlayer)
+    public void RPCEjectPlayer(string whichPlayer, PhotonMessageInfo info)
     {
+        string whoWantsTo = info.sender.name;
         string myPlayerName = GetPlayerName();
 
         if (myPlayerName == whichPlayer)
@@ -880,6 +879,18 @@ public class ctgNetworkController : MonoBehaviour
 
         // server only after this point.
         if (!IsMaster()) return;
+
+        // the sender may eject himself, a captain his own crew, the master's own sysop anyone
+        bool mayEject = (whoWantsTo == whichPlayer) || (info.sender.isLocal && gs.isSYSOP);
+        ctgTeam[] teamList = ctgTeam.FromTeamList(ctgNetProp);
+        if (teamList != null)
+        {
+            foreach (ctgTeam t in teamList)
+            {
+                if (t.captain == whoWantsTo && t.HasPlayer(whichPlayer)) mayEject = true;
+            }
+        }
+        if (!mayEject) return;
 
         if (whoWantsTo == whichPlayer)
         {
